@@ -1,0 +1,1939 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.Audio;
+
+public class MainNetwork : MonoBehaviour
+{
+    private void Awake()
+    {
+        if (Application.isEditor)
+        {
+            MainNetwork.AllowDebug = true;
+        }
+        if (File.Exists(Application.dataPath + "/BypassSteamVerification.txt"))
+        {
+            MainNetwork.BypassSteamVerification = true;
+        }
+        UnityEngine.Object.DontDestroyOnLoad(base.gameObject);
+        this.StartScreenSize = new Vector2((float)Screen.width, (float)Screen.height);
+        bool isMobilePlatform = Application.isMobilePlatform;
+        this.Resolutions = Screen.resolutions;
+        MainNetwork._AudioMixer = (AudioMixer)Resources.Load("Audio/GlobalMixer");
+        MainNetwork._PhotonView = base.GetComponent<PhotonView>();
+        this._LevelMaster = GameObject.Find("LoadedLevels").GetComponent<LevelMaster>();
+        MainNetwork._MainMenu = GameObject.Find("MainMenu");
+        MainNetwork._MouseCursor = GameObject.Find("MouseCursor");
+        MainNetwork._MyInputManager = GameObject.Find("InputManager").GetComponent<MyInputManager>();
+        MainNetwork._ZoneUnlockMsg = this.ZoneUnlockMsg;
+        MainNetwork._ChallengesManager = GameObject.Find("ChallengesManager").GetComponent<ChallengesManager>();
+        MainNetwork.ButtonClick = GameObject.Find("Audio_ButtonClick").GetComponent<AudioSource>();
+        this.MainCamera_Camera = this.MainCamera_Transform.GetComponent<Camera>();
+        foreach (object obj in base.transform)
+        {
+            Transform transform = (Transform)obj;
+            if (transform.gameObject.name == "Players")
+            {
+                MainNetwork._Players = transform;
+            }
+            if (transform.gameObject.name == "LoadedLevels")
+            {
+                MainNetwork._Level_Transform = transform;
+            }
+        }
+        this.Levels = Resources.LoadAll("Levels");
+        MainNetwork.LevelToLoad = this.Levels[0].name;
+        Cam.minOrthographicSize = PlayerPrefs.GetFloat("CameraZoom5", 36f);
+        IngameGui.GuiScale = PlayerPrefs.GetFloat("GuiScale", 1f);
+        QualitySettings.SetQualityLevel(PlayerPrefs.GetInt("VSync", 0), true);
+        Application.targetFrameRate = PlayerPrefs.GetInt("MaxFps2", 120);
+        IngameGui.ShowFps = (PlayerPrefs.GetInt("ShowFps", 0) == 1);
+        MainNetwork.SimpleEnemyColors = (PlayerPrefs.GetInt("SimpleEnemyColors", 0) == 1);
+        MainNetwork.ExtraEnemyOutline = (PlayerPrefs.GetInt("ExtraEnemyOutline", 0) == 1);
+        MainNetwork.ExtraPlayerOutline = (PlayerPrefs.GetInt("ExtraPlayerOutline", 0) == 1);
+        MainNetwork.ImageQuality = PlayerPrefs.GetInt("ImageQuality", 0);
+        GameObject.Find("MainCamera").GetComponent<Camera>().allowMSAA = (PlayerPrefs.GetInt("Antialiasing", 1) == 1);
+        this.RoomName = "Room-" + UnityEngine.Random.Range(0, 9999).ToString();
+        if (PlayerPrefs.GetString("SuddenRoomDisconnect", string.Empty) != string.Empty)
+        {
+            MainNetwork.SuddenRoomDisconnect = new DateTime(int.Parse(PlayerPrefs.GetString("SuddenRoomDisconnect").Split(","[0])[0]), int.Parse(PlayerPrefs.GetString("SuddenRoomDisconnect").Split(","[0])[1]), int.Parse(PlayerPrefs.GetString("SuddenRoomDisconnect").Split(","[0])[2]), int.Parse(PlayerPrefs.GetString("SuddenRoomDisconnect").Split(","[0])[3]), int.Parse(PlayerPrefs.GetString("SuddenRoomDisconnect").Split(","[0])[4]), int.Parse(PlayerPrefs.GetString("SuddenRoomDisconnect").Split(","[0])[5]));
+        }
+        else
+        {
+            MainNetwork.SuddenRoomDisconnect = new DateTime(1111, 1, 1);
+        }
+        MainNetwork._ES3Settings = new ES3Settings(ES3.EncryptionType.AES, MainNetwork.ESKey)
+        {
+            location = ES3.Location.File,
+            directory = ES3.Directory.DataPath,
+            path = "../SaveData.glitch"
+        };
+        ES3.Save<int>("CreateFile", 1, MainNetwork._ES3Settings);
+        if (!ES3.KeyExists("UnlockedItems_V2", MainNetwork._ES3Settings))
+        {
+            ES3.Save<List<string>>("UnlockedItems_V2", new List<string>(), MainNetwork._ES3Settings);
+        }
+        if (!ES3.KeyExists("UnlockedChars_V2", MainNetwork._ES3Settings))
+        {
+            List<string> newUnlockedChars = new List<string>
+            {
+                "Chap"
+            };
+            ES3.Save<List<string>>("UnlockedChars_V2", newUnlockedChars, MainNetwork._ES3Settings);
+        }
+        if (!ES3.KeyExists("Progress", MainNetwork._ES3Settings))
+        {
+            ES3.Save<int>("Progress", 0, MainNetwork._ES3Settings);
+            ES3.Save<int>("ProgressLevel", 0, MainNetwork._ES3Settings);
+        }
+        if (!ES3.KeyExists("UnlockedSkins", MainNetwork._ES3Settings))
+        {
+            List<string> newUnlockedSkins = new List<string>
+            {
+                "Default"
+            };
+            ES3.Save<List<string>>("UnlockedSkins", newUnlockedSkins, MainNetwork._ES3Settings);
+        }
+        if (!ES3.KeyExists("UnlockedMaxDifficulty", MainNetwork._ES3Settings))
+        {
+            ES3.Save<int>("UnlockedMaxDifficulty", 0, MainNetwork._ES3Settings);
+        }
+        if (!ES3.KeyExists("VillainProgress_0", MainNetwork._ES3Settings))
+        {
+            ES3.Save<int>("VillainProgress_0", 0, MainNetwork._ES3Settings);
+        }
+        if (!ES3.KeyExists("WinStreak", MainNetwork._ES3Settings))
+        {
+            ES3.Save<int>("WinStreak", 0, MainNetwork._ES3Settings);
+            ES3.Save<bool>("WinStreak_CurrentlyInGame", false, MainNetwork._ES3Settings);
+        }
+        float realtimeSinceStartup = Time.realtimeSinceStartup;
+        UnityEngine.Object[] array = Resources.LoadAll(string.Empty);
+        print("PreloadResources Time: " + (Time.realtimeSinceStartup - realtimeSinceStartup).ToString());
+        string[] commandLineArgs = Environment.GetCommandLineArgs();
+        foreach (string text in commandLineArgs)
+        {
+            if (text.Contains("Twitch"))
+            {
+                Twitch.IsActive = true;
+                break;
+            }
+        }
+    }
+
+    private void Start()
+    {
+        MainNetwork.SetVolume("Master", PlayerPrefs.GetFloat("GlobalVolume_v4", 0.5f));
+        MainNetwork.SetVolume("Music", PlayerPrefs.GetFloat("MusicVolume_v4", 1f));
+        MainNetwork.SetVolume("Sound", PlayerPrefs.GetFloat("SoundVolume_v4", 1f));
+        PhotonNetwork.sendRateOnSerialize = 15;
+        PhotonNetwork.autoCleanUpPlayerObjects = false;
+        if (PlayerPrefs.GetString("UserID") == string.Empty)
+        {
+            PlayerPrefs.SetString("UserID", UnityEngine.Random.Range(0, 9999999).ToString());
+        }
+        PhotonNetwork.AuthValues = new AuthenticationValues(PlayerPrefs.GetString("UserID"));
+    }
+
+    private void Update()
+    {
+        if (!MainMenu.Open || PhotonNetwork.playerList.Length > 1)
+        {
+            MainNetwork.GamePaused = false;
+        }
+        if (Input.GetKey(KeyCode.LeftAlt) && Input.GetKeyDown(KeyCode.Return))
+        {
+            if (!Screen.fullScreen)
+            {
+                Screen.SetResolution(this.Resolutions[this.Resolutions.Length - 1].width, this.Resolutions[this.Resolutions.Length - 1].height, true);
+            }
+            else
+            {
+                Screen.SetResolution(this.Resolutions[this.Resolutions.Length - 1].width / 2, this.Resolutions[this.Resolutions.Length - 1].height / 2, false);
+            }
+        }
+        Cursor.visible = false;
+        if (LevelMaster.Level_ID == -1 || MainNetwork.DoChat > 0 || MainMenu.Open)
+        {
+            if (MyInputManager.PlayerInputType[0] == 0)
+            {
+                if (!MainNetwork._MouseCursor.activeSelf)
+                {
+                    MainNetwork._MouseCursor.SetActive(true);
+                }
+            }
+            else if (MainNetwork._MouseCursor.activeSelf)
+            {
+                MainNetwork._MouseCursor.SetActive(false);
+            }
+        }
+        else if (MainNetwork._MouseCursor.activeSelf)
+        {
+            MainNetwork._MouseCursor.SetActive(false);
+        }
+        if (Input.GetKeyDown(KeyCode.Escape) || MyInputManager.Input_Menu)
+        {
+            if (!Portal.PlayerIsPorting && MainMenu.EnableAgainDelay < Time.time && !MainNetwork._MainMenu.activeSelf)
+            {
+                MainNetwork._MainMenu.SetActive(true);
+                MainMenu.EnableAgainDelay = Time.time + 0.1f;
+            }
+        }
+        if (LevelMaster.Level_ID == -1 && !MainNetwork._MainMenu.activeSelf)
+        {
+            MainNetwork._MainMenu.SetActive(true);
+        }
+        
+        //Check if a room has been cleared
+        if (LevelMaster.LevelIndex >= 1)
+		{
+            if (MainNetwork.MyPlayerScript.Current_LevelSettings != null)
+            {
+                if (MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyCount > 0 && !this.RoomsClearedHash.Contains(MainNetwork.MyPlayerScript.Current_LevelSettings.Zpos))
+                {
+                    this.RoomsClearedHash.Add(MainNetwork.MyPlayerScript.Current_LevelSettings.Zpos, "Start");
+                }
+                if (MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyCount <= 0 && MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyWave >= MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyList.Count && this.RoomsClearedHash.Contains(MainNetwork.MyPlayerScript.Current_LevelSettings.Zpos) && (string)this.RoomsClearedHash[MainNetwork.MyPlayerScript.Current_LevelSettings.Zpos] == "Start")
+                {
+                    this.RoomsClearedHash[MainNetwork.MyPlayerScript.Current_LevelSettings.Zpos] = "End";
+                    this.RoomCleared();
+                }
+            }
+		}
+        else if (this.RoomsClearedHash.Count > 0)
+        {
+            this.RoomsClearedHash.Clear();
+        }
+
+        //Do this if player count changes
+        if (LevelMaster.LevelIndex == 0)
+        {
+            for (int i = 1; i < 4; i++)
+            {
+                Transform transform = null;
+                foreach (MyFunctions.PlayerComponents playerComponents in MainNetwork.PlayersComponents)
+                {
+                    if (playerComponents._Player.LocalPlayer == i)
+                    {
+                        transform = playerComponents._Transform;
+                        break;
+                    }
+                }
+                if (MainNetwork.LocalPlayersEnabled[i] && transform == null)
+                {
+                    GameObject gameObject = PhotonNetwork.Instantiate("Player", MainNetwork.MyPlayer.position, Quaternion.identity, 0, new object[]
+                    {
+                        Mathf.Repeat(PlayerPrefs.GetFloat("PlayerColor") + (float)i * 0.25f, 1f),
+                        "P" + (i + 1).ToString(),
+                        i
+                    });
+                    gameObject.GetComponent<PhotonView>().RPC("DoTeleportTo", PhotonTargets.All, new object[]
+                    {
+                        MainNetwork.MyPlayer.position + Vector3.right * UnityEngine.Random.Range(-3f, 3f)
+                    });
+                }
+                if (!MainNetwork.LocalPlayersEnabled[i] && transform != null)
+                {
+                    PhotonNetwork.Destroy(transform.gameObject);
+                }
+            }
+        }
+
+        //Check if public room should still be visible for matchmaking, or close.
+        if (!PhotonNetwork.offlineMode)
+        {
+            if (PhotonNetwork.connectionStateDetailed == ClientState.Joined)
+            {
+                if (LevelMaster.Level_ID != -1 && PhotonNetwork.room.IsVisible && !LevelMaster.IsCurrentlyLoadingLevel && MainNetwork.MyPlayerScript.Current_LevelSettings != null && MainNetwork.MyPlayerScript.Current_LevelSettings.Event != "Hub" && MainNetwork.MyPlayerScript.Current_LevelSettings.Event != "Tutorial" && PhotonNetwork.isMasterClient)
+                {
+                    PhotonNetwork.room.IsVisible = false;
+                }
+            }
+            else
+            {
+                this.MakeRoomVisibleDelayed = 0f;
+                MainNetwork.PublicRoomCloseTimer = 60f;
+            }
+        }
+
+        //Create a offline room (in the background)
+        if (PhotonNetwork.offlineMode)
+        {
+            if (PhotonNetwork.connectionStateDetailed == ClientState.ConnectedToMaster)
+            {
+                PhotonNetwork.CreateRoom("Off", new RoomOptions
+                {
+                    MaxPlayers = 4,
+                    PlayerTtl = 120000,
+                    EmptyRoomTtl = 0
+                }, TypedLobby.Default);
+            }
+            if (PhotonNetwork.connectionStateDetailed == ClientState.Joined && LevelMaster.Level_ID == -1)
+            {
+                MainNetwork.GenerateLevel(true, false);
+            }
+        }
+
+        //Check how many players are in the current room. This is used to check if GameRooms shall be counted as "finished" or not upon disconnect.
+        if (PhotonNetwork.connectionStateDetailed == ClientState.Joined)
+        {
+            MainNetwork.SuddenRoomDisconnect_PlayerCount = PhotonNetwork.room.PlayerCount;
+        }
+        else
+        {
+            if (PhotonNetwork.connectionStateDetailed == ClientState.ConnectedToMaster)
+            {
+                MainNetwork.SuddenRoomDisconnect_PlayerCount = 0;
+            }
+        }
+
+		//If there is a timer, count it down.
+        this.WaitDelayBeforeGameStart = Mathf.Clamp(this.WaitDelayBeforeGameStart - Time.deltaTime, 0f, 99f);
+        if (PhotonNetwork.connectionStateDetailed == ClientState.Joined && LevelMaster.Level_ID != -1)
+        {
+            if (MainNetwork.MyPlayer != null && MainNetwork.MyPlayerScript.Current_LevelSettings != null)
+            {
+                if (PhotonNetwork.isMasterClient)
+                {
+                	if (MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyCount > 0 && !MainNetwork.MyPlayerScript.Current_LevelSettings.StartTimeSet)
+                    {
+                        MainNetwork._PhotonView.RPC("Set_RoomTimeStart", PhotonTargets.AllBuffered, new object[]
+                        {
+                            MainNetwork.MyPlayerScript.Current_LevelSettings.Zpos
+                        });
+                        print("Set_RoomTime Start");
+                	}
+                    if (MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyCount > 0 && MainNetwork.MyPlayerScript.Current_LevelSettings.StartTimeSet && MainNetwork.MyPlayerScript.Current_LevelSettings.EndTimeSet)
+                    {
+                        MainNetwork.MyPlayerScript.Current_LevelSettings.EndTimeSet = false;
+                        print("EndTimeSet = false");
+                    }
+                    if (MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyCount <= 0 && MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyWave >= MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyList.Count && MainNetwork.MyPlayerScript.Current_LevelSettings.StartTimeSet && !MainNetwork.MyPlayerScript.Current_LevelSettings.EndTimeSet)
+                    {
+                        MainNetwork._PhotonView.RPC("Set_RoomTimeEnd", PhotonTargets.AllBuffered, new object[]
+                        {
+                            MainNetwork.MyPlayerScript.Current_LevelSettings.Zpos,
+                            MainNetwork.MyPlayerScript.Current_LevelSettings.RoomTimer
+                        });
+                        print("Set_RoomTime End");
+                    }
+                    if (MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyCount > 0 && MainNetwork.MyPlayerScript.Current_LevelSettings.StartTimeSet && !MainNetwork.MyPlayerScript.Current_LevelSettings.EndTimeSet && !MainNetwork.GamePaused)
+                    {
+                        MainNetwork.MyPlayerScript.Current_LevelSettings.RoomTimer += Time.deltaTime;
+                        this.TimerToSendCurrentRoomTime -= Time.deltaTime;
+                        if (this.TimerToSendCurrentRoomTime <= 0f)
+                        {
+                            this.TimerToSendCurrentRoomTime = 1f;
+                            MainNetwork._PhotonView.RPC("Set_RoomCurrentTime", PhotonTargets.All, new object[]
+                            {
+                                MainNetwork.MyPlayerScript.Current_LevelSettings.Zpos,
+                                MainNetwork.MyPlayerScript.Current_LevelSettings.RoomTimer
+                            });
+                        }
+                    }
+                }
+
+                if (MainNetwork.MyPlayerScript.Current_LevelSettings.StartTimeSet && !MainNetwork.MyPlayerScript.Current_LevelSettings.EndTimeSet && MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyCount > 0)
+                {
+                    int num = Mathf.FloorToInt((float)MainNetwork.WorldTimerAll + MainNetwork.MyPlayerScript.Current_LevelSettings.RoomTimer);
+                    int num2 = Mathf.RoundToInt((float)Mathf.FloorToInt((float)num / 60f));
+                    int num3 = Mathf.FloorToInt((float)num) - num2 * 60;
+                    MainNetwork.WorldTimer = string.Format("{0:D2}:{1:D2}", num2, num3);
+                }
+            }
+
+			//Check and set global variable "AllPlayersDead".
+            if (MainNetwork.MyPlayer != null && LevelMaster.Level_ID != -1)
+            {
+                MainNetwork.AllPlayersDead = true;
+                foreach (MyFunctions.PlayerComponents playerComponentsHealth in MainNetwork.PlayersComponents)
+                {
+                    if (!playerComponentsHealth._PhotonView.owner.IsInactive && PhotonNetwork.room.CustomProperties.ContainsKey(playerComponentsHealth._PhotonView.viewID.ToString() + "Health") && (int)PhotonNetwork.room.CustomProperties[playerComponentsHealth._PhotonView.viewID.ToString() + "Health"] > 0)
+                    {
+                        MainNetwork.AllPlayersDead = false;
+                        break;
+                    }
+                }
+                if (!MainNetwork.AllPlayersDead)
+                {
+                    this.SetDeathTime = true;
+                }
+                if (MainNetwork.AllPlayersDead && this.SetDeathTime)
+                {
+                    this.SetDeathTime = false;
+                    PlayerPrefs.SetString("DeathTime", DateTime.Now.Year.ToString() + "," + DateTime.Now.Month.ToString() + "," + DateTime.Now.Day.ToString() + "," + DateTime.Now.Hour.ToString() + "," + DateTime.Now.Minute.ToString() + "," + DateTime.Now.Second.ToString());
+                }
+            }
+            else
+            {
+                MainNetwork.AllPlayersDead = false;
+            }
+
+			//Revive players at 0 health once the room is cleared.
+            if (!MainNetwork.AllPlayersDead && PhotonNetwork.isMasterClient && MainNetwork.MyPlayer != null && MainNetwork.MyPlayerScript.Current_LevelSettings != null && !MainNetwork.IsVillainScene && MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyCount <= 0 && MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyWave >= MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyList.Count)
+            {
+                foreach (MyFunctions.PlayerComponents playerComponents2 in MainNetwork.PlayersComponents)
+                {
+                    if ((int)PhotonNetwork.room.CustomProperties[playerComponents2._PhotonView.viewID.ToString() + "Health"] <= 0)
+                    {
+                        ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
+                        hashtable.Add(playerComponents2._PhotonView.viewID.ToString() + "Health", 1);
+                        PhotonNetwork.room.SetCustomProperties(hashtable, null, false);
+                        playerComponents2._PhotonView.RPC("DoTeleportTo", PhotonTargets.All, new object[]
+                        {
+                            MainNetwork.MyPlayerScript.Current_LevelSettings.Portal.position
+                        });
+                    }
+                }
+            }
+
+			//If all players are dead, the master client can confirm to restart the game.
+            if (MainNetwork.AllPlayersDead && IngameGui.GameOverFade > 2f && PhotonNetwork.isMasterClient && MyInputManager.Input_ConfirmDown[0])
+            {
+                MainNetwork.GenerateLevel(false, true);
+            }
+            
+        	//Reset the Nibble alive status once all players are dead.
+            if (MainNetwork.AllPlayersDead)
+            {
+                if (this.NibbleSetDeath)
+                {
+                    this.NibbleSetDeath = false;
+                    PlayerPrefs.SetInt("NibbleAlive", 0);
+                    PlayerPrefs.Save();
+                }
+            }
+            else
+            {
+                this.NibbleSetDeath = true;
+            }
+            
+            //Spawn Level Enemies
+            if (MainNetwork.Do_SpawnLevelEnemys)
+            {
+                MainNetwork.Do_SpawnLevelEnemys = false;
+                if (PhotonNetwork.isMasterClient)
+                {
+                    this.SpawnLevelEnemys();
+                }
+            }
+
+			//Follow the master client when it is in another room.
+            if (!MainNetwork.FreeRoam && !PhotonNetwork.isMasterClient && MainNetwork.MyPlayer != null && MainNetwork.MasterClientPlayer != null && !LevelMaster.IsCurrentlyLoadingLevel && Mathf.Abs(MainNetwork.MyPlayer.position.z - MainNetwork.MasterClientPlayer.position.z) > 5f && !Portal.PlayerIsPorting_Fade)
+            {
+                LevelSettings levelSettings = (LevelSettings)LevelMaster._LevelSettings_Hash[Mathf.RoundToInt(MainNetwork.MyPlayer.position.z / 100f) * 100];
+                LevelSettings levelSettings2 = (LevelSettings)LevelMaster._LevelSettings_Hash[Mathf.RoundToInt(MainNetwork.MasterClientPlayer.position.z / 100f) * 100];
+                if (levelSettings != null && levelSettings2 != null && levelSettings2.Portal != null)
+                {
+                    Portal.PlayerIsPorting_Fade = true;
+                    Cam._Cam_Script.StartCoroutine(Cam._Cam_Script.CamFade(MainNetwork.MasterClientPlayer.position, levelSettings2.Cam_Color, (levelSettings2.Level_Pos - levelSettings.Level_Pos).normalized));
+                }
+                else if (levelSettings2 != null && levelSettings2.Portal != null)
+                {
+                    Portal.PlayerIsPorting_Fade = true;
+                    Cam._Cam_Script.StartCoroutine(Cam._Cam_Script.CamFade(levelSettings2.Portal.position, levelSettings2.Cam_Color, Vector2.zero));
+                }
+                else if (levelSettings2 != null)
+                {
+                    Portal.PlayerIsPorting_Fade = true;
+                    Cam._Cam_Script.StartCoroutine(Cam._Cam_Script.CamFade(MainNetwork.MasterClientPlayer.position, levelSettings2.Cam_Color, Vector2.zero));
+                }
+            }
+
+			//A standing local player can drop one of their coins, onto a nearby stack they dropped or as a new stack.
+            if (MainNetwork.MyPlayer != null)
+            {
+                for (int pi = 0; pi < 4; pi++)
+                {
+                    if (MyInputManager.Input_DropCoinsDown[pi] && MainNetwork.LocalPlayersEnabled[pi] && MyInputManager.Input_MoveDir[pi].x == 0f)
+                    {
+                        foreach (MyFunctions.PlayerComponents playerComponents3 in MainNetwork.PlayersComponents)
+                        {
+                            if (playerComponents3._PhotonView.isMine && playerComponents3._Player.LocalPlayer == pi && !playerComponents3._Player.isDead)
+                            {
+                                if ((int)PhotonNetwork.room.CustomProperties[playerComponents3._PhotonView.viewID.ToString() + "Coins"] > 0)
+                                {
+                                    Collider[] array = Physics.OverlapBox(playerComponents3._Transform.position, new Vector3(10f, 15f, 10f), Quaternion.identity, LayerMask.GetMask(new string[]
+                                    {
+                                        "ItemPushColl"
+                                    }));
+                                    Transform transform2 = null;
+                                    Collider[] array2 = array;
+                                    for (int i = 0; i < array2.Length; i++)
+                                    {
+                                        Collider collider = array2[i];
+                                        if (collider.gameObject.name.Contains("MultCoins") && collider.GetComponent<MultCoins>().DroppedByPlayerID == playerComponents3._PhotonView.viewID && !collider.GetComponent<MultCoins>().IsPickedUp)
+                                        {
+                                            transform2 = collider.transform;
+                                            break;
+                                        }
+                                    }
+                                    if (transform2 == null)
+                                    {
+                                        MainNetwork._PhotonView.RPC("DropCoinsB", PhotonTargets.MasterClient, new object[]
+                                        {
+                                            playerComponents3._PhotonView.viewID,
+                                            playerComponents3._Transform.position,
+                                            1
+                                        });
+                                        playerComponents3._PhotonView.RPC("DoSqueeze", PhotonTargets.All, new object[]
+                                        {
+                                            2f
+                                        });
+                                        ExitGames.Client.Photon.Hashtable hashtable2 = new ExitGames.Client.Photon.Hashtable();
+                                        hashtable2.Add(playerComponents3._PhotonView.viewID.ToString() + "Coins", (int)PhotonNetwork.room.CustomProperties[playerComponents3._PhotonView.viewID.ToString() + "Coins"] - 1);
+                                        PhotonNetwork.room.SetCustomProperties(hashtable2, null, false);
+                                    }
+                                    else
+                                    {
+                                        transform2.GetComponent<PhotonView>().RPC("AddCoins", PhotonTargets.All, new object[]
+                                        {
+                                            1
+                                        });
+                                        playerComponents3._PhotonView.RPC("DoSqueeze", PhotonTargets.All, new object[]
+                                        {
+                                            2f
+                                        });
+                                        ExitGames.Client.Photon.Hashtable hashtable3 = new ExitGames.Client.Photon.Hashtable();
+                                        hashtable3.Add(playerComponents3._PhotonView.viewID.ToString() + "Coins", (int)PhotonNetwork.room.CustomProperties[playerComponents3._PhotonView.viewID.ToString() + "Coins"] - 1);
+                                        PhotonNetwork.room.SetCustomProperties(hashtable3, null, false);
+                                        MainNetwork._PhotonView.RPC("MultCoins_DropAnim", PhotonTargets.All, new object[]
+                                        {
+                                            playerComponents3._Transform.position,
+                                            transform2.position
+                                        });
+                                    }
+                                }
+                                else
+                                {
+                                    MainNetwork._PhotonView.RPC("SendMsg", PhotonTargets.All, new object[]
+                                    {
+                                        playerComponents3._PhotonView.viewID,
+                                        "no coins!",
+                                        1f,
+                                        false
+                                    });
+                                }
+                                break;
+                            }
+                        }
+                    }
+                }
+            }
+
+            //Debug stuff.
+            if (MainNetwork.Debug)
+            {
+                if (Input.GetKeyDown(KeyCode.Delete) && PhotonNetwork.isMasterClient)
+                {
+                    foreach (GameObject gameObject in LevelMaster.LevelObjects)
+                    {
+                        if (gameObject != null && gameObject.GetComponent<EnemyVars>() && Mathf.Abs(gameObject.transform.position.z - MainNetwork.MyPlayer.position.z) < 5f)
+                        {
+                            PhotonNetwork.Destroy(gameObject);
+                        }
+                    }
+                    LevelSettings levelSettings3 = (LevelSettings)LevelMaster._LevelSettings_Hash[Mathf.RoundToInt(MainNetwork.MyPlayer.position.z / 100f) * 100];
+                    levelSettings3.EnemyWave = levelSettings3.EnemyList.Count;
+                }
+            }
+		}
+	}
+
+    public static void ChangeSeed(int _Seed)
+    {
+        if (PhotonNetwork.isMasterClient)
+        {
+            MainNetwork.GenerateLevel(true, true);
+            ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
+            hashtable.Add("Seed", _Seed);
+            PhotonNetwork.room.SetCustomProperties(hashtable, null, false);
+            MainNetwork.GenerateLevel(true, false);
+        }
+    }
+
+    public static void GenerateLevel(bool LoadNextLevel, bool ResetGame)
+    {
+        if (PhotonNetwork.isMasterClient)
+        {
+            ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
+            if (LoadNextLevel)
+            {
+                if (!PhotonNetwork.room.CustomProperties.ContainsKey("LevelIndex"))
+                {
+                    hashtable.Add("LevelIndex", 0);
+                    int num = 0;
+                    foreach (PhotonPlayer photonPlayer in PhotonNetwork.playerList)
+                    {
+                        num += (int)PhotonNetwork.room.CustomProperties[photonPlayer.ID.ToString() + "LocalPlayerCount"];
+                    }
+                    hashtable.Add("PlayerCount", num);
+                }
+                else
+                {
+                    hashtable.Add("LevelIndex", (int)PhotonNetwork.room.CustomProperties["LevelIndex"] + 1);
+                }
+            }
+            if (!ResetGame)
+            {
+                if ((int)hashtable["LevelIndex"] == 0)
+                {
+                    if (PhotonNetwork.room.CustomProperties.ContainsKey("Seed"))
+                    {
+                        hashtable.Add("Seed", (int)PhotonNetwork.room.CustomProperties["Seed"]);
+                        hashtable.Add("Level", (int)PhotonNetwork.room.CustomProperties["Seed"] + (int)hashtable["LevelIndex"]);
+                    }
+                    else
+                    {
+                        hashtable.Add("Seed", UnityEngine.Random.Range(0, 99999) + Mathf.RoundToInt(Time.realtimeSinceStartup * 100f));
+                        hashtable.Add("Level", (int)hashtable["Seed"] + (int)hashtable["LevelIndex"]);
+                    }
+                }
+                else
+                {
+                    hashtable.Add("Level", (int)PhotonNetwork.room.CustomProperties["Seed"] + (int)hashtable["LevelIndex"]);
+                }
+            }
+            else
+            {
+                hashtable.Add("Level", -1);
+                hashtable.Add("Seed", 0);
+            }
+            if (MainNetwork.DoContinue)
+            {
+                hashtable.Add("Continue", true);
+                hashtable["LevelIndex"] = ES3.Load<int>("Continue_LevelIndex", 0, MainNetwork._ES3Settings);
+                hashtable["Level"] = ES3.Load<int>("Continue_Level", 0, MainNetwork._ES3Settings);
+                hashtable["Seed"] = ES3.Load<int>("Continue_Seed", 0, MainNetwork._ES3Settings);
+                hashtable.Add("WinStreak", ES3.Load<int>("Continue_WinStreak", 0, MainNetwork._ES3Settings));
+                if (ES3.Load<bool>("Continue_RandomEnemies2", false, MainNetwork._ES3Settings))
+                {
+                    hashtable.Add("RandomEnemies", true);
+                }
+                if (ES3.Load<bool>("Continue_GlitchesOnly2", false, MainNetwork._ES3Settings))
+                {
+                    hashtable.Add("GlitchesOnly", true);
+                }
+                if (ES3.Load<bool>("Continue_YourFavoriteEnemy2", false, MainNetwork._ES3Settings))
+                {
+                    hashtable.Add("YourFavoriteEnemy", true);
+                }
+                hashtable.Add("Continue_ItemList", ES3.Load<short[]>("Continue_ItemList", new short[0], MainNetwork._ES3Settings));
+                if (ES3.Load<int>("Continue_CorruptData_1", -1, MainNetwork._ES3Settings) >= 0)
+                {
+                    hashtable.Add("CorruptData_1", ES3.Load<int>("Continue_CorruptData_1", -1, MainNetwork._ES3Settings));
+                }
+                if (ES3.Load<int>("Continue_CorruptData_2", -1, MainNetwork._ES3Settings) >= 0)
+                {
+                    hashtable.Add("CorruptData_2", ES3.Load<int>("Continue_CorruptData_2", -1, MainNetwork._ES3Settings));
+                }
+                if (ES3.Load<int>("Continue_CorruptData_3", -1, MainNetwork._ES3Settings) >= 0)
+                {
+                    hashtable.Add("CorruptData_3", ES3.Load<int>("Continue_CorruptData_3", -1, MainNetwork._ES3Settings));
+                }
+                hashtable.Add("Continue_Health", ES3.Load<int>("Continue_Health", 0, MainNetwork._ES3Settings));
+                hashtable.Add("Continue_HealthMax", ES3.Load<int>("Continue_HealthMax", 0, MainNetwork._ES3Settings));
+                hashtable.Add("Continue_Coins", ES3.Load<int>("Continue_Coins", 0, MainNetwork._ES3Settings));
+                hashtable.Add("Continue_Bombs", ES3.Load<int>("Continue_Bombs", 0, MainNetwork._ES3Settings));
+                hashtable.Add("Continue_CorruptPickupList", ES3.Load<string[]>("Continue_CorruptPickupList", new string[0], MainNetwork._ES3Settings));
+                MainNetwork.Continue_TimeInterval = new TimeSpan(ES3.Load<int>("Continue_TimeInterval_Days", 0, MainNetwork._ES3Settings), ES3.Load<int>("Continue_TimeInterval_Hours", 0, MainNetwork._ES3Settings), ES3.Load<int>("Continue_TimeInterval_Minutes", 0, MainNetwork._ES3Settings), ES3.Load<int>("Continue_TimeInterval_Seconds", 0, MainNetwork._ES3Settings));
+            }
+            MainNetwork.DoContinue = false;
+            ES3.Save<int>("Continue2", 0, MainNetwork._ES3Settings);
+            PhotonNetwork.room.SetCustomProperties(hashtable, null, false);
+        }
+    }
+
+    public static void GameOverStats(string stat, int val)
+    {
+        PlayerPrefs.SetInt(stat, PlayerPrefs.GetInt(stat, 0) + val);
+    }
+
+    public static void ResetGameOverStats()
+    {
+        PlayerPrefs.SetString("StartTime", DateTime.Now.Year.ToString() + "," + DateTime.Now.Month.ToString() + "," + DateTime.Now.Day.ToString() + "," + DateTime.Now.Hour.ToString() + "," + DateTime.Now.Minute.ToString() + "," + DateTime.Now.Second.ToString());
+        PlayerPrefs.SetString("DeathTime", PlayerPrefs.GetString("StartTime"));
+        PlayerPrefs.SetInt("LevelsAdvanced", 0);
+        PlayerPrefs.SetInt("EnemiesDefeated", 0);
+        PlayerPrefs.SetInt("ItemsAquired", 0);
+        PlayerPrefs.SetInt("CoinsCollected", 0);
+        PlayerPrefs.SetInt("HeartsRegained", 0);
+        PlayerPrefs.SetInt("BombsUsed", 0);
+        PlayerPrefs.SetInt("Jumps", 0);
+        PlayerPrefs.SetInt("LavaBaths", 0);
+        PlayerPrefs.SetInt("TimesRevived", 0);
+        PlayerPrefs.SetInt("ShotsFired", 0);
+        PlayerPrefs.SetInt("DamageDealt", 0);
+    }
+
+    private void OnJoinedRoom()
+    {
+        int num = 0;
+        foreach (bool flag in MainNetwork.LocalPlayersEnabled)
+        {
+            if (flag)
+            {
+                num++;
+            }
+        }
+        ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
+        hashtable.Add(PhotonNetwork.player.ID.ToString() + "LocalPlayerCount", num);
+        PhotonNetwork.room.SetCustomProperties(hashtable, null, false);
+        PlayerPrefs.SetString("ConnectedRoom", PhotonNetwork.room.Name);
+    }
+
+    private void OnLeftRoom()
+    {
+        PlayerPrefs.SetString("ConnectedRoom", string.Empty);
+    }
+
+    private void OnApplicationQuit()
+    {
+        if (MainNetwork.SuddenRoomDisconnect_PlayerCount > 1)
+        {
+            PlayerPrefs.SetString("SuddenRoomDisconnect", DateTime.Now.Year.ToString() + "," + DateTime.Now.Month.ToString() + "," + DateTime.Now.Day.ToString() + "," + DateTime.Now.Hour.ToString() + "," + DateTime.Now.Minute.ToString() + "," + DateTime.Now.Second.ToString());
+            PlayerPrefs.Save();
+        }
+    }
+
+    private void OnConnectionFail()
+    {
+        if (MainNetwork.SuddenRoomDisconnect_PlayerCount > 1)
+        {
+            PlayerPrefs.SetString("SuddenRoomDisconnect", DateTime.Now.Year.ToString() + "," + DateTime.Now.Month.ToString() + "," + DateTime.Now.Day.ToString() + "," + DateTime.Now.Hour.ToString() + "," + DateTime.Now.Minute.ToString() + "," + DateTime.Now.Second.ToString());
+            PlayerPrefs.Save();
+        }
+    }
+
+    private void OnPhotonPlayerConnected(PhotonPlayer newPlayer)
+    {
+    }
+
+    private void OnPhotonCustomRoomPropertiesChanged()
+    {
+        if (PhotonNetwork.isMasterClient)
+        {
+            MainNetwork.Do_SpawnLevelEnemys = true;
+        }
+    }
+
+    public static void SetVolume(string _group, float _vol)
+    {
+        _vol = (1f - Mathf.Sqrt(_vol)) * -80f;
+        MainNetwork._AudioMixer.SetFloat(_group, _vol);
+    }
+
+    public static float GetVolume(string _group)
+    {
+        float num = 0f;
+        MainNetwork._AudioMixer.GetFloat(_group, out num);
+        num = Mathf.Pow(-(num / -80f - 1f), 2f);
+        num = Mathf.Round(num * 100f) / 100f;
+        return num;
+    }
+
+    public static void SetLevelObjectsActive()
+    {
+        int count = LevelMaster.LocalLevelObjects.Count;
+        float z = MainNetwork.MyPlayer.transform.position.z;
+        for (int i = 0; i < count; i++)
+        {
+            if (LevelMaster.LocalLevelObjects[i] != null)
+            {
+                if (Mathf.Abs(Mathf.Round(LevelMaster.LocalLevelObjects[i].transform.position.z / 100f) * 100f - z) < 5f)
+                {
+                    LevelMaster.LocalLevelObjects[i].SetActive(true);
+                }
+                else
+                {
+                    LevelMaster.LocalLevelObjects[i].SetActive(false);
+                }
+            }
+            else
+            {
+                LevelMaster.LocalLevelObjects.RemoveAt(i);
+                count--;
+                i--;
+            }
+        }
+    }
+
+    private void SpawnLevelEnemys()
+    {
+        bool flag = false;
+        List<Vector2> list = new List<Vector2>();
+        foreach (MyFunctions.PlayerComponents playerComponents in MainNetwork.PlayersComponents)
+        {
+            if (PhotonNetwork.room.CustomProperties.ContainsKey(playerComponents._PhotonView.viewID.ToString() + "CurrentLevel") && !list.Contains((Vector2)PhotonNetwork.room.CustomProperties[playerComponents._PhotonView.viewID.ToString() + "CurrentLevel"]))
+            {
+                list.Add((Vector2)PhotonNetwork.room.CustomProperties[playerComponents._PhotonView.viewID.ToString() + "CurrentLevel"]);
+                if (playerComponents._Player._PlayerStats.GoldenAmulet)
+                {
+                    flag = true;
+                }
+            }
+        }
+        foreach (object obj in LevelMaster._Transform)
+        {
+            Transform transform = (Transform)obj;
+            LevelSettings component = transform.GetComponent<LevelSettings>();
+            if (list.Contains(component.Level_Pos) && !component.DontAutoSpawnEnemies)
+            {
+                bool flag2 = false;
+                if (component.EnemyWave >= 0 && component.EnemyWave < component.EnemyList.Count)
+                {
+                    foreach (Hashtable hashtable in component.EnemyList[component.EnemyWave])
+                    {
+                        if ((GameObject)hashtable["GameObject"] != null)
+                        {
+                            flag2 = true;
+                        }
+                    }
+                }
+                if (component.EnemyWave < component.EnemyList.Count || component.EnemyWave == -1)
+                {
+                    if (!flag2 || component.DoSpawnNextWave == 1)
+                    {
+                        if (component.DoSpawnNextWave == 1)
+                        {
+                            component.DoSpawnNextWave = 2;
+                        }
+                        component.EnemyWave++;
+                        if (component.EnemyWave < component.EnemyList.Count)
+                        {
+                            foreach (Hashtable hashtable2 in component.EnemyList[component.EnemyWave])
+                            {
+                                List<object> list2 = new List<object>();
+                                list2.Add("EnemyID:" + hashtable2["EnemyID"].ToString());
+                                if (component.EnemyWave == 0)
+                                {
+                                    list2.Add("SpawnDelay:2.1");
+                                }
+                                else
+                                {
+                                    list2.Add("SpawnDelay:3");
+                                }
+                                if (flag && UnityEngine.Random.value <= 0.01f && ((string)hashtable2["Name"]).ToLower() != "lavabeast" && ((string)hashtable2["Name"]).ToLower() != "snake")
+                                {
+                                    list2.Add("GoldenAmulet_Timer:16");
+                                }
+                                if ((component.Glitch == "StrongerEnemies" || PhotonNetwork.room.CustomProperties.ContainsKey("GlitchesOnly")) && (UnityEngine.Random.value <= 0.5f && (string)hashtable2["Name"] != "runningbombdude" && (string)hashtable2["Name"] != "worm"))
+                                {
+                                    list2.Add("StrongerEnemy");
+                                }
+                                if ((component.Glitch == "PloppingEnemies" || PhotonNetwork.room.CustomProperties.ContainsKey("GlitchesOnly")) && UnityEngine.Random.value <= 0.5f)
+                                {
+                                    list2.Add("PloppingEnemy");
+                                }
+                                if (component.EnemyWave == 0 || (Vector2.Distance((Vector2)MainNetwork.MyPlayer.position, (Vector2)(Vector3)hashtable2["Pos"]) > 15f && Vector2.Distance((Vector2)MainNetwork.MyPlayerScript.LastStablePos, (Vector2)(Vector3)hashtable2["Pos"]) > 15f))
+                                {
+                                    PhotonNetwork.InstantiateSceneObject((string)hashtable2["Name"], (Vector3)hashtable2["Pos"], Quaternion.identity, 0, list2.ToArray());
+                                }
+                            }
+                        }
+                        if (component.Glitch == "ExtraEnemyWave" && component.EnemyWave > 0 && component.EnemyWave < component.EnemyList.Count)
+                        {
+                            MainNetwork._PhotonView.RPC("DoExtraEnemyWaveParticles", PhotonTargets.All, new object[]
+                            {
+                                Mathf.RoundToInt(transform.position.z)
+                            });
+                        }
+                        MainNetwork._PhotonView.RPC("SpawnLevelEnemys_SetEnemyWave", PhotonTargets.AllBuffered, new object[]
+                        {
+                            Mathf.RoundToInt(transform.position.z),
+                            component.EnemyWave
+                        });
+                        if (Twitch.IsActive && component.EnemyWave == 0 && component.EnemyWave < component.EnemyList.Count)
+                        {
+                            Twitch.AddMoreEnemies(component.Zpos);
+                        }
+                    }
+                }
+                if (component.EnemyWave >= component.EnemyList.Count && component.EnemyCount <= 0 && !component.RewardsSpawned)
+                {
+                    if (!component.IsSpecialRoom)
+                    {
+                        List<Vector2> list3 = new List<Vector2>();
+                        foreach (Hashtable hashtable3 in component.RewardsList)
+                        {
+                            Vector2 vector = new Vector2(9999f, 9999f);
+                            foreach (Vector2 vector2 in component.EnemySpawnPoints)
+                            {
+                                if (Vector2.Distance(component.Portal.position, vector2) < Vector2.Distance(component.Portal.position, vector) && !list3.Contains(vector2))
+                                {
+                                    vector = vector2;
+                                }
+                            }
+                            list3.Add(vector);
+                            if (hashtable3.ContainsKey("Item"))
+                            {
+                                UnityEngine.Random.InitState(LevelMaster.Level_ID + Mathf.RoundToInt(vector.x + vector.y + transform.position.z));
+                                List<object> list4 = new List<object>();
+                                float value = UnityEngine.Random.value;
+                                if ((LevelMaster.LevelIndex <= 3 && value <= 0.9f) || (LevelMaster.LevelIndex > 3 && value <= 0.6f))
+                                {
+                                    if (UnityEngine.Random.value <= 0.7f)
+                                    {
+                                        list4.Add("Cost:20");
+                                    }
+                                    else
+                                    {
+                                        list4.Add("Cost:15");
+                                    }
+                                    if (PhotonNetwork.room.CustomProperties.ContainsKey("GlitchChests") && UnityEngine.Random.value <= 0.35f)
+                                    {
+                                        list4.Add("GlitchChests");
+                                    }
+                                    PhotonNetwork.InstantiateSceneObject("ChestSmall", new Vector3(vector.x, vector.y, (float)Mathf.RoundToInt(transform.position.z)), Quaternion.identity, 0, list4.ToArray());
+                                }
+                                else if (value <= 0.99f)
+                                {
+                                    list4.Add("Cost:25");
+                                    PhotonNetwork.InstantiateSceneObject("ChestMedium", new Vector3(vector.x, vector.y, (float)Mathf.RoundToInt(transform.position.z)), Quaternion.identity, 0, list4.ToArray());
+                                }
+                                else
+                                {
+                                    list4.Add("Cost:40");
+                                    PhotonNetwork.InstantiateSceneObject("ChestLarge", new Vector3(vector.x, vector.y, (float)Mathf.RoundToInt(transform.position.z)), Quaternion.identity, 0, list4.ToArray());
+                                }
+                                UnityEngine.Random.InitState(Mathf.RoundToInt(Time.realtimeSinceStartup * 1000f));
+                            }
+                        }
+                        if (LevelMaster.LevelIndex <= 5)
+                        {
+                            foreach (MyFunctions.PlayerComponents playerComponents2 in MainNetwork.PlayersComponents)
+                            {
+                                if ((Vector2)PhotonNetwork.room.CustomProperties[playerComponents2._PhotonView.viewID.ToString() + "CurrentLevel"] == component.Level_Pos)
+                                {
+                                    UnityEngine.Random.InitState(LevelMaster.Level_ID + Mathf.RoundToInt(component.Level_Pos.x + component.Level_Pos.y + transform.position.z));
+                                    bool flag4 = false;
+                                    if (UnityEngine.Random.value < 0.15f)
+                                    {
+                                        flag4 = true;
+                                    }
+                                    if (!playerComponents2._Player.HasTakenDamage || flag4)
+                                    {
+                                        Vector2 vector3 = new Vector2(9999f, 9999f);
+                                        foreach (Vector2 vector4 in component.EnemySpawnPoints)
+                                        {
+                                            if (!list3.Contains(vector4) && Vector2.Distance(component.Portal.position, vector4) < Vector2.Distance(component.Portal.position, vector3))
+                                            {
+                                                vector3 = vector4;
+                                            }
+                                        }
+                                        if (vector3.y < 9999f && (UnityEngine.Random.value <= 0.2f || flag4))
+                                        {
+                                            List<object> list5 = new List<object>();
+                                            list5.Add("CoinCount:" + UnityEngine.Random.Range(2, 8).ToString());
+                                            list5.Add("OnlyForPlayerID:" + playerComponents2._PhotonView.viewID.ToString());
+                                            GameObject gameObject = PhotonNetwork.InstantiateSceneObject("MultCoins", new Vector3(vector3.x, vector3.y, (float)Mathf.RoundToInt(transform.position.z)), Quaternion.identity, 0, list5.ToArray());
+                                        }
+                                    }
+                                    UnityEngine.Random.InitState(Mathf.RoundToInt(Time.realtimeSinceStartup * 1000f));
+                                }
+                            }
+                        }
+                        MainNetwork._PhotonView.RPC("SpawnLevelEnemys_SetRewardsSpawned", PhotonTargets.AllBuffered, new object[]
+                        {
+                            Mathf.RoundToInt(transform.position.z)
+                        });
+                        MainNetwork._PhotonView.RPC("Set_SomeSecretTaken", PhotonTargets.AllBuffered, new object[]
+                        {
+                            Mathf.RoundToInt(transform.position.z)
+                        });
+                    }
+                    if (component.IsSpecialRoom && component.Event == "Boss")
+                    {
+                        if (LevelMaster.LevelIndex >= (int)PhotonNetwork.room.CustomProperties["UnlockedMaxWorld"])
+                        {
+                            return;
+                        }
+                        Vector3 vector5 = component.Portal_Boss.position;
+                        RaycastHit raycastHit;
+                        if (Physics.Raycast(component.Portal_Boss.position, Vector3.down, out raycastHit, 30f, LayerMask.GetMask(new string[]
+                        {
+                            "Default"
+                        })))
+                        {
+                            vector5 = raycastHit.point + Vector3.up * 0.5f + Vector3.right * 17f;
+                        }
+                        if (Physics.Raycast(vector5 + Vector3.up * 100f, Vector3.down, out raycastHit, 200f, LayerMask.GetMask(new string[]
+                        {
+                            "Default"
+                        })))
+                        {
+                            vector5 = raycastHit.point + Vector3.up * 0.5f;
+                        }
+                        int num = 0;
+                        foreach (object obj2 in LevelMaster._Transform)
+                        {
+                            LevelSettings component2 = ((Transform)obj2).GetComponent<LevelSettings>();
+                            if (!component2.IsSpecialRoom && component2.StartTimeSet && component2.EndTimeSet)
+                            {
+                                num += Mathf.FloorToInt(component2.RoomTimer);
+                            }
+                        }
+                        if (component.StartTimeSet)
+                        {
+                            num += Mathf.FloorToInt(component.RoomTimer);
+                            print("TimeNeededToReachAndBeatBoss " + num.ToString());
+                            MainNetwork._PhotonView.RPC("SendMsg", PhotonTargets.All, new object[]
+                            {
+                                MainNetwork.MyPlayerPhotonView.viewID,
+                                "total clear time: " + num.ToString() + " seconds!",
+                                1f,
+                                false
+                            });
+                        }
+                        else
+                        {
+                            num = 99999;
+                        }
+                        UnityEngine.Random.InitState(LevelMaster.Level_ID);
+                        float num2 = UnityEngine.Random.value;
+                        if (num <= 150)
+                        {
+                            num2 = 0f;
+                        }
+                        if (num2 > 0.3f && num <= 300 && UnityEngine.Random.value <= 0.5f)
+                        {
+                            num2 = 0.4f;
+                        }
+                        if (PhotonNetwork.room.CustomProperties.ContainsKey("EvilBat"))
+                        {
+                            num2 = 0f;
+                        }
+                        if (num2 <= 0.3f)
+                        {
+                            List<object> list6 = new List<object>();
+                            PhotonNetwork.InstantiateSceneObject("ChestLarge", vector5, Quaternion.identity, 0, list6.ToArray());
+                        }
+                        else if (num2 <= 0.7f)
+                        {
+                            List<object> list7 = new List<object>();
+                            PhotonNetwork.InstantiateSceneObject("ChestMedium", vector5, Quaternion.identity, 0, list7.ToArray());
+                        }
+                        else
+                        {
+                            List<object> list8 = new List<object>();
+                            PhotonNetwork.InstantiateSceneObject("ChestSmall", vector5 + Vector3.right * 3f, Quaternion.identity, 0, list8.ToArray());
+                            PhotonNetwork.InstantiateSceneObject("ChestSmall", vector5 - Vector3.right * 3f, Quaternion.identity, 0, list8.ToArray());
+                        }
+                        MainNetwork._PhotonView.RPC("SpawnLevelEnemys_SetRewardsSpawned", PhotonTargets.AllBuffered, new object[]
+                        {
+                            Mathf.RoundToInt(transform.position.z)
+                        });
+                        MainNetwork._PhotonView.RPC("Set_SomeSecretTaken", PhotonTargets.AllBuffered, new object[]
+                        {
+                            Mathf.RoundToInt(transform.position.z)
+                        });
+                        UnityEngine.Random.InitState(Mathf.RoundToInt(Time.realtimeSinceStartup * 1000f));
+                    }
+                }
+            }
+        }
+    }
+
+    [PunRPC]
+    private void SpawnLevelEnemys_SetEnemyWave(int Zpos, int EnemyWave)
+    {
+        foreach (object obj in LevelMaster._Transform)
+        {
+            if (Mathf.Abs((float)((Transform)obj).position.z - (float)Zpos) < 5f)
+            {
+                ((Transform)obj).GetComponent<LevelSettings>().EnemyWave = EnemyWave;
+            }
+        }
+    }
+
+    [PunRPC]
+    private void SpawnLevelEnemys_SetRewardsSpawned(int Zpos)
+    {
+        foreach (object obj in LevelMaster._Transform)
+        {
+            if (Mathf.Abs((float)((Transform)obj).position.z - (float)Zpos) < 5f)
+            {
+                ((Transform)obj).GetComponent<LevelSettings>().RewardsSpawned = true;
+            }
+        }
+    }
+
+    [PunRPC]
+    private void Set_SomeSecretTaken(int Zpos)
+    {
+        foreach (object obj in LevelMaster._Transform)
+        {
+            if (Mathf.Abs((float)((Transform)obj).position.z - (float)Zpos) < 5f)
+            {
+                IngameGui.LevelArray_SomeSecretTaken_Hash.Add(((Transform)obj).GetComponent<LevelSettings>().Level_Pos);
+            }
+        }
+    }
+
+    [PunRPC]
+    private void RoomCleared()
+    {
+        MainNetwork.RoomsCleared++;
+        ChallengesManager.AddState("RoomsCleared", 1);
+        foreach (MyFunctions.PlayerComponents playerComponents in MainNetwork.PlayersComponents)
+        {
+            if (playerComponents._PhotonView.isMine && playerComponents._Player._PlayerStats.CurrentActiveItem != string.Empty && playerComponents._Player.ActiveItemCooldownType == "Rooms" && playerComponents._Player.ActiveItemCooldown < playerComponents._Player.ActiveItemCooldownMax)
+            {
+                playerComponents._Player.ActiveItemCooldown++;
+                ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
+                hashtable.Add("ActiveItemCD" + playerComponents._Player._PlayerStats.CurrentActiveItemID.ToString(), playerComponents._Player.ActiveItemCooldown);
+                hashtable.Add("ActiveItemCDMax" + playerComponents._Player._PlayerStats.CurrentActiveItemID.ToString(), playerComponents._Player.ActiveItemCooldownMax);
+                PhotonNetwork.room.SetCustomProperties(hashtable, null, false);
+            }
+        }
+    }
+
+    [PunRPC]
+    private IEnumerator Set_RoomTime_RoomClearedMsg(int _Seconds)
+    {
+        yield return new WaitForSeconds(0.6f);
+        if (MainNetwork.MyPlayer != null && MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyCount <= 0)
+        {
+            print("Room FinishTime in Seconds: " + _Seconds.ToString());
+            ChallengesManager.SetState("RoomClearTime", _Seconds);
+        }
+        yield break;
+    }
+
+    [PunRPC]
+    private void Set_RoomTimeStart(int Zpos)
+    {
+        foreach (object obj in LevelMaster._Transform)
+        {
+            if (Mathf.Abs((float)((Transform)obj).position.z - (float)Zpos) < 5f)
+            {
+                LevelSettings component = ((Transform)obj).GetComponent<LevelSettings>();
+                component.StartTimeSet = true;
+            }
+        }
+        this.Set_WorldTimer();
+    }
+
+    [PunRPC]
+    private void Set_RoomTimeEnd(int Zpos, float _Timer)
+    {
+        foreach (object obj in LevelMaster._Transform)
+        {
+            if (Mathf.Abs((float)((Transform)obj).position.z - (float)Zpos) < 5f)
+            {
+                LevelSettings component = ((Transform)obj).GetComponent<LevelSettings>();
+                component.EndTimeSet = true;
+                component.RoomTimer = _Timer;
+                MainNetwork._PhotonView.RPC("Set_RoomTime_RoomClearedMsg", PhotonTargets.All, new object[]
+                {
+                    Mathf.FloorToInt(_Timer)
+                });
+            }
+        }
+        this.Set_WorldTimer();
+    }
+
+    private void Set_WorldTimer()
+    {
+        MainNetwork.WorldTimerAll = 0;
+        foreach (object obj in LevelMaster._Transform)
+        {
+            MainNetwork.WorldTimerAll += Mathf.FloorToInt(((Transform)obj).GetComponent<LevelSettings>().RoomTimer);
+        }
+        int a = Mathf.RoundToInt(Mathf.Floor((float)MainNetwork.WorldTimerAll / 60f));
+        int num = MainNetwork.WorldTimerAll - Mathf.RoundToInt(Mathf.Floor((float)MainNetwork.WorldTimerAll / 60f)) * 60;
+        MainNetwork.WorldTimer = string.Format("{0:D2}:{1:D2}", a, num);
+    }
+
+    [PunRPC]
+    private void Set_RoomCurrentTime(int Zpos, float _Timer)
+    {
+        LevelSettings levelSettings = (LevelSettings)LevelMaster._LevelSettings_Hash[Mathf.RoundToInt((float)(Zpos / 100)) * 100];
+        levelSettings.RoomTimer = _Timer;
+    }
+
+    [PunRPC]
+    private void UpdateEnemyPositionToNewPlayers(int _viewID, Vector3 _pos, Quaternion _rot)
+    {
+        if (PhotonView.Find(_viewID) != null)
+        {
+            PhotonView.Find(_viewID).transform.position = _pos;
+            PhotonView.Find(_viewID).transform.rotation = _rot;
+        }
+    }
+
+    [PunRPC]
+    private void Send_LevelArray_Visited(int PlayerID, Vector2[] LevelArray_Visited, Vector2[] LevelArray_ItemTaken)
+    {
+        if (PhotonNetwork.player.ID == PlayerID)
+        {
+            foreach (Vector2 item in LevelArray_Visited)
+            {
+                IngameGui.LevelArray_Visited_Hash.Add(item);
+            }
+            foreach (Vector2 item2 in LevelArray_ItemTaken)
+            {
+                IngameGui.LevelArray_SomeSecretTaken_Hash.Add(item2);
+            }
+        }
+    }
+
+    [PunRPC]
+    private void DropItem(int PlayerID, int ItemID, string ItemName)
+    {
+        if (ItemName != string.Empty)
+        {
+            foreach (Dictionary<string, object> dictionary in ItemList.Items)
+            {
+                if ((string)dictionary["Icon"] == ItemName)
+                {
+                    ItemID = ItemList.Items.IndexOf(dictionary);
+                    break;
+                }
+            }
+        }
+        
+        List<object> list = new List<object>();
+        list.Add("ItemID:" + ItemID.ToString());
+        GameObject gameObject = PhotonNetwork.InstantiateSceneObject("ItemNew", PhotonView.Find(PlayerID).transform.position + new Vector3(UnityEngine.Random.Range(-5f, 5f), 0f, 0f), Quaternion.identity, 0, list.ToArray());
+    }
+
+    [PunRPC]
+    private void DropItemForPlayerOnly(int PlayerID, int ItemID, string ItemName)
+    {
+        if (ItemName != string.Empty)
+        {
+            foreach (Dictionary<string, object> dictionary in ItemList.Items)
+            {
+                if ((string)dictionary["Icon"] == ItemName)
+                {
+                    ItemID = ItemList.Items.IndexOf(dictionary);
+                    break;
+                }
+            }
+        }
+        List<object> list = new List<object>();
+        list.Add("ItemID:" + ItemID.ToString());
+        list.Add("OnlyForPlayerID:" + PlayerID.ToString());
+        GameObject gameObject = PhotonNetwork.InstantiateSceneObject("ItemNew", PhotonView.Find(PlayerID).transform.position + new Vector3(UnityEngine.Random.Range(-1f, 1f), 0f, 0f), Quaternion.identity, 0, list.ToArray());
+    }
+
+    [PunRPC]
+    private void MultCoins_DropAnim(Vector3 _Pos, Vector3 _Target)
+    {
+        GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("MultCoins_DropAnim"), _Pos, Quaternion.identity);
+        gameObject.GetComponent<MultCoins_DropAnim>().Target = _Target;
+    }
+
+    [PunRPC]
+    private void DropCoinsB(int PlayerID, Vector3 Pos, int CoinCount)
+    {
+        List<object> list = new List<object>();
+        list.Add("CoinCount:" + CoinCount.ToString());
+        list.Add("DroppedByPlayerID:" + PlayerID.ToString());
+        GameObject gameObject = PhotonNetwork.Instantiate("MultCoins", Pos + new Vector3(UnityEngine.Random.Range(-1f, 1f), 0f, 0f), Quaternion.identity, 0, list.ToArray());
+    }
+
+    [PunRPC]
+    private void DropCoins(Vector3 Pos, int CoinCount)
+    {
+        List<object> list = new List<object>();
+        list.Add("CoinCount:" + CoinCount.ToString());
+        GameObject gameObject = PhotonNetwork.Instantiate("MultCoins", Pos + new Vector3(UnityEngine.Random.Range(-1f, 1f), 0f, 0f), Quaternion.identity, 0, list.ToArray());
+    }
+
+    [PunRPC]
+    private void SendMsg(int PlayerID, string text, float PushUp, bool AddToFullChat)
+    {
+        if (PhotonView.Find(PlayerID) != null)
+        {
+            if (AddToFullChat)
+            {
+                if (IngameGui.FullChat != string.Empty)
+                {
+                    IngameGui.FullChat += "\n";
+                }
+                IngameGui.FullChat = IngameGui.FullChat + PhotonView.Find(PlayerID).gameObject.name + ": " + text;
+                IngameGui.ChatFade = 8f;
+                PhotonView.Find(PlayerID).GetComponent<Player>().Audio_Chat.Play();
+            }
+            Player component = PhotonView.Find(PlayerID).GetComponent<Player>();
+            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ChatMsg"), component.transform.position, Quaternion.identity);
+            if (component.GhostPlayer != null)
+            {
+                gameObject.transform.position = component.GhostPlayer.transform.position;
+            }
+            gameObject.GetComponent<TextMesh>().text = text;
+            gameObject.GetComponent<TextMesh>().color = Color.white;
+            gameObject.GetComponent<TextMesh>().color = component._Color;
+            gameObject.GetComponent<ChatMsg>().PushUp = PushUp;
+        }
+    }
+
+    [PunRPC]
+    private void SendMsgAtPos(Vector3 Pos, int PlayerID, string text)
+    {
+        if (PhotonView.Find(PlayerID) != null)
+        {
+            Player component = PhotonView.Find(PlayerID).GetComponent<Player>();
+            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ChatMsg"), Pos, Quaternion.identity);
+            gameObject.GetComponent<TextMesh>().text = text;
+            gameObject.GetComponent<TextMesh>().color = Color.white;
+            gameObject.GetComponent<TextMesh>().color = component._Color;
+        }
+    }
+
+    [PunRPC]
+    private void SendMsgColor(int PlayerID, string text, Color _Color, float PushUp, bool AddToFullChat)
+    {
+        if (PhotonView.Find(PlayerID) != null)
+        {
+            if (AddToFullChat)
+            {
+                if (IngameGui.FullChat != string.Empty)
+                {
+                    IngameGui.FullChat += "\n";
+                }
+                IngameGui.FullChat = IngameGui.FullChat + PhotonView.Find(PlayerID).gameObject.name + ": " + text;
+                IngameGui.ChatFade = 8f;
+                PhotonView.Find(PlayerID).GetComponent<Player>().Audio_Chat.Play();
+            }
+            Player component = PhotonView.Find(PlayerID).GetComponent<Player>();
+            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ChatMsg"), component.transform.position, Quaternion.identity);
+            if (component.GhostPlayer != null)
+            {
+                gameObject.transform.position = component.GhostPlayer.transform.position;
+            }
+            gameObject.GetComponent<TextMesh>().text = text;
+            gameObject.GetComponent<TextMesh>().color = _Color;
+            gameObject.GetComponent<ChatMsg>().PushUp = PushUp;
+        }
+    }
+
+    [PunRPC]
+    private void SetVisitedLevels(Vector2 _Level)
+    {
+        IngameGui.LevelArray_Visited_Hash.Add(_Level);
+        IngameGui.SetVisitedLevels();
+    }
+
+    [PunRPC]
+    private void DoExplode(int _Owner, Vector3 _Pos, float _Size, float _Dmg, float ColorR, float ColorG, float ColorB, bool _PlaySound, float _AudioPitch)
+    {
+        GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Explosion"), _Pos, Quaternion.identity);
+        Explosion component = gameObject.GetComponent<Explosion>();
+        component.Size = _Size;
+        component._Color = new Color(ColorR, ColorG, ColorB);
+        component.Dmg = _Dmg;
+        component.PlaySound = _PlaySound;
+        component.AudioPitch = _AudioPitch;
+        if (PhotonView.Find(_Owner) != null)
+        {
+            component.isMine = PhotonView.Find(_Owner).isMine;
+        }
+        if (PhotonNetwork.room.CustomProperties.ContainsKey("ExplosiveLove"))
+        {
+            UnityEngine.Object.DestroyImmediate(component.DmgRange);
+        }
+    }
+
+    [PunRPC]
+    private void DoExplodeNew(int PlayerID, Vector3 _Pos, string[] _options)
+    {
+        float size = 1f;
+        float dmg = 1f;
+        Color color = Color.white;
+        bool playSound = true;
+        float audioPitch = 1f;
+        bool flag = false;
+        if (_options != null && _options.Length > 0)
+        {
+            string[] array = _options;
+            for (int i = 0; i < array.Length; i++)
+            {
+                string text = array[i];
+                if (text.Contains("Size"))
+                {
+                    size = float.Parse(text.Split(":"[0])[1]);
+                }
+                if (text.Contains("Dmg"))
+                {
+                    dmg = float.Parse(text.Split(":"[0])[1]);
+                }
+                if (text.Contains("Color"))
+                {
+                    string[] array2 = text.Split(":"[0]);
+                    if (array2.Length == 2)
+                    {
+                        color = Color.HSVToRGB(float.Parse(array2[1]), 1f, 1f);
+                    }
+                    else if (array2.Length == 4)
+                    {
+                        color = new Color(float.Parse(array2[1]), float.Parse(array2[2]), float.Parse(array2[3]));
+                    }
+                }
+                if (text.Contains("DontPlaySound"))
+                {
+                    playSound = false;
+                }
+                if (text.Contains("AudioPitch"))
+                {
+                    audioPitch = float.Parse(text.Split(":"[0])[1]);
+                }
+                if (text.Contains("DontDoClusterBombs"))
+                {
+                    flag = true;
+                }
+                if (text.Contains("ClusterBombsChance") && UnityEngine.Random.value <= float.Parse(text.Split(":"[0])[1]))
+                {
+                    flag = true;
+                }
+            }
+        }
+        GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Explosion"), _Pos, Quaternion.identity);
+        Explosion component = gameObject.GetComponent<Explosion>();
+        component.Size = size;
+        component._Color = color;
+        component.Dmg = dmg;
+        component.PlaySound = playSound;
+        component.AudioPitch = audioPitch;
+        if (PhotonView.Find(PlayerID) != null)
+        {
+            component.isMine = PhotonView.Find(PlayerID).isMine;
+            Player component2 = PhotonView.Find(PlayerID).GetComponent<Player>();
+            if (component2._PlayerStats.ExplosiveLove)
+            {
+                component.Dmg *= 1.5f;
+            }
+            if (component2._PlayerStats.ClusterBombs && !flag)
+            {
+                this.ClusterBombID++;
+                MainNetwork._PhotonView.RPC("DoClusterBomb", PhotonTargets.All, new object[]
+                {
+                    _Pos,
+                    PlayerID,
+                    this.ClusterBombID
+                });
+            }
+        }
+        if (PhotonNetwork.room.CustomProperties.ContainsKey("ExplosiveLove"))
+        {
+            UnityEngine.Object.DestroyImmediate(component.DmgRange);
+        }
+        Cam.Shake_Timer = 0.2f;
+        Cam.Shake_Intensity = 0.2f;
+    }
+
+    [PunRPC]
+    private void DoClusterBomb(Vector3 _pos, int PlayerID, int _rnd)
+    {
+        int num = UnityEngine.Random.Range(1, 4);
+        UnityEngine.Random.InitState(_rnd);
+        while (num > 0)
+        {
+            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ClusterBomb"), _pos, Quaternion.identity);
+            gameObject.name = "ClusterBomb" + (_rnd + num).ToString();
+            ClusterBomb component = gameObject.GetComponent<ClusterBomb>();
+            component.PlayerID = PlayerID;
+            component.isMine = PhotonView.Find(PlayerID).isMine;
+            component.Speed = 6f + UnityEngine.Random.Range(-1f, 1f) * 3f;
+            component.Gravity = 15f;
+            component.Dir = (Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-90f, 90f)) * Vector3.up).normalized;
+            component.Size = 1f;
+            component.Damage = 2f;
+            num--;
+        }
+        UnityEngine.Random.InitState(Mathf.RoundToInt(Time.realtimeSinceStartup * 10f));
+    }
+
+    [PunRPC]
+    private void DoMagicStick(int EnemyID, int PlayerID)
+    {
+        if (PhotonView.Find(EnemyID) != null && PhotonView.Find(PlayerID))
+        {
+            EnemyVars component = PhotonView.Find(EnemyID).GetComponent<EnemyVars>();
+            Bounds bounds = component._Renderer[0].bounds;
+            foreach (Renderer renderer in component._Renderer)
+            {
+                bounds.Encapsulate(renderer.bounds);
+            }
+            bounds.center = new Vector3(bounds.center.x, bounds.center.y, component.Zpos);
+            Transform transform = PhotonView.Find(PlayerID).transform;
+            RaycastHit raycastHit;
+            if (!Physics.Raycast(transform.position, bounds.center - transform.position, out raycastHit, Vector3.Distance(transform.position, bounds.center), 1))
+            {
+                List<object> list = new List<object>();
+                list.Add("HP:" + component.HP);
+                PhotonNetwork.InstantiateSceneObject("JumpyMagicStick", bounds.center, Quaternion.identity, 0, list.ToArray());
+                MainNetwork._PhotonView.RPC("DoMagicStickEffect", PhotonTargets.All, new object[]
+                {
+                    bounds.center,
+                    PlayerID
+                });
+                MainNetwork._PhotonView.RPC("EnemyDisableDeathEffect", PhotonTargets.All, new object[]
+                {
+                    EnemyID
+                });
+                PhotonNetwork.Destroy(PhotonView.Find(EnemyID));
+            }
+        }
+    }
+
+    [PunRPC]
+    private void DoMagicStickEffect(Vector3 _pos, int PlayerID)
+    {
+        GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("MagicStickEffect"), _pos, Quaternion.identity);
+        gameObject.GetComponent<MagicStickEffect>()._To = PhotonView.Find(PlayerID).transform.position;
+    }
+
+    [PunRPC]
+    private void DoDarkMissiles(Vector3 _pos, int[] Enemies, int rnd)
+    {
+        UnityEngine.Random.InitState(rnd);
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Missile"), _pos, Quaternion.identity);
+            Missile component = gameObject.GetComponent<Missile>();
+            component.isMine = MainNetwork._PhotonView.isMine;
+            component._Color = new Color(0.5f, 0f, 0.5f);
+            component.DefaultSize = new Vector3(0.9f, 0.6f, 1f) * 2f;
+            component.ShotSpeed = 0.6f;
+            component.Damage = 1.5f;
+            component.Range = 60f;
+            component.TargetDir = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-50f, 50f)) * Vector3.up;
+            for (int num = 30; num > 0; num--)
+            {
+                RaycastHit raycastHit;
+                if (!Physics.Raycast(_pos, component.TargetDir, out raycastHit, 6f, LayerMask.GetMask(new string[]{"Default", "Lava"})))
+                {
+                    break;
+                }
+                component.TargetDir = Quaternion.Euler(0f, 0f, 360f * UnityEngine.Random.value) * Vector3.up;
+            }
+            if (Enemies[i] != -1 && PhotonView.Find(Enemies[i]) != null)
+            {
+                component.Target = PhotonView.Find(Enemies[i]).GetComponent<EnemyVars>().HitBox_List[0];
+                component.HomingShots = true;
+                component.HomingShots_Delayed = UnityEngine.Random.Range(0.4f, 1f);
+            }
+        }
+        UnityEngine.Random.InitState(Mathf.RoundToInt(Time.realtimeSinceStartup * 10f));
+    }
+
+    [PunRPC]
+    private void DoDestroyObject(string Name)
+    {
+        GameObject gameObject = GameObject.Find(Name);
+        if (gameObject != null)
+        {
+            UnityEngine.Object.DestroyImmediate(gameObject);
+        }
+    }
+
+    [PunRPC]
+    private void EnemyDisableDeathEffect(int EnemyID)
+    {
+        if (PhotonView.Find(EnemyID) != null)
+        {
+            PhotonView.Find(EnemyID).GetComponent<EnemyVars>().DisableDeathEffect = true;
+        }
+    }
+
+    [PunRPC]
+    private void PlayMusicTrack(int Track)
+    {
+        Music.PlayTrack = Track;
+    }
+
+    [PunRPC]
+    private IEnumerator DoUltimateCorruption(int _option)
+    {
+        yield return new WaitForSeconds(0.2f);
+        foreach (MyFunctions.PlayerComponents playerComponents in MainNetwork.PlayersComponents)
+        {
+            if (playerComponents._PhotonView.isMine)
+            {
+                ItemList.InitItemList();
+                foreach (GameObject gameObject in LevelMaster.LevelObjects)
+                {
+                    if (gameObject != null && gameObject.name.Contains("ItemNew"))
+                    {
+                        gameObject.GetComponent<ItemNew>().CorruptItem_ResetStats = false;
+                    }
+                }
+                ExitGames.Client.Photon.Hashtable properties = new ExitGames.Client.Photon.Hashtable();
+                List<short> list = new List<short>();
+                if (PhotonNetwork.room.CustomProperties.ContainsKey(playerComponents._PhotonView.viewID.ToString() + "ItemList"))
+                {
+                    list = new List<short>((short[])PhotonNetwork.room.CustomProperties[playerComponents._PhotonView.viewID.ToString() + "ItemList"]);
+                }
+                if (_option == 0)
+                {
+                    for (int i = 0; i < list.Count; i++)
+                    {
+                        if (((string)ItemList.Items[(int)list[i]]["Icon"]).Contains("CorruptData"))
+                        {
+                            MainNetwork._PhotonView.RPC("DropItem", PhotonTargets.MasterClient, new object[]
+                            {
+                                playerComponents._PhotonView.viewID,
+                                (int)list[i],
+                                string.Empty
+                            });
+                            list.RemoveAt(i);
+                            i--;
+                        }
+                    }
+                }
+                properties.Add(playerComponents._PhotonView.viewID.ToString() + "ItemList", list.ToArray());
+                PhotonNetwork.room.SetCustomProperties(properties, null, false);
+            }
+        }
+        yield break;
+    }
+
+    [PunRPC]
+    private void DoTNT(int _PlayerID, Vector3 _Dir)
+    {
+        if (PhotonView.Find(_PlayerID) != null)
+        {
+            foreach (MyFunctions.PlayerComponents playerComponents in MainNetwork.PlayersComponents)
+            {
+                if (playerComponents._PhotonView.viewID == _PlayerID)
+                {
+                    GameObject gameObject = PhotonNetwork.Instantiate("TNT", playerComponents._Player._Animation.transform.position + Vector3.up * 3f, Quaternion.identity, 0, new object[]
+                    {
+                        _Dir,
+                        _PlayerID
+                    });
+                    break;
+                }
+            }
+        }
+    }
+
+    [PunRPC]
+    private IEnumerator DoTNTExplosion(Vector3 _Pos, int _PlayerID)
+    {
+        if (PhotonView.Find(_PlayerID) != null)
+        {
+            Player _Player = PhotonView.Find(_PlayerID).GetComponent<Player>();
+            int ExploSpawns = 6;
+            int ExploDist = 0;
+            float Timer = 0f;
+            while (ExploDist < 5)
+            {
+                Timer -= Time.deltaTime;
+                if (Timer <= 0f)
+                {
+                    Timer = 0.1f;
+                    ExploDist++;
+                    for (int i = 0; i < ExploSpawns; i++)
+                    {
+                        List<string> list = new List<string>();
+                        list.Add("Size:4");
+                        list.Add("Dmg:2");
+                        list.Add("Color:" + _Player._HSV_Value.ToString());
+                        list.Add("AudioPitch:0.8");
+                        if (UnityEngine.Random.value <= 0.9f)
+                        {
+                            list.Add("DontDoClusterBombs");
+                        }
+                        _PhotonView.RPC("DoExplodeNew", PhotonTargets.All, new object[]
+                        {
+                            _PlayerID,
+                            _Pos + Quaternion.Euler(0f, 0f, 360f * ((float)i / (float)ExploSpawns)) * Vector3.up * (float)ExploDist * 3f,
+                            list.ToArray()
+                        });
+                    }
+                    ExploSpawns += 4;
+                }
+                yield return new WaitForEndOfFrame();
+            }
+        }
+        yield return new WaitForEndOfFrame();
+        yield break;
+    }
+
+    [PunRPC]
+    private IEnumerator ExplodeOnKill(Vector3 _Pos, float _Color, int PlayerID)
+    {
+        Color _ExploColor = Color.HSVToRGB(_Color, 1f, 1f);
+        GameObject _Particles = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ExplodeOnKillParticles"), _Pos - Vector3.forward * 15f, Quaternion.identity);
+        _Particles.transform.localEulerAngles = new Vector3(0f, 180f, 0f);
+        _Particles.GetComponent<ParticleSystem>().startColor = Color.Lerp(Color.white, _ExploColor, 0.5f);
+        _Particles.GetComponent<ParticleSystem>().Play();
+        UnityEngine.Object.Destroy(_Particles, 2f);
+        if (PhotonNetwork.isMasterClient)
+        {
+            yield return new WaitForSeconds(0.8f);
+            List<string> _options = new List<string>
+            {
+                "Size:4",
+                "Dmg:6",
+                "Color:" + _ExploColor.r.ToString() + ":" + _ExploColor.g.ToString() + ":" + _ExploColor.b.ToString(),
+                "DontDoClusterBombs"
+            };
+            List<string> _options2 = new List<string>
+            {
+                "Size:3.5",
+                "Dmg:6",
+                "Color:" + _ExploColor.r.ToString() + ":" + _ExploColor.g.ToString() + ":" + _ExploColor.b.ToString(),
+                "DontPlaySound",
+                "DontDoClusterBombs"
+            };
+            List<string> _options3 = new List<string>
+            {
+                "Size:3",
+                "Dmg:6",
+                "Color:" + _ExploColor.r.ToString() + ":" + _ExploColor.g.ToString() + ":" + _ExploColor.b.ToString(),
+                "DontPlaySound"
+            };
+            _PhotonView.RPC("DoExplodeNew", PhotonTargets.All, new object[]
+            {
+                PlayerID,
+                _Pos,
+                _options.ToArray()
+            });
+            float RndRot = 0f;
+            for (int i = 0; i < 4; i++)
+            {
+                _PhotonView.RPC("DoExplodeNew", PhotonTargets.All, new object[]
+                {
+                    PlayerID,
+                    _Pos + Quaternion.Euler(0f, 0f, RndRot + 45f + (float)(90 * i)) * Vector3.up * 5f,
+                    _options2.ToArray()
+                });
+                _PhotonView.RPC("DoExplodeNew", PhotonTargets.All, new object[]
+                {
+                    PlayerID,
+                    _Pos + Quaternion.Euler(0f, 0f, RndRot + 45f + (float)(90 * i)) * Vector3.up * 8f,
+                    _options3.ToArray()
+                });
+            }
+        }
+        yield return new WaitForEndOfFrame();
+        yield break;
+    }
+
+    [PunRPC]
+    private void DoElectricShots(Vector3 pos, float hsv, int PlayerID, int EnemyID)
+    {
+        if (PhotonView.Find(EnemyID) != null)
+        {
+            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ElectricShots"), pos, Quaternion.identity);
+            ElectricShots component = gameObject.GetComponent<ElectricShots>();
+            component.EnemyID = EnemyID;
+            component.isMine = PhotonView.Find(PlayerID).isMine;
+            component.HSV = hsv;
+        }
+    }
+
+    [PunRPC]
+    private void DoPoisonShots(Vector3 pos, Vector3 dir, int PlayerID)
+    {
+        GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("PoisonShots"), pos, Quaternion.identity);
+        PoisonShots component = gameObject.GetComponent<PoisonShots>();
+        component.Dir = dir;
+        component.isMine = PhotonView.Find(PlayerID).isMine;
+    }
+
+    [PunRPC]
+    private void DoExtraEnemyWaveParticles(int Zpos)
+    {
+        LevelSettings levelSettings = (LevelSettings)LevelMaster._LevelSettings_Hash[Mathf.RoundToInt((float)(Zpos / 100)) * 100];
+        GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("EnemyWaveGlitchParticles"), Vector3.zero, Quaternion.identity);
+        gameObject.transform.position = new Vector3(levelSettings.LevelBounds.center.x, levelSettings.LevelBounds.center.y, (float)Zpos - 20f);
+        gameObject.transform.localScale = new Vector3(levelSettings.LevelBounds.size.x * 2f, levelSettings.LevelBounds.size.y * 2f, 1f);
+        ParticleSystem.EmissionModule emission = gameObject.GetComponent<ParticleSystem>().emission;
+        emission.SetBursts(new ParticleSystem.Burst[]
+        {
+            new ParticleSystem.Burst(0f, (short)Mathf.RoundToInt(levelSettings.LevelBounds.size.x * 2f * (levelSettings.LevelBounds.size.y * 2f)))
+        });
+        gameObject.GetComponent<ParticleSystem>().Play();
+        UnityEngine.Object.Destroy(gameObject, 10f);
+        GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Audio/Audio_ExtraEnemyWave"), MainNetwork.MyPlayer.position, Quaternion.identity);
+        UnityEngine.Object.Destroy(gameObject2, 6f);
+    }
+
+    [PunRPC]
+    private void DoEndingScene()
+    {
+        MainNetwork.IsEndingScene = true;
+    }
+
+    [PunRPC]
+    private void DoUnlockChallenge(string _ChallengeName)
+    {
+        MainNetwork._ChallengesManager.DoUnlock(_ChallengeName);
+    }
+
+    public float bla;
+
+    public static string GameVersion = "v1.1e 'QoL Update'";
+
+    public static string ESKey = "ES3_ENCRYPTION_KEY_PLACEHOLDER";
+
+    public static ES3Settings _ES3Settings = null;
+
+    public static AudioMixer _AudioMixer = null;
+
+    public static bool GamePaused = false;
+
+    public static int CustomSeed = -1;
+
+    public static bool DoContinue = false;
+
+    public static int RoomsCleared = 0;
+
+    public static bool AllowDebug = false;
+
+    public static bool Debug = false;
+
+    public static bool DebugSuperStrong = false;
+
+    public static bool BypassSteamVerification = false;
+
+    public static bool DoRejoin = false;
+
+    public static bool IsVillainScene = false;
+
+    public static bool IsEndingScene = false;
+
+    public static bool IsEndingSceneAlsoPlayersDownTakeDmg = false;
+
+    private float MakeRoomVisibleDelayed = 0f;
+
+    public static PhotonView _PhotonView = null;
+
+    public static bool AllPlayersDead = false;
+
+    private float TimerToSendCurrentRoomTime = 0f;
+
+    private bool SetDeathTime = false;
+
+    public Transform MainCamera_Transform = null;
+
+    private Camera MainCamera_Camera = null;
+
+    public static Transform MyPlayer = null;
+
+    public static Player MyPlayerScript = null;
+
+    public static PhotonView MyPlayerPhotonView = null;
+
+    public static Transform MasterClientPlayer = null;
+
+    public static Player MasterClientPlayerScript = null;
+
+    public static AudioSource ButtonClick = null;
+
+    public static Transform DoCustomize = null;
+
+    public static string DoCustomizeWhat = string.Empty;
+
+    public static int WorldTimerAll = 0;
+
+    public static string WorldTimer = string.Empty;
+
+    public static bool Do_SetLevelObjectsActive = false;
+
+    public static bool Do_SpawnLevelEnemys = false;
+
+    public static int PlayerMaxItems = -1;
+
+    public static Transform _Players = null;
+
+    public static Transform _Level_Transform = null;
+
+    public Material Blocks = null;
+
+    public Material BG_Blocks = null;
+
+    public Material Lava_Blocks = null;
+
+    private LevelMaster _LevelMaster = null;
+
+    public static GameObject _MainMenu = null;
+
+    public static MyInputManager _MyInputManager = null;
+
+    public static GameObject _MouseCursor = null;
+
+    public GameObject ZoneUnlockMsg = null;
+
+    public static GameObject _ZoneUnlockMsg = null;
+
+    public static ChallengesManager _ChallengesManager = null;
+
+    public Resolution[] Resolutions = null;
+
+    private float LevelSlider = 0f;
+
+    private UnityEngine.Object[] Levels = null;
+
+    private Vector2 StartScreenSize = new Vector2(0f, 0f);
+
+    public Texture whitePixel = null;
+
+    public Texture Gamepad_Guide;
+
+    private int PlayerInputToEdit = 0;
+
+    private float WaitDelayBeforeGameStart = 0f;
+
+    public static MyFunctions.PlayerComponents[] PlayersComponents = new MyFunctions.PlayerComponents[0];
+
+    public static int DoDropItem = 0;
+
+    public static int DoChat = 0;
+
+    public static string _Level_Name = "-0";
+
+    public static Hashtable PickupsThatCouldNotBeDropped = new Hashtable();
+
+    public static bool[] LocalPlayersEnabled = new bool[]
+    {
+        true,
+        false,
+        false,
+        false
+    };
+
+    public static bool SimpleEnemyColors = false;
+
+    public static bool ExtraEnemyOutline = true;
+
+    public static bool ExtraPlayerOutline = false;
+
+    public static int ImageQuality = 0;
+
+    public static float PlayerColor = 0.53f;
+
+    public static bool DmgNumbers = false;
+
+    public static bool FreeRoam = false;
+
+    public static string LevelToLoad = string.Empty;
+
+    public static DateTime SuddenRoomDisconnect;
+
+    public static int SuddenRoomDisconnect_PlayerCount = 0;
+
+    public static float PublicRoomCloseTimer = 0f;
+
+    public string RoomName = string.Empty;
+
+    private Hashtable RoomsClearedHash = new Hashtable();
+
+    private int[] CoinDrop = new int[4];
+
+    private float[] CoinDropTime = new float[4];
+
+    private int ClusterBombID = 1;
+
+    public static TimeSpan Continue_TimeInterval = new TimeSpan(0, 0, 0, 0);
+
+    private bool NibbleSetDeath = true;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TutorialText : MonoBehaviour 
+{
+	void Start () 
+	{
+		LevelMaster.LocalLevelObjects.Add(gameObject);
+	}
+}
