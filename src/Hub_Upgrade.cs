@@ -276,7 +276,7 @@ public class Hub_Upgrade : MonoBehaviour {
 	{
 		bool b = true;
 		// Return accepts for any player. Jump counts as accept only for controller input.
-		return MyInputManager.Input_ConfirmDown [LocalPlayer] || Input.GetKeyDown (KeyCode.Return) || MyInputManager.PlayerInputType [LocalPlayer] == MyInputManager.PlayerInputTypes.Controler && MyInputManager.Input_JumpDown [LocalPlayer]==b;
+		return MyInputManager.Input_ConfirmDown [LocalPlayer] || Input.GetKeyDown (KeyCode.Return) || MyInputManager.PlayerInputType [LocalPlayer] == (int)MyInputManager.PlayerInputTypes.Controler && MyInputManager.Input_JumpDown [LocalPlayer]==b;
 	}
 
 }

@@ -1057,7 +1057,7 @@ public partial class Player : MonoBehaviour {
 					component.HomingShots = true;
 				}
 			}
-			if (_PlayerStats.HomingShots || _PlayerStats.HomingShots) {
+			if (_PlayerStats.HomingShots || component.HomingShots) {
 				component.HomingShots = true;
 				component.Target = ToAttack;
 				component.HomingShots_Delayed = UnityEngine.Random.Range(0.1f, 0.4f);

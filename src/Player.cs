@@ -394,7 +394,7 @@ public partial class Player : MonoBehaviour {
         int Item_Count = 0;
         if (PhotonNetwork.room.CustomProperties.ContainsKey(_PhotonView.viewID.ToString() + "ItemList"))
             foreach (short _Item in (short[])PhotonNetwork.room.CustomProperties[_PhotonView.viewID.ToString() + "ItemList"])
-                if (ItemList.Items[_Item]["Icon"] != "Malbyte")
+                if ((string)ItemList.Items[_Item]["Icon"] != "Malbyte")
                     Item_Count += 1;
 
         _PlayerItems.ShowStats.GetComponent<TextMesh>().text = "Player Name: " + gameObject.name + "\nItems: " + Item_Count +

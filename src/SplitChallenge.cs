@@ -49,7 +49,7 @@ public class SplitChallenge : MonoBehaviour {
 							int ItemCount = 0;
 							if(PhotonNetwork.room.CustomProperties.ContainsKey(p._PhotonView.viewID.ToString() + "ItemList")) {
 								foreach(short ItemID in (short[]) PhotonNetwork.room.CustomProperties[p._PhotonView.viewID.ToString() + "ItemList"]) {
-									if(ItemList.Items[ItemID]["Icon"] != "Malbyte") {
+									if((string)ItemList.Items[ItemID]["Icon"] != "Malbyte") {
 										ItemCount++;
 									}
 								}
@@ -67,7 +67,7 @@ public class SplitChallenge : MonoBehaviour {
 							int ItemCount = 0;
 							if(PhotonNetwork.room.CustomProperties.ContainsKey(p._PhotonView.viewID.ToString() + "ItemList")) {
 								foreach(short ItemID in (short[]) PhotonNetwork.room.CustomProperties[p._PhotonView.viewID.ToString() + "ItemList"]) {
-									if(ItemList.Items[ItemID]["Icon"] != "Malbyte") {
+									if((string)ItemList.Items[ItemID]["Icon"] != "Malbyte") {
 										ItemCount++;
 									}
 								}

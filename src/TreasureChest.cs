@@ -129,7 +129,7 @@ public class TreasureChest : MonoBehaviour
 		_Material = _Renderer[0].material;
 		foreach(Renderer _Rend in _Renderer)
 		{
-			MyFunctions.AddOutlines(_Rend, _Rend.material.color, 0.5f);
+			MyFunctions.MyFunctions.AddOutlines(_Rend, _Rend.material.color, 0.5f);
 			_Rend.material = _Material;
 		}
 		_Color = _Material.color;
@@ -346,7 +346,7 @@ public class TreasureChest : MonoBehaviour
 
 			if(Pl.Count > 0 && !Pl.Contains(_PlayerID))
 			{
-				_PlayerID = MainNetwork.PlayersComponents[Random.Range(0, MainNetwork.PlayersComponents.Length)]._PhotonView.viewID;
+				_PlayerID = Pl[Random.Range(0, Pl.Count)];
 			}
 
 			ExitGames.Client.Photon.Hashtable _Hashtable = new ExitGames.Client.Photon.Hashtable();
@@ -448,11 +448,11 @@ public class TreasureChest : MonoBehaviour
 
 						if(actRarity == (int)MyFunctions.ItemRarity.Legendary || (actRarity <= (int)MyFunctions.ItemRarity.Rare && Random.value <= 0.95f))
 						{
-							_RandomItem = MyFunctions.GetRandomItem(ref actRarity);
+							_RandomItem = MyFunctions.MyFunctions.GetRandomItem(ref actRarity);
 						}
 						else
 						{
-							_RandomItem = MyFunctions.GetRandomItem_Active(ref actRarity);
+							_RandomItem = MyFunctions.MyFunctions.GetRandomItem_Active(ref actRarity);
 						}
 
 						StartCoroutine(DoSpawnItem(PlayerID, _RandomItem, actRarity));
@@ -479,11 +479,11 @@ public class TreasureChest : MonoBehaviour
 							
 							if(actRarity == (int)MyFunctions.ItemRarity.Legendary || (actRarity <= (int)MyFunctions.ItemRarity.Rare && Random.value <= 0.95f))
 							{
-								_RandomItem = MyFunctions.GetRandomItem(ref actRarity);
+								_RandomItem = MyFunctions.MyFunctions.GetRandomItem(ref actRarity);
 							}
 							else
 							{
-								_RandomItem = MyFunctions.GetRandomItem_Active(ref actRarity);
+								_RandomItem = MyFunctions.MyFunctions.GetRandomItem_Active(ref actRarity);
 							}
 							StartCoroutine(DoSpawnItem(PlayerID, _RandomItem, actRarity));
 						}

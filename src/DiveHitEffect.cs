@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DiveHitEffect : MonoBehaviour
+{
+	public Color _Color;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class FireFeet : MonoBehaviour
+{
+	public ParticleSystem _ParticleSystem;
+	public float Dmg;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class HeadPlantParent : MonoBehaviour
+{
+	public Renderer Head_Renderer;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PlayerDeathEffect : MonoBehaviour
+{
+	public Color _Color;
+}

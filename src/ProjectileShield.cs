@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ProjectileShield : MonoBehaviour
+{
+	public Renderer[] Renderers;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SafetyDuck : MonoBehaviour
+{
+	public Color _Color;
+}

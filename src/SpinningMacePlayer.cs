@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SpinningMacePlayer : MonoBehaviour
+{
+	public Color _Color;
+	public bool isMine;
+}
