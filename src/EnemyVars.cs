@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// An enemy's shared state. It reads its instantiation data ("EnemyID:n", "SpawnDelay:x",
+/// An enemy's shared state. It reads its instantiation data ("EnemyID:n", "SpawnDelay:x", "HP:x",
 /// "GoldenAmulet_Timer:x", "StrongerEnemy", "PloppingEnemy", "TwitchEnemy"), enters itself as the
 /// "GameObject" of its wave entry in its room's LevelSettings and counts in the room's EnemyCount,
 /// turns active after its spawn delay, and when damage takes its HP to 0 it leaves the count and is
@@ -57,6 +57,7 @@ public class EnemyVars : MonoBehaviour
 				string[] parts = option.Split(':');
 				if(parts[0] == "EnemyID") { enemyID = int.Parse(parts[1]); }
 				if(parts[0] == "SpawnDelay") { SpawnDelay = float.Parse(parts[1]); }
+				if(parts[0] == "HP") { HP = float.Parse(parts[1]); }
 				if(parts[0] == "GoldenAmulet_Timer") { GoldenAmulet_Timer = float.Parse(parts[1]); }
 				if(option == "StrongerEnemy") { StrongerEnemy = true; }
 				if(option == "PloppingEnemy") { PloppingEnemy = true; }

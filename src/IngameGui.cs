@@ -39,7 +39,9 @@ public class IngameGui : MonoBehaviour
 		}
 		GUI.skin.label.alignment = TextAnchor.UpperLeft;
 		if(MainNetwork.MyPlayerScript != null && MainNetwork.MyPlayerScript._PlayerStats != null) {
-			string stats = MainNetwork.MyPlayerScript._PlayerStats.FullPlayerStats;
+			PlayerStats s = MainNetwork.MyPlayerScript._PlayerStats;
+			// The changes stay highlighted for the 5.5 s that PlayerStats keeps its snapshot.
+			string stats = Time.time - s.ShowNewStatsTime < 5.5f ? s.FullPlayerStats_New : s.FullPlayerStats;
 			if(PlayerStats_Rect.width == -1f) {
 				Vector2 size = GUI.skin.label.CalcSize(new GUIContent(stats));
 				PlayerStats_Rect = new Rect(20f, 20f, size.x, size.y);

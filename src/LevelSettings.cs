@@ -35,7 +35,10 @@ public class LevelSettings : MonoBehaviour
 	public List<Vector2> EnemySpawnPoints = new List<Vector2>();
 
 	//	Waves, enemies and rewards
-	public int EnemyWave = -1;
+	/// <summary>A new wave makes the master look at the rooms again: a wave whose enemies were all
+	/// left out (too near the player) is over at once.</summary>
+	public int EnemyWave { get { return _EnemyWave; } set { _EnemyWave = value; MainNetwork.Do_SpawnLevelEnemys = true; } }
+	int _EnemyWave = -1;
 	public int EnemyCount;
 	public int DoSpawnNextWave;
 	public bool DontAutoSpawnEnemies;

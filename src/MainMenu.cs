@@ -31,14 +31,17 @@ public class MainMenu : MonoBehaviour
 		Open = false;
 	}
 
+	/// <summary>The chat channel of the chat-vote mode, from the command line's "Twitch=channel".</summary>
+	public static string TwitchChannel = null;
+
 	void Start() {
-		if(Twitch.IsActive) {
-			foreach(string arg in Environment.GetCommandLineArgs()) {
-				if(arg.StartsWith("Twitch=")) {
-					Twitch.Connect(arg.Substring("Twitch=".Length));
-					break;
-				}
+		foreach(string arg in Environment.GetCommandLineArgs()) {
+			if(arg.StartsWith("Twitch=")) {
+				TwitchChannel = arg.Substring("Twitch=".Length);
 			}
+		}
+		if(Twitch.IsActive && TwitchChannel != null) {
+			Twitch.Connect(TwitchChannel);
 		}
 	}
 

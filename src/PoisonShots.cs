@@ -50,7 +50,7 @@ public class PoisonShots : MonoBehaviour
         {
             Timer = 0.25f;
             Collider[] HitEnemies = Physics.OverlapSphere(_Transform.position, 3.8f, LayerMask.GetMask("EnemyHitBox"));
-            if (HitEnemies.Length > 1) //Hits Yourself once
+            if (HitEnemies.Length > 0)
             {
                 // One collider is picked at random from all overlaps each tick. Random.Range
                 // excludes the upper bound.

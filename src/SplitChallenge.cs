@@ -36,7 +36,7 @@ public class SplitChallenge : MonoBehaviour {
 	void LateUpdate () {
 
 		// The challenge only runs with two or more players; alone, only the particles are stopped.
-		if(PhotonNetwork.playerList.Length > 1) {
+		if(MainNetwork.PlayersComponents.Length > 1) {
 			
 			if(!ChallengeStarted && PhotonNetwork.isMasterClient) {
 				if(Mathf.Abs(MainNetwork.MyPlayer.position.z - _Transform.position.z) < 5f) {

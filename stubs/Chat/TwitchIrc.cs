@@ -53,15 +53,25 @@ public class TwitchIrc : MonoBehaviour
 	public void Connect()
 	{
 		Disconnect();
-		State = "Connecting";
 		TcpClient tcp = new TcpClient();
+		try
+		{
+			tcp.Connect(Server, Port);
+		}
+		catch (Exception e)
+		{
+			tcp.Close();
+			State = "Error";
+			if (OnExceptionThrown != null)
+				OnExceptionThrown(e);
+			return;
+		}
 		client = tcp;
+		State = "Connected";
 		string user = (Username ?? "").ToLower();
 		string pass = OauthToken;
 		string channel = (Channel ?? "").ToLower();
-		string host = Server;
-		int port = Port;
-		Thread thread = new Thread(() => Run(tcp, host, port, user, pass, channel));
+		Thread thread = new Thread(() => Run(tcp, user, pass, channel));
 		thread.IsBackground = true;
 		thread.Start();
 	}
@@ -78,11 +88,10 @@ public class TwitchIrc : MonoBehaviour
 	}
 
 	// The reader thread; it changes State only while its connection is the current one.
-	private void Run(TcpClient tcp, string host, int port, string user, string pass, string channel)
+	private void Run(TcpClient tcp, string user, string pass, string channel)
 	{
 		try
 		{
-			tcp.Connect(host, port);
 			NetworkStream stream = tcp.GetStream();
 			StreamReader reader = new StreamReader(stream, new UTF8Encoding(false));
 			StreamWriter writer = new StreamWriter(stream, new UTF8Encoding(false));
@@ -95,8 +104,6 @@ public class TwitchIrc : MonoBehaviour
 			string line;
 			while ((line = reader.ReadLine()) != null)
 			{
-				if (client == tcp)
-					State = "Connected";
 				if (line.StartsWith("PING "))
 					writer.WriteLine("PONG " + line.Substring(5));
 				else

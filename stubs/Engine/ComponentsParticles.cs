@@ -97,6 +97,8 @@ namespace UnityEngine
 		public float startLifetime { get { return m_StartLifetime.constant; } set { m_StartLifetime = value; } }
 		public float duration { get { return m_Duration; } }
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
+		// Off unless the data turns it on: then a copy made by Instantiate starts playing.
+		public bool playOnAwake;
 		public int particleCount { get { return isPlaying || m_Count > 0 ? m_Count : 0; } }
 
 		// A looping system plays until Stop; another one for its duration plus the particles' lifetime.

@@ -47,6 +47,7 @@ namespace UnityEngine
 				EngineLoop.Version++;
 			}
 			if (EngineLoop.Defer == 0) EngineLoop.Flush();
+			foreach (ParticleSystem p in copy.GetComponentsInChildren<ParticleSystem>()) if (p.playOnAwake) p.Play(false);
 			return original is Component ? (Object)map[original] : copy;
 		}
 

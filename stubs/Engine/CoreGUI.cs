@@ -99,8 +99,7 @@ namespace UnityEngine
 			matrix = Matrix4x4.identity;
 		}
 
-		// A label drawn fully transparent is not on screen and is not recorded.
-		public static void Label(Rect position, string text) { if (!string.IsNullOrEmpty(text) && color.a > 0f) s_Labels.Add(text); }
+		public static void Label(Rect position, string text) { if (!string.IsNullOrEmpty(text)) s_Labels.Add(text); }
 		public static void Label(Rect position, string text, GUIStyle style) { Label(position, text); }
 		public static void Label(Rect position, GUIContent content) { Label(position, content == null ? null : content.text); }
 		public static void Label(Rect position, GUIContent content, GUIStyle style) { Label(position, content); }

@@ -61,7 +61,7 @@ namespace UnityEngine
 		public static void SetKey(KeyCode k, bool down) { Input.SetKey(k, down); }
 		public static void SetAxis(string name, float value) { Input.s_Axes[name] = value; }
 
-		// Texts of active TextMeshes (renderer enabled, non-empty), then the GUI labels of the last frame.
+		// Texts of active TextMeshes (renderer enabled, non-empty, not scaled to zero), then the GUI labels of the last frame.
 		public static List<string> ScreenTexts()
 		{
 			List<string> list = new List<string>();
@@ -70,6 +70,7 @@ namespace UnityEngine
 				if (string.IsNullOrEmpty(tm.text)) continue;
 				Renderer r = tm.GetComponent<Renderer>();
 				if (r != null && !r.enabled) continue;
+				if (tm.transform.lossyScale == Vector3.zero) continue;
 				list.Add(tm.text);
 			}
 			list.AddRange(GUI.s_Labels);
@@ -89,6 +90,7 @@ namespace UnityEngine
 			Resources.Reset();
 			LayerMask.Reset();
 			PlayerPrefs.Reset();
+			Application.targetFrameRate = -1;
 		}
 	}
 }

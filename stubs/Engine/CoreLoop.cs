@@ -100,7 +100,7 @@ namespace UnityEngine
 		internal static int Defer;
 		static int s_EofCount;
 		static readonly Dictionary<string, int> s_Logged = new Dictionary<string, int>();
-		static readonly Dictionary<string, MethodInfo[]> s_Named = new Dictionary<string, MethodInfo[]>();
+		static readonly Dictionary<(Type, string), MethodInfo[]> s_Named = new Dictionary<(Type, string), MethodInfo[]>();
 
 		internal static void LogError(string msg) { Console.Error.WriteLine(msg); }
 
@@ -308,7 +308,7 @@ namespace UnityEngine
 
 		static MethodInfo[] Named(Type t, string name)
 		{
-			string key = t.FullName + ":" + name;
+			(Type, string) key = (t, name);
 			MethodInfo[] r;
 			if (s_Named.TryGetValue(key, out r)) return r;
 			List<MethodInfo> list = new List<MethodInfo>();
@@ -570,6 +570,7 @@ namespace UnityEngine
 			PendingOps.Clear();
 			Defer = 0;
 			Version++;
+			s_Logged.Clear();
 		}
 	}
 }

@@ -28,7 +28,8 @@ namespace UnityEngine
 
 		public override int GetHashCode() { return m_ID; }
 
-		public override bool Equals(object other) { return other is Object o ? this == o : other == null && this == null; }
+		// Same object (a destroyed one also equals null), so that list searches never confuse two destroyed objects.
+		public override bool Equals(object other) { return other == null ? m_Destroyed : ReferenceEquals(this, other); }
 
 		static bool Dead(Object o) { return (object)o == null || o.m_Destroyed; }
 
@@ -134,7 +135,7 @@ namespace UnityEngine
 			get
 			{
 				if (m_Destroyed) return false;
-				for (Transform t = m_Transform; t != null; t = t.m_Parent)
+				for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
 				{
 					if (!t.m_GameObject.m_ActiveSelf) return false;
 				}
@@ -165,8 +166,8 @@ namespace UnityEngine
 				if (go.m_Destroyed || go.name != path[path.Length - 1] || !go.activeInHierarchy) continue;
 				Transform t = go.m_Transform;
 				int k = path.Length - 2;
-				while (k >= 0 && t.m_Parent != null && t.m_Parent.name == path[k]) { t = t.m_Parent; k--; }
-				if (k < 0 && (!rooted || t.m_Parent == null)) return go;
+				while (k >= 0 && (object)t.m_Parent != null && t.m_Parent.name == path[k]) { t = t.m_Parent; k--; }
+				if (k < 0 && (!rooted || (object)t.m_Parent == null)) return go;
 			}
 			return null;
 		}
@@ -243,7 +244,7 @@ namespace UnityEngine
 
 		public T GetComponentInParent<T>()
 		{
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
+			for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
 			{
 				T c = t.m_GameObject.GetComponent<T>();
 				if (c != null) return c;

@@ -29,14 +29,14 @@ namespace UnityEngine
 
 		public Vector3 position
 		{
-			get { return m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
-			set { m_LocalPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
+			get { return (object)m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
+			set { m_LocalPosition = (object)m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
 		}
 
 		public Quaternion rotation
 		{
-			get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
-			set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
+			get { return (object)m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
+			set { localRotation = (object)m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
 
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
@@ -57,7 +57,7 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
+		public Vector3 lossyScale { get { return (object)m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
 
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
@@ -70,7 +70,7 @@ namespace UnityEngine
 			get
 			{
 				Transform t = this;
-				while (t.m_Parent != null) t = t.m_Parent;
+				while ((object)t.m_Parent != null) t = t.m_Parent;
 				return t;
 			}
 		}
@@ -83,16 +83,16 @@ namespace UnityEngine
 
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
-			if (p == m_Parent) return;
-			for (Transform t = p; t != null; t = t.m_Parent)
+			if ((object)p == m_Parent) return;
+			for (Transform t = p; (object)t != null; t = t.m_Parent)
 			{
-				if (t == this) { EngineLoop.LogError("Can't parent " + name + " under itself."); return; }
+				if ((object)t == this) { EngineLoop.LogError("Can't parent " + name + " under itself."); return; }
 			}
 			GameObject go = m_GameObject;
 			bool was = go.activeInHierarchy;
 			Vector3 wp = position, ws = lossyScale;
 			Quaternion wr = rotation;
-			if (m_Parent != null) m_Parent.m_Children.Remove(this);
+			if ((object)m_Parent != null) m_Parent.m_Children.Remove(this);
 			m_Parent = p;
 			if (p != null) p.m_Children.Add(this);
 			EngineLoop.Version++;
@@ -110,12 +110,12 @@ namespace UnityEngine
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			Vector3 v = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, p);
-			return m_Parent == null ? v : m_Parent.TransformPoint(v);
+			return (object)m_Parent == null ? v : m_Parent.TransformPoint(v);
 		}
 
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
-			Vector3 v = m_Parent == null ? p : m_Parent.InverseTransformPoint(p);
+			Vector3 v = (object)m_Parent == null ? p : m_Parent.InverseTransformPoint(p);
 			return Div(Quaternion.Inverse(m_LocalRotation) * (v - m_LocalPosition), m_LocalScale);
 		}
 
