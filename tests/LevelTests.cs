@@ -90,6 +90,24 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void AWaveLeftOutBesideThePlayerEndsAndTheRoomStillClears()
+	{
+		Play.StartInHub();
+		MainNetwork.GenerateLevel(true, false);
+		Harness.Frames(5);
+		LevelSettings lava = Lv.Enter("Room_Lava");
+		Harness.Frames(5);
+		// Wave 1 (snake at x 5, spitter at x 20) would appear within 15 of a player at x 12.
+		MainNetwork.MyPlayerPhotonView.RPC("DoTeleportTo", PhotonTargets.All, new Vector3(12f, 1f, lava.Zpos));
+		Harness.Frames(5);
+		Lv.KillAll(lava);
+		Harness.Frames(3);
+		Assert.Empty(Lv.Enemies(lava));
+		Assert.Equal(2, lava.EnemyWave);
+		Assert.True(lava.RewardsSpawned);
+	}
+
+	[Fact]
 	public void ClearedRoomsCountOnceChargeRoomsItemsAndSumTheWorldTimer()
 	{
 		Player player = Play.StartInHub();

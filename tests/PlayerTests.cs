@@ -8,7 +8,7 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 public class PlayerTests
 {
 	[Fact]
-	public void RunJumpStompAndWallsMoveThePlayer()
+	public void RunReachesMoveSpeedADiveStompsAndAWallStops()
 	{
 		Player p = P4.Run("Room_ItemMachine");
 		EngineHost.SetKey(KeyCode.RightArrow, true);

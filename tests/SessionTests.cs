@@ -71,15 +71,17 @@ public class SessionTests
 		float x = player.transform.position.x;
 		Harness.Hold(KeyCode.RightArrow, 20);
 		Assert.Equal(x, player.transform.position.x);
-		Harness.Press(KeyCode.Joystick1Button0);
-		Harness.Frames(1);
-		Assert.False(cursor.activeSelf);
-		Harness.Press(KeyCode.LeftArrow);
-		Harness.Frames(1);
-		Assert.True(cursor.activeSelf);
 		Harness.Press(KeyCode.Escape);
 		Harness.Frames(1);
 		Assert.False(MainMenu.Open || MainNetwork.GamePaused || cursor.activeSelf);
+		Harness.Frames(10);
+		Harness.Press(KeyCode.Joystick1Button7);
+		Harness.Frames(1);
+		Assert.True(MainMenu.Open && !cursor.activeSelf, "the gamepad's menu button opens it, no cursor");
+		Harness.Press(KeyCode.LeftArrow);
+		Harness.Frames(10);
+		Assert.True(cursor.activeSelf);
+		Harness.Press(KeyCode.Escape);
 
 		Portal.PlayerIsPorting = true;
 		Harness.Frames(10);
