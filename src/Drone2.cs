@@ -1,17 +1,6 @@
-using UnityEngine;
-
-public class Drone2 : MonoBehaviour
+/// <summary>
+/// The second kind of drone; it follows its player as Drone1 does.
+/// </summary>
+public class Drone2 : Drone1
 {
-	public Transform ToFollow;
-	public bool isMine;
-	public Color _Color;
-	public Vector3 RelPos;
-	public float speed;
-
-	// Follows its player at RelPos, the faster the higher speed.
-	void Update()
-	{
-		if (ToFollow != null)
-			transform.position = Vector3.Lerp(transform.position, ToFollow.position + RelPos, speed * 5f * Time.deltaTime);
-	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the game engine (UnityEngine): immediate-mode GUI that records the labels drawn in the frame (no drawing).
+// Stand-in for the game engine (UnityEngine): immediate-mode GUI that records the labels and textures drawn in the frame (no drawing).
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -86,6 +86,7 @@ namespace UnityEngine
 	public static class GUI
 	{
 		internal static readonly List<string> s_Labels = new List<string>();
+		internal static readonly List<(Texture image, Rect position, Color color)> s_Textures = new List<(Texture, Rect, Color)>();
 
 		public static int depth { get; set; }
 		public static Color color { get; set; } = Color.white;
@@ -104,14 +105,15 @@ namespace UnityEngine
 		public static void Label(Rect position, GUIContent content) { Label(position, content == null ? null : content.text); }
 		public static void Label(Rect position, GUIContent content, GUIStyle style) { Label(position, content); }
 
-		public static void DrawTexture(Rect position, Texture image) { }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) { }
+		public static void DrawTexture(Rect position, Texture image) { s_Textures.Add((image, position, color)); }
+		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { DrawTexture(position, image); }
+		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { DrawTexture(position, image); }
+		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) { DrawTexture(position, image); }
 
 		internal static void Reset()
 		{
 			s_Labels.Clear();
+			s_Textures.Clear();
 			depth = 0;
 			color = Color.white;
 			matrix = Matrix4x4.identity;

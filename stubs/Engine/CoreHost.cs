@@ -77,6 +77,9 @@ namespace UnityEngine
 			return list;
 		}
 
+		// The textures the last frame's OnGUI drew, with where and in which GUI colour.
+		public static List<(Texture image, Rect position, Color color)> DrawnTextures() { return new List<(Texture, Rect, Color)>(GUI.s_Textures); }
+
 		public static void Quit() { EngineLoop.Quit(); }
 
 		// Everything goes at once (scene and DontDestroyOnLoad objects), with the scenes, time, keys, GUI record and caches.

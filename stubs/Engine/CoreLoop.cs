@@ -504,6 +504,7 @@ namespace UnityEngine
 			RunCoroutines(false);
 			Run(m => m.LateUpdate, false);
 			GUI.s_Labels.Clear();
+			GUI.s_Textures.Clear();
 			Run(m => m.OnGUI, true);
 			RunCoroutines(true);
 			for (int i = 0; i < DestroyQueue.Count; i++)
