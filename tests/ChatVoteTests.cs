@@ -62,7 +62,8 @@ public sealed class ChatServer : IDisposable
 	public void Drop()
 	{
 		client.Close();
-		Assert.True(Until(() => TwitchIrc.State == "Disconnected"));
+		// In a level the client may already be back (a new connection waits) when the frame ends.
+		Assert.True(Until(() => TwitchIrc.State != "Connected" || listener.Pending()));
 	}
 
 	/// <summary>Runs frames (real time passing, for the client's thread) until the condition holds, at most 5 s.</summary>

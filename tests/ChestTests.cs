@@ -8,20 +8,22 @@ public class ChestTests
 	public void RewardChestAppearsAndOpensForItsCost()
 	{
 		Player p = ChestSteps.EnterRun("Room_Lava");
-		ChestSteps.Set(p, "Coins", 50);
 		MainNetwork.Debug = true;
 		Harness.Press(KeyCode.Delete);
 		Harness.Frames(3);
 		TreasureChest chest = Object.FindObjectOfType<TreasureChest>();
 		Assert.True(chest.GetComponent<Animation>().IsPlaying(chest.name.Replace("(Clone)", "") + "_spawn"));
+		ChestSteps.Set(p, "Coins", 50);
 		ChestSteps.WalkTo(p, chest.transform.position.x - 2f);
+		// Coins the clear gave may lie on the way.
+		int coins = (int)Play.Mine("Coins");
 		Assert.Contains("Press 'Confirm' to open</size></color>\n<color=#ACACACFF><size=34>Coins x" + chest.Cost, Harness.Screen());
 		float light = chest.TreasureChestLight_Renderer.material.color.a;
 
 		Harness.Press(KeyCode.Return);
 		Harness.Frames(60);
+		Assert.Equal(coins - chest.Cost, (int)Play.Mine("Coins"));
 		ChestSteps.WalkTo(p, Object.FindObjectOfType<ItemNew>().transform.position.x);
-		Assert.Equal(50 - chest.Cost, (int)Play.Mine("Coins"));
 		short item = ((short[])Play.Mine("ItemList")).Single();
 		Assert.True(PhotonNetwork.room.CustomProperties.ContainsKey("ItemSpawned" + item));
 		Assert.Contains(PhotonNetwork.room.CustomProperties.Keys, k => k.ToString().StartsWith("ChestOpened" + LevelMaster.Level_ID + "_"));

@@ -17,6 +17,7 @@ public static class Harness
 	public static void Boot()
 	{
 		EngineHost.Reset();
+		UnityEngine.Random.InitState(1);
 		ResetStatics();
 		// The save file lies beside the data folder ("../SaveData.glitch"), so each test gets a folder of its own.
 		DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"), "Data");
