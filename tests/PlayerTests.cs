@@ -250,6 +250,8 @@ public class PlayerTests
 	public void AnimSettingsMirrorClipsAndTheButtonGuideShowsTheKey()
 	{
 		Player p = P4.Run("Room_ItemMachine");
+		Assert.Equal(0.8f, p._Animation["idle"].speed);
+		Assert.Equal(1.2f, p._Animation["jumpUp"].speed);
 		Assert.NotNull(p._Animation["runRight"]);
 		Assert.NotNull(p._Animation["wallRight"]);
 		Material[] mats = p._Animation_Renderer.sharedMaterials;
