@@ -78,15 +78,6 @@ public sealed class ChatServer : IDisposable
 		return condition();
 	}
 
-	/// <summary>Play in the menu, until player 0 stands in the hub.</summary>
-	public static Player Play()
-	{
-		Harness.Press(KeyCode.Return);
-		for (int i = 0; i < 600 && MainNetwork.MyPlayerScript == null; i++)
-			Harness.Frames(1);
-		Harness.Frames(60);
-		return MainNetwork.MyPlayerScript;
-	}
 
 	/// <summary>From the hub, walks into the run portal until level 1 is built.</summary>
 	public static void WalkIntoRun(Player player)
@@ -140,7 +131,7 @@ public class ChatVoteTests
 		using ChatServer server = ChatServer.Boot("SomeChannel");
 		Assert.Equal(new[] { "CAP REQ :twitch.tv/tags twitch.tv/commands", "PASS oauth:YOUR_OAUTH_TOKEN", "NICK samplechannelhelper", "JOIN #somechannel" }, server.Accept());
 		Assert.Equal("Connected", TwitchIrc.State);
-		Player player = ChatServer.Play();
+		Player player = Play.FromMenu();
 		server.Drop();
 		Assert.Equal("JOIN #somechannel", server.Accept().Last());
 		Assert.Equal("Connected", TwitchIrc.State);
@@ -177,7 +168,7 @@ public class ChatVoteTests
 		Assert.True(ChatServer.Until(() => !Harness.Screen().Contains("alice")));
 		Assert.Equal("", Twitch._Twitch.FullChat);
 
-		ChatServer.Play();
+		Play.FromMenu();
 		server.Accept();
 		server.Say("bob", "go left");
 		Assert.False(MainMenu.Open);
@@ -192,7 +183,7 @@ public class ChatVoteTests
 	{
 		using ChatServer server = ChatServer.Boot();
 		server.Accept();
-		Player player = ChatServer.Play();
+		Player player = Play.FromMenu();
 		ChatServer.WalkIntoRun(player);
 		PhotonNetwork.InstantiateSceneObject("ChestSmall", player.transform.position + Vector3.right * 8f, Quaternion.identity, 0, new object[] { "Cost:0" });
 		player.GetComponent<PhotonView>().RPC("DoTeleportTo", PhotonTargets.All, player.transform.position + Vector3.right * 5f);
@@ -227,7 +218,7 @@ public class ChatVoteTests
 	{
 		using ChatServer server = ChatServer.Boot();
 		server.Accept();
-		Player player = ChatServer.Play();
+		Player player = Play.FromMenu();
 		ChatServer.WalkIntoRun(player);
 		Assert.InRange(Twitch.EnemyVote_EnemyList.Count, 3, 4);
 		Assert.All(Twitch.EnemyVote_EnemyList, name => Assert.Contains(Twitch.EnemyList, pool => pool.Contains(name)));
@@ -252,7 +243,7 @@ public class ChatVoteTests
 	{
 		using ChatServer server = ChatServer.Boot();
 		server.Accept();
-		Player player = ChatServer.Play();
+		Player player = Play.FromMenu();
 		server.Say("bob", "cheer25 go", "badge-info=;bits=25;color=#00FF00");
 		Harness.Frames(60);
 		Assert.Equal(5, (int)Twitch.ViewerBits["bob"]);
@@ -286,7 +277,7 @@ public class ChatVoteTests
 			Assert.False(server.Pending());
 			Assert.Equal("Disconnected", TwitchIrc.State);
 			server.Stop();
-			ChatServer.Play();
+			Play.FromMenu();
 			Assert.Equal("Error", TwitchIrc.State);
 		});
 		Assert.Contains(":tmi.twitch.tv 001 samplechannelhelper :Welcome", log);
@@ -298,7 +289,7 @@ public class ChatVoteTests
 	{
 		using ChatServer server = ChatServer.Boot();
 		server.Accept();
-		Player player = ChatServer.Play();
+		Player player = Play.FromMenu();
 		ChatServer.WalkIntoRun(player);
 		foreach (string text in new[] { "0", "12", "hey", "9" })
 			server.Say("bob", text);
@@ -316,7 +307,7 @@ public class ChatVoteTests
 	{
 		using ChatServer server = ChatServer.Boot();
 		server.Accept();
-		ChatServer.Play();
+		Play.FromMenu();
 		foreach (string tags in new[] { "bits=0;color=#00FF00", "badges=bits/100;bits=ten", "bits=-20" })
 			server.Say("eve", "hi", tags);
 		Harness.Frames(60);

@@ -119,6 +119,12 @@ public static partial class Play
 	public static Player StartInHub()
 	{
 		Harness.BootToScene();
+		return FromMenu();
+	}
+
+	/// <summary>Play in the open main menu, until player 0 stands in the hub.</summary>
+	public static Player FromMenu()
+	{
 		Harness.Press(KeyCode.Return);
 		for (int i = 0; i < 600 && MainNetwork.MyPlayerScript == null; i++)
 			Harness.Frames(1);

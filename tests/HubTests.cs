@@ -213,11 +213,7 @@ public static class HubPlay
 		Harness.BootToScene();
 		if (save != null)
 			save();
-		Harness.Press(KeyCode.Return);
-		for (int i = 0; i < 600 && MainNetwork.MyPlayerScript == null; i++)
-			Harness.Frames(1);
-		Harness.Frames(60);
-		return MainNetwork.MyPlayerScript;
+		return Play.FromMenu();
 	}
 
 	public static void Save<T>(string key, T value)

@@ -154,7 +154,7 @@ public class LevelTests
 	{
 		Harness.BootToScene();
 		ES3.Save<int>("Progress", 1, MainNetwork._ES3Settings);
-		Ss.PlayFromMenu();
+		Play.FromMenu();
 		MainNetwork.GenerateLevel(true, false);
 		Harness.Frames(5);
 		LevelSettings boss = Lv.Enter("Room_Boss");

@@ -101,7 +101,7 @@ public class SessionTests
 	{
 		Harness.BootToScene();
 		PlayerPrefs.SetFloat("PlayerColor", 0.9f);
-		Ss.PlayFromMenu();
+		Play.FromMenu();
 		Player p1 = MainNetwork.MyPlayerScript;
 		Harness.Press(KeyCode.Escape);
 		Harness.Press(KeyCode.DownArrow);
@@ -209,7 +209,7 @@ public class SessionTests
 		Harness.Press(KeyCode.DownArrow);
 		Harness.Press(KeyCode.Return);
 		Harness.Press(KeyCode.UpArrow);
-		Ss.PlayFromMenu();
+		Play.FromMenu();
 		Assert.Equal(2, (int)Play.Room(PhotonNetwork.player.ID + "LocalPlayerCount"));
 		Assert.Equal(2, (int)Play.Room("PlayerCount"));
 		Assert.Equal("Off", PlayerPrefs.GetString("ConnectedRoom"));
@@ -298,14 +298,6 @@ static class Ss
 	public static Player Local(int i)
 	{
 		return MainNetwork.PlayersComponents.Select(c => c._Player).SingleOrDefault(p => p.LocalPlayer == i);
-	}
-
-	public static void PlayFromMenu()
-	{
-		Harness.Press(KeyCode.Return);
-		for (int i = 0; i < 600 && MainNetwork.MyPlayerScript == null; i++)
-			Harness.Frames(1);
-		Harness.Frames(60);
 	}
 
 	/// <summary>Starts the program again on the same data folder (save file and PlayerPrefs), up to the main menu.</summary>

@@ -14,10 +14,7 @@ public class StartTests
 		Assert.Equal(0, ES3.Load<int>("Progress", 5, MainNetwork._ES3Settings));
 		Assert.NotEqual("", PlayerPrefs.GetString("UserID", ""));
 
-		Harness.Press(KeyCode.Return);
-		for (int i = 0; i < 600 && MainNetwork.MyPlayerScript == null; i++)
-			Harness.Frames(1);
-		Harness.Frames(60);
+		Play.FromMenu();
 		Assert.Equal("Off", PhotonNetwork.room.Name);
 		Assert.Equal(0, (int)Play.Room("LevelIndex"));
 		Assert.Equal("Hub", LevelMaster._LevelSettings.Event);
