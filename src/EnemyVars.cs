@@ -110,7 +110,8 @@ public class EnemyVars : MonoBehaviour
 		}
 	}
 
-	public void DealDamage(float _Dmg) {
+	/// <summary>_PlayerID: the view id of the player whose damage this is, -1 when none is known.</summary>
+	public void DealDamage(float _Dmg, int _PlayerID = -1) {
 		if(HP <= 0f) {
 			return;
 		}
