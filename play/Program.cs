@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Starts the game: loads the boot scene, then runs frames of 1/60 s of game time as the commands on standard
-/// input ask: press KEY, hold KEY N, wait N, screen, quit.
+/// input ask: press KEY, hold KEY N, wait N, axis NAME VALUE, screen, quit. KEY may name several keys held at once,
+/// joined by '+' (Q+LeftArrow).
 /// </summary>
 public static class Program
 {
@@ -24,16 +25,19 @@ public static class Program
 			switch (words[0])
 			{
 				case "press":
-					EngineHost.Press(Key(words[1]));
+					Keys(words[1], 1);
 					EngineHost.Frame();
 					break;
 				case "hold":
 					int count = words.Length > 2 ? int.Parse(words[2]) : 1;
-					EngineHost.Hold(Key(words[1]), count);
+					Keys(words[1], count);
 					Frames(count);
 					break;
 				case "wait":
 					Frames(words.Length > 1 ? int.Parse(words[1]) : 1);
+					break;
+				case "axis":
+					EngineHost.SetAxis(words[1], float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture));
 					break;
 				case "screen":
 					Console.WriteLine("--- screen at " + Time.time.ToString("0.00") + " s");
@@ -45,7 +49,7 @@ public static class Program
 					EngineHost.Quit();
 					return 0;
 				default:
-					Console.WriteLine("unknown command: " + words[0] + " (press KEY, hold KEY N, wait N, screen, quit)");
+					Console.WriteLine("unknown command: " + words[0] + " (press KEY, hold KEY N, wait N, axis NAME VALUE, screen, quit)");
 					break;
 			}
 		}
@@ -59,8 +63,9 @@ public static class Program
 			EngineHost.Frame();
 	}
 
-	static KeyCode Key(string name)
+	static void Keys(string names, int frames)
 	{
-		return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+		foreach (string name in names.Split('+'))
+			EngineHost.Hold((KeyCode)Enum.Parse(typeof(KeyCode), name, true), frames);
 	}
 }

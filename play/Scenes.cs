@@ -38,6 +38,7 @@ public static class Scenes
 		camera.AddComponent<Camera>();
 		Add(camera, "Cam");
 		Add(camera, "IngameGui");
+		Add(camera, "LevelHeadline");
 		Set(main, "MainCamera_Transform", camera.transform);
 		Set(main, "whitePixel", new Texture2D(1, 1) { name = "whitePixel" });
 		Add(new GameObject("Discord"), "DiscordController");

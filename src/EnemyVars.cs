@@ -80,6 +80,10 @@ public class EnemyVars : MonoBehaviour
 			}
 		}
 		LevelMaster.LevelObjects.Add(gameObject);
+		// The HP label of an enemy that adds its EnemyVars at run time (Snake) gets it here.
+		foreach(EnemyHP label in GetComponentsInChildren<EnemyHP>()) {
+			label._EnemyVars = this;
+		}
 	}
 
 	void Start() {

@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The in-game overlay: the local player's stats panel, the chat while it fades, the world timer
-/// and the game over line. Also keeps the rooms visited and those whose secret is taken.
+/// The in-game overlay: the frame rate (while ShowFps), the local player's stats panel, the chat
+/// while it fades, the world timer and the game over line. Also keeps the rooms visited and those
+/// whose secret is taken.
 /// </summary>
 public class IngameGui : MonoBehaviour
 {
@@ -34,6 +35,9 @@ public class IngameGui : MonoBehaviour
 	}
 
 	void OnGUI() {
+		if(ShowFps) {
+			GUI.Label(new Rect(Screen.width - 100f, 0f, 100f, 30f), "FPS: " + Mathf.RoundToInt(1f / Time.unscaledDeltaTime));
+		}
 		if(LevelMaster.Level_ID == -1) {
 			return;
 		}

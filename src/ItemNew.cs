@@ -102,7 +102,8 @@ public class ItemNew : MonoBehaviour
 		{
 			return false;
 		}
-		if(TwitchVote && Twitch.ItemVote)
+		// An item put out for a vote is never taken: the vote's winner comes back as a plain item.
+		if(TwitchVote)
 		{
 			return false;
 		}

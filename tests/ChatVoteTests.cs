@@ -179,7 +179,7 @@ public class ChatVoteTests
 	}
 
 	[Fact]
-	public void AChestPutsThreeItemsToTheVoteAndTheMostVotedStaysAsAPlainItem()
+	public void AChestPutsThreeItemsToTheVoteAndTheMostVotedStaysAsAPlainItemWhileNoOtherIsTaken()
 	{
 		using ChatServer server = ChatServer.Boot();
 		server.Accept();
@@ -205,12 +205,16 @@ public class ChatVoteTests
 		Assert.Contains((string)ItemList.Items[second.ItemID]["Name"], screen);
 		Assert.Contains((string)ItemList.Items[second.ItemID]["Description"], screen);
 
+		// The player waits by a losing item, which it may take neither during the vote nor in the frame it ends.
+		int loser = Twitch.ItemVote_GameObjectList[0].GetComponent<ItemNew>().ItemID;
+		player.GetComponent<PhotonView>().RPC("DoTeleportTo", PhotonTargets.All, Twitch.ItemVote_GameObjectList[0].transform.position);
 		Harness.Frames(20 * 60);
 		Assert.False(Twitch.ItemVote);
 		ItemNew[] items = UnityEngine.Object.FindObjectsOfType<ItemNew>();
 		Assert.Single(items);
 		Assert.Equal(second.ItemID, items[0].ItemID);
 		Assert.False(items[0].TwitchVote);
+		Assert.DoesNotContain((short)loser, (short[])Play.Mine("ItemList"));
 	}
 
 	[Fact]

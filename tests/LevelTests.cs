@@ -97,8 +97,8 @@ public class LevelTests
 		Harness.Frames(5);
 		LevelSettings lava = Lv.Enter("Room_Lava");
 		Harness.Frames(5);
-		// Wave 1 (snake at x 5, spitter at x 20) would appear within 15 of a player at x 12.
-		MainNetwork.MyPlayerPhotonView.RPC("DoTeleportTo", PhotonTargets.All, new Vector3(12f, 1f, lava.Zpos));
+		// Wave 1 (snake at x 30, spitter at x 28) would appear within 15 of a player at x 25.
+		MainNetwork.MyPlayerPhotonView.RPC("DoTeleportTo", PhotonTargets.All, new Vector3(25f, 1f, lava.Zpos));
 		Harness.Frames(5);
 		Lv.KillAll(lava);
 		Harness.Frames(3);
@@ -205,7 +205,7 @@ public class LevelTests
 		MultCoins coins = Object.FindObjectsOfType<MultCoins>().Single();
 		Assert.Equal(player.GetComponent<PhotonView>().viewID, coins.OnlyForPlayerID);
 		Assert.InRange(coins.CoinCount, 2, 7);
-		Assert.Equal(new Vector2(20f, lava.Zpos), new Vector2(coins.transform.position.x, coins.transform.position.z));
+		Assert.Equal(new Vector2(30f, lava.Zpos), new Vector2(coins.transform.position.x, coins.transform.position.z));
 	}
 
 	[Fact]

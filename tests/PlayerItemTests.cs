@@ -59,6 +59,10 @@ public class PlayerItemTests
 		Harness.Frames(65);
 		Assert.Equal(2, p.ActiveItemCooldown);
 		Assert.True(p._PlayerItems.ActiveItemReady.activeSelf);
+		Harness.Frames(15);
+		Assert.Equal(Vector3.one, p._PlayerItems.ActiveItemReady.transform.localScale);
+		Harness.Frames(120);
+		Assert.False(p._PlayerItems.ActiveItemReady.activeSelf);
 	}
 
 	[Fact]
@@ -132,13 +136,19 @@ public class PlayerItemTests
 	}
 
 	[Fact]
-	public void ShowStatsKeyFillsThePopup()
+	public void ShowStatsKeyFillsThePopupWhichGoesAfter3Seconds()
 	{
 		Player p = Play.StartInHub();
 		P4.Items("Malbyte", "DamageUp");
 		Harness.Press(KeyCode.Tab);
 		Assert.True(p._PlayerItems.ShowStats.activeSelf);
 		Assert.Equal("Player Name: P1\nItems: 1\nCoins: 0\nBombs: 1\nHealth: ®®®®®®\n\n", p._PlayerItems.ShowStats.GetComponent<TextMesh>().text);
+		Harness.Frames(170);
+		Assert.Contains("Player Name: P1", Harness.Screen());
+		Harness.Frames(15);
+		Assert.DoesNotContain("Player Name: P1", Harness.Screen());
+		Harness.Press(KeyCode.Tab);
+		Assert.Contains("Player Name: P1", Harness.Screen());
 	}
 
 	[Fact]

@@ -27,6 +27,7 @@ public class SessionTests
 		Assert.Equal(1, QualitySettings.GetQualityLevel());
 		Assert.Equal(60, Application.targetFrameRate);
 		Assert.True(IngameGui.ShowFps && MainNetwork.ExtraPlayerOutline);
+		Assert.Contains("FPS: 60", Harness.Screen());
 		Assert.False(GameObject.Find("MainCamera").GetComponent<Camera>().allowMSAA);
 		float db;
 		MainNetwork._AudioMixer.GetFloat("Master", out db);
