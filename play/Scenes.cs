@@ -33,6 +33,7 @@ public static class Scenes
 		Add(new GameObject("MainMenu"), "MainMenu");
 		new GameObject("MouseCursor");
 		Add(new GameObject("ChallengesManager"), "ChallengesManager");
+		Add(new GameObject("UnlockManager"), "UnlockManager");
 		new GameObject("Audio_ButtonClick").AddComponent<AudioSource>();
 		GameObject camera = new GameObject("MainCamera");
 		camera.AddComponent<Camera>();

@@ -1,13 +1,18 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
 
 /// <summary>
 /// Builds the level the room's properties name: the hub (with the tutorial room beside it) at
 /// LevelIndex 0, and from LevelIndex 1 on a run of rooms from Resources "Levels", shuffled with the
 /// room's Level as seed and ended by the boss room. Room k stands at z = 100·k and is found in
 /// _LevelSettings_Hash under that z. Spawns the local player 0 once and moves the local players to
-/// the start of each new level.
+/// the start of each new level. Saves a run level for the menu's Continue once player 0 stands in it,
+/// and unlocks the next zone when the boss room of a level not beaten before is cleared.
 /// </summary>
 public class LevelMaster : MonoBehaviour
 {
@@ -26,6 +31,8 @@ public class LevelMaster : MonoBehaviour
 	/// start has run first.
 	/// </summary>
 	int MovePlayersDelay;
+	/// <summary>The boss room of the run level, until it is cleared.</summary>
+	LevelSettings BossRoom;
 
 	void Awake() {
 		_Transform = transform;
@@ -38,6 +45,14 @@ public class LevelMaster : MonoBehaviour
 				MovePlayers();
 			}
 		}
+		if(BossRoom != null && BossRoom.EnemyWave >= BossRoom.EnemyList.Count && BossRoom.EnemyCount <= 0) {
+			BossRoom = null;
+			// The room's UnlockedMaxWorld follows at the next level, so this boss gives no reward.
+			if(PhotonNetwork.isMasterClient && LevelIndex < 6 && LevelIndex >= (int)PhotonNetwork.room.CustomProperties["UnlockedMaxWorld"]) {
+				ES3.Save<int>("Progress", LevelIndex, MainNetwork._ES3Settings);
+				PlayerPrefs.SetInt("RecentlyUnlockedZone", LevelIndex + 1);
+			}
+		}
 	}
 
 	void OnPhotonCustomRoomPropertiesChanged() {
@@ -47,6 +62,10 @@ public class LevelMaster : MonoBehaviour
 		}
 		int level = (int)props["Level"];
 		if(level == -1) {
+			// A reset while every player is dead is the restart after a game over: a new game.
+			if(MainNetwork.AllPlayersDead) {
+				MainNetwork.ResetGameOverStats();
+			}
 			// No level: the next GenerateLevel starts at the hub again.
 			if(Level_ID != -1) {
 				ClearLevel();
@@ -76,9 +95,10 @@ public class LevelMaster : MonoBehaviour
 		Snake.SavedTravelPoints = null;
 
 		// Hub_Dev reads the unlocked zone when the hub's objects start.
-		if(!props.ContainsKey("UnlockedMaxWorld") && PhotonNetwork.isMasterClient) {
+		int unlockedMaxWorld = ES3.Load<int>("Progress", 0, MainNetwork._ES3Settings) + 1;
+		if(!Equals(props["UnlockedMaxWorld"], unlockedMaxWorld) && PhotonNetwork.isMasterClient) {
 			ExitGames.Client.Photon.Hashtable unlocked = new ExitGames.Client.Photon.Hashtable();
-			unlocked.Add("UnlockedMaxWorld", ES3.Load<int>("Progress", 0, MainNetwork._ES3Settings) + 1);
+			unlocked.Add("UnlockedMaxWorld", unlockedMaxWorld);
 			PhotonNetwork.room.SetCustomProperties(unlocked);
 		}
 
@@ -118,6 +138,7 @@ public class LevelMaster : MonoBehaviour
 		for(int k = 0; k < rooms.Count; k++) {
 			BuildRoom(rooms[k], k);
 		}
+		BossRoom = index == 0 ? null : (LevelSettings)_LevelSettings_Hash[100 * (rooms.Count - 1)];
 
 		if(MainNetwork.MyPlayer == null) {
 			Vector3 start = ((LevelSettings)_LevelSettings_Hash[0]).StartPoint.position;
@@ -252,5 +273,44 @@ public class LevelMaster : MonoBehaviour
 			}
 		}
 		IsCurrentlyLoadingLevel = false;
+		if(LevelIndex >= 1 && PhotonNetwork.isMasterClient) {
+			SaveRun();
+		}
+	}
+
+	/// <summary>
+	/// Saves the run for the menu's Continue (MainNetwork.GenerateLevel reads it back): the room's
+	/// level and modes, player 0's health, coins, bombs and items and the time played since StartTime.
+	/// </summary>
+	void SaveRun() {
+		ExitGames.Client.Photon.Hashtable props = PhotonNetwork.room.CustomProperties;
+		string vid = MainNetwork.MyPlayerPhotonView.viewID.ToString();
+		ES3Settings settings = MainNetwork._ES3Settings;
+		ES3.Save<int>("Continue_LevelIndex", LevelIndex, settings);
+		ES3.Save<int>("Continue_Level", Level_ID, settings);
+		ES3.Save<int>("Continue_Seed", (int)props["Seed"], settings);
+		ES3.Save<int>("Continue_WinStreak", WinStreak, settings);
+		ES3.Save<bool>("Continue_RandomEnemies2", props.ContainsKey("RandomEnemies"), settings);
+		ES3.Save<bool>("Continue_GlitchesOnly2", props.ContainsKey("GlitchesOnly"), settings);
+		ES3.Save<bool>("Continue_YourFavoriteEnemy2", props.ContainsKey("YourFavoriteEnemy"), settings);
+		ES3.Save<short[]>("Continue_ItemList", (short[])props[vid + "ItemList"], settings);
+		for(int n = 1; n <= 3; n++) {
+			ES3.Save<int>("Continue_CorruptData_" + n, props.ContainsKey("CorruptData_" + n) ? (int)props["CorruptData_" + n] : -1, settings);
+		}
+		foreach(string stat in new string[] { "Health", "HealthMax", "Coins", "Bombs" }) {
+			ES3.Save<int>("Continue_" + stat, (int)props[vid + stat], settings);
+		}
+		// No corrupt pickup is carried from one level to the next.
+		ES3.Save<string[]>("Continue_CorruptPickupList", new string[0], settings);
+		DateTime start;
+		if(!DateTime.TryParseExact(PlayerPrefs.GetString("StartTime"), "yyyy,M,d,H,m,s", CultureInfo.InvariantCulture, DateTimeStyles.None, out start)) {
+			start = DateTime.Now;
+		}
+		TimeSpan played = DateTime.Now - start;
+		ES3.Save<int>("Continue_TimeInterval_Days", played.Days, settings);
+		ES3.Save<int>("Continue_TimeInterval_Hours", played.Hours, settings);
+		ES3.Save<int>("Continue_TimeInterval_Minutes", played.Minutes, settings);
+		ES3.Save<int>("Continue_TimeInterval_Seconds", played.Seconds, settings);
+		ES3.Save<int>("Continue2", 1, settings);
 	}
 }

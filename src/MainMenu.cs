@@ -93,6 +93,9 @@ public class MainMenu : MonoBehaviour
 		if(entry == "Continue") {
 			MainNetwork.DoContinue = true;
 		}
+		if(entry == "Play") {
+			MainNetwork.ResetGameOverStats();
+		}
 		if(entry == "Play" || entry == "Continue") {
 			PhotonNetwork.offlineMode = true;
 			CloseWhenLevelRuns = true;

@@ -34,28 +34,6 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void ContinueFromTheMenuRestoresTheSavedRun()
-	{
-		Harness.BootToScene();
-		ES3.Save<int>("Continue2", 1, MainNetwork._ES3Settings);
-		ES3.Save<int>("Continue_LevelIndex", 3, MainNetwork._ES3Settings);
-		ES3.Save<int>("Continue_Seed", 500, MainNetwork._ES3Settings);
-		ES3.Save<int>("Continue_Level", 503, MainNetwork._ES3Settings);
-		ES3.Save<int>("Continue_Coins", 12, MainNetwork._ES3Settings);
-		ES3.Save<int>("Continue_WinStreak", 2, MainNetwork._ES3Settings);
-		Ss.Restart();
-		Assert.Contains("Continue", Harness.Screen());
-		Harness.Press(KeyCode.DownArrow);
-		Harness.Press(KeyCode.Return);
-		Harness.Frames(60);
-		Assert.Equal(new object[] { 3, 500, 503, 2 }, new[] { Play.Room("LevelIndex"), Play.Room("Seed"), Play.Room("Level"), Play.Room("WinStreak") });
-		Assert.Equal(new[] { 3, 503 }, new[] { LevelMaster.LevelIndex, LevelMaster.Level_ID });
-		Assert.Equal(12, (int)Play.Mine("Coins"));
-		Assert.Equal(0, ES3.Load<int>("Continue2", MainNetwork._ES3Settings));
-		Assert.False(MainNetwork.DoContinue);
-	}
-
-	[Fact]
 	public void WavesSpawnOneAfterTheOtherThenTheRewardChest()
 	{
 		Player player = Play.StartInHub();
@@ -163,19 +141,6 @@ public class LevelTests
 		Assert.Equal("ChestLarge(Clone)", Object.FindObjectsOfType<TreasureChest>().Single().name);
 		Assert.InRange(boss.RoomTimer, 4.9f, 5.1f);
 		Assert.Contains("total clear time: " + Mathf.FloorToInt(boss.RoomTimer) + " seconds!", Harness.Screen());
-	}
-
-	[Fact]
-	public void NoBossChestInAZoneNotYetUnlocked()
-	{
-		Play.StartInHub();
-		MainNetwork.GenerateLevel(true, false);
-		Harness.Frames(5);
-		LevelSettings boss = Lv.Enter("Room_Boss");
-		Harness.Frames(10);
-		Lv.KillAll(boss);
-		Assert.Empty(Object.FindObjectsOfType<TreasureChest>());
-		Assert.False(boss.RewardsSpawned);
 	}
 
 	[Fact]

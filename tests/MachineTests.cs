@@ -59,10 +59,11 @@ public class MachineTests
 	}
 
 	[Fact]
-	public void SlotMachineTakesTwentyCoinsAndUnlocksASkin()
+	public void SlotMachineTakesTwentyCoinsAndUnlocksASkinUntilAllAreUnlocked()
 	{
 		Player p = ChestSteps.EnterRun("Room_SlotMachine");
 		SlotMachine m = Object.FindObjectOfType<SlotMachine>();
+		ES3.Save<List<string>>("UnlockedSkins", new List<string> { "Default", "Dots", "Glitch 2" }, MainNetwork._ES3Settings);
 		ChestSteps.Set(p, "Coins", 25);
 		ChestSteps.WalkTo(p, m.transform.position.x - 3f);
 		Assert.Contains("<color=#ACACACFF><size=34>Coins x20", Harness.Screen());
@@ -72,11 +73,19 @@ public class MachineTests
 		Assert.True(m._Animation.IsPlaying("shaking"));
 		Assert.Empty(UnlockManager.NewUnlocks);
 		Harness.Frames(120);
-		Assert.Equal("UnlockRandomSkin", (string)UnlockManager.NewUnlocks.Single().Single());
+		Assert.Contains("New skin unlocked: Stripes!", Harness.Screen());
+		Assert.Equal(new List<string> { "Default", "Dots", "Glitch 2", "Stripes" }, ES3.Load<List<string>>("UnlockedSkins", MainNetwork._ES3Settings));
+		Assert.Empty(UnlockManager.NewUnlocks);
+		ChestSteps.Set(p, "Coins", 40);
+		Harness.Frames(120);
+		Harness.Press(KeyCode.Return);
+		Harness.Frames(5);
+		Assert.Contains("It's not working!", Harness.Screen());
+		Assert.Equal(40, (int)Play.Mine("Coins"));
 	}
 
 	[Fact]
-	public void SlotMachineRefusesWithoutCoinsOrWhenEverySkinIsUnlocked()
+	public void SlotMachineRefusesWithoutCoins()
 	{
 		Player p = ChestSteps.EnterRun("Room_SlotMachine");
 		SlotMachine m = Object.FindObjectOfType<SlotMachine>();
@@ -86,15 +95,6 @@ public class MachineTests
 		Harness.Press(KeyCode.Return);
 		Harness.Frames(5);
 		Assert.Contains("Not enough Coins!", Harness.Screen());
-
-		ChestSteps.Set(p, "Coins", 40);
-		ES3.Save<List<string>>("UnlockedSkins", new List<string> { "Default", "Dots", "Glitch 2", "Stripes" }, MainNetwork._ES3Settings);
-		Harness.Frames(120);
-		Harness.Press(KeyCode.Return);
-		Harness.Frames(5);
-		Assert.Contains("It's not working!", Harness.Screen());
-		Assert.Equal(40, (int)Play.Mine("Coins"));
-		Assert.Empty(UnlockManager.NewUnlocks);
 	}
 
 	[Fact]
@@ -107,11 +107,12 @@ public class MachineTests
 		int uses = 0;
 		for (; uses < 10 && !m.Broken.gameObject.activeSelf; uses++)
 		{
+			ES3.Save<List<string>>("UnlockedSkins", new List<string> { "Default" }, MainNetwork._ES3Settings);
 			Harness.Press(KeyCode.Return);
 			Harness.Frames(240);
 		}
 		Assert.InRange(uses, 2, 9);
-		Assert.Equal(uses - 1, UnlockManager.NewUnlocks.Count);
+		Assert.Single(ES3.Load<List<string>>("UnlockedSkins", MainNetwork._ES3Settings));
 		Bomb bomb = Object.FindObjectOfType<Bomb>();
 		Assert.Equal(m.ExplodePoint.bounds.center, bomb.transform.position);
 		Assert.True(bomb.isMine);
