@@ -36,6 +36,7 @@ public class ClusterBomb : MonoBehaviour
 			_Explosion.Size = Size;
 			_Explosion.Dmg = Damage;
 			_Explosion.isMine = isMine;
+			_Explosion.PlayerID = PlayerID;
 			if(PhotonView.Find(PlayerID) != null)
 			{
 				_Explosion._Color = PhotonView.Find(PlayerID).GetComponent<Player>()._Color;

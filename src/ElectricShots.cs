@@ -7,6 +7,7 @@ public class ElectricShots : MonoBehaviour
 {
 	public int EnemyID;
 	public bool isMine;
+	public int PlayerID = -1;
 	public float HSV;
 
 	public Renderer _Renderer;
@@ -37,7 +38,7 @@ public class ElectricShots : MonoBehaviour
 		{
 			if(isMine)
 			{
-				_EnemyVars.DealDamage(1f);
+				_EnemyVars.DealDamage(1f, PlayerID);
 			}
 			_EnemyVars.DoHitEffect();
 			Destroy(gameObject);

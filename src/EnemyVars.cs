@@ -35,6 +35,13 @@ public class EnemyVars : MonoBehaviour
 	float SpawnDelay;
 	float HitFlash;
 
+	// The chance that a kill sets off a "sometimes" kill item (KillsHeal, ExtraHearts, ExtraBombs, Drone_101).
+	const float KillItemChance = 0.2f;
+	// Seconds the Furious stacks last after the last kill.
+	const float FuriousTime = 3f;
+	// How far DarkMissiles look for other enemies to home in on.
+	const float DarkMissilesRange = 30f;
+
 	void Awake() {
 		_PhotonView = GetComponent<PhotonView>();
 		if(_Renderer == null || _Renderer.Length == 0) {
@@ -117,9 +124,72 @@ public class EnemyVars : MonoBehaviour
 		}
 		HP -= _Dmg;
 		LocalGuessedHP = HP;
+		PhotonView _Killer = PhotonView.Find(_PlayerID);
+		if(HP <= 0f && _Killer != null && _Killer.isMine) {
+			KilledBy(_Killer.GetComponent<Player>());
+		}
 		if(HP <= 0f && _PhotonView.isMine) {
 			MainNetwork.GameOverStats("EnemiesDefeated", 1);
 			PhotonNetwork.Destroy(gameObject);
+		}
+	}
+
+	/// <summary>
+	/// What the killer's items do on a kill, on the killer's own copy: KillsHeal, ExtraHearts and
+	/// ExtraBombs sometimes add a heart or a bomb, Drone_101 (or DroneUpgrade) sometimes drops a
+	/// drone, ExplodeOnKill and DarkMissiles always go off, Furious stacks up for a while.
+	/// </summary>
+	void KilledBy(Player _Player) {
+		PlayerStats _Stats = _Player._PlayerStats;
+		PhotonView _View = _Player._PhotonView;
+		string _ID = _View.viewID.ToString();
+		Vector3 _Pos = HitBox_List.Count > 0 ? HitBox_List[0].position : transform.position;
+		ExitGames.Client.Photon.Hashtable _Room = PhotonNetwork.room.CustomProperties;
+		int _Health = (int)_Room[_ID + "Health"];
+		int _Bombs = (int)_Room[_ID + "Bombs"];
+		if(_Health > 0) {
+			if(_Stats.KillsHeal && Random.value <= KillItemChance && _Health < (int)_Room[_ID + "HealthMax"]) {
+				_Health++;
+				_View.RPC("DoKillsHeal", PhotonTargets.All, _Pos);
+			}
+			if(_Stats.ExtraHearts && Random.value <= KillItemChance && _Health < (int)_Room[_ID + "HealthMax"]) {
+				_Health++;
+				_View.RPC("DoExtraHearts", PhotonTargets.All, _Pos);
+			}
+			if(_Stats.ExtraBombs && Random.value <= KillItemChance) {
+				_Bombs++;
+				_View.RPC("DoExtraBombs", PhotonTargets.All, _Pos);
+			}
+			if(_Health != (int)_Room[_ID + "Health"] || _Bombs != (int)_Room[_ID + "Bombs"]) {
+				ExitGames.Client.Photon.Hashtable _Changes = new ExitGames.Client.Photon.Hashtable();
+				_Changes.Add(_ID + "Health", _Health);
+				_Changes.Add(_ID + "Bombs", _Bombs);
+				PhotonNetwork.room.SetCustomProperties(_Changes);
+			}
+		}
+		if((_Stats.Drone_101 || _Stats.DroneUpgrade) && Random.value <= KillItemChance) {
+			_View.RPC("DoDrone_101", PhotonTargets.All, _Pos);
+		}
+		if(_Stats.ExplodeOnKill) {
+			MainNetwork._PhotonView.RPC("ExplodeOnKill", PhotonTargets.All, _Pos, _Player._HSV_Value, _View.viewID);
+		}
+		short[] _Items = _Room[_ID + "ItemList"] as short[];
+		if(_Items != null && System.Array.IndexOf(_Items, (short)ItemList.ItemNameToID("DarkMissiles")) >= 0) {
+			// Up to three other enemies nearby for the missiles to home in on, -1 for none.
+			int[] _Enemies = new int[] { -1, -1, -1 };
+			int _Count = 0;
+			foreach(Collider _HitBox in Physics.OverlapSphere(_Pos, DarkMissilesRange, LayerMask.GetMask("EnemyHitBox"))) {
+				PhotonView _Enemy = _HitBox.GetComponent<HitBox>().Enemy.GetComponent<PhotonView>();
+				if(_Count < _Enemies.Length && _Enemy != _PhotonView && System.Array.IndexOf(_Enemies, _Enemy.viewID) < 0) {
+					_Enemies[_Count++] = _Enemy.viewID;
+				}
+			}
+			MainNetwork._PhotonView.RPC("DoDarkMissiles", PhotonTargets.All, _Pos, _Enemies, Random.Range(0, 99999));
+		}
+		if(_Stats.Furious) {
+			_Player.FuriousStacks++;
+			_Player.FuriousTimer = FuriousTime;
+			_Stats.SetStats(false);
 		}
 	}
 

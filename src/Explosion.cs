@@ -2,7 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// An explosion: the owner's copy hurts every enemy within Size once; it goes after a second.
+/// An explosion: the owner's copy hurts every enemy within Size once, as the damage of the player
+/// PlayerID (-1: none known); it goes after a second.
 /// </summary>
 public class Explosion : MonoBehaviour
 {
@@ -12,6 +13,7 @@ public class Explosion : MonoBehaviour
 	public Color _Color = Color.white;
 	public bool PlaySound = true;
 	public bool isMine;
+	public int PlayerID = -1;
 	public GameObject DmgRange;
 
 	public Renderer _Renderer;
@@ -42,7 +44,7 @@ public class Explosion : MonoBehaviour
 				if(_EnemyVars != null && !_EnemiesHit.Contains(_EnemyVars))
 				{
 					_EnemiesHit.Add(_EnemyVars);
-					_EnemyVars.DealDamage(Dmg);
+					_EnemyVars.DealDamage(Dmg, PlayerID);
 				}
 			}
 		}

@@ -1399,6 +1399,7 @@ public class MainNetwork : MonoBehaviour
         component.Dmg = dmg;
         component.PlaySound = playSound;
         component.AudioPitch = audioPitch;
+        component.PlayerID = PlayerID;
         if (PhotonView.Find(PlayerID) != null)
         {
             component.isMine = PhotonView.Find(PlayerID).isMine;
@@ -1726,6 +1727,7 @@ public class MainNetwork : MonoBehaviour
             ElectricShots component = gameObject.GetComponent<ElectricShots>();
             component.EnemyID = EnemyID;
             component.isMine = PhotonView.Find(PlayerID).isMine;
+            component.PlayerID = PlayerID;
             component.HSV = hsv;
         }
     }
@@ -1737,6 +1739,7 @@ public class MainNetwork : MonoBehaviour
         PoisonShots component = gameObject.GetComponent<PoisonShots>();
         component.Dir = dir;
         component.isMine = PhotonView.Find(PlayerID).isMine;
+        component.PlayerID = PlayerID;
     }
 
     [PunRPC]

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A stack of coins lying in the level. A local player who touches it gets its coins into the room's
-/// "<viewID>Coins"; the player who dropped it must wait a short while.
+/// "<viewID>Coins"; the player who dropped it must wait a short while. With ToughCoins a pickup adds
+/// a stack of bigger, stronger shots for a while.
 /// </summary>
 public class MultCoins : MonoBehaviour
 {
@@ -14,6 +15,9 @@ public class MultCoins : MonoBehaviour
 	private PhotonView _PhotonView;
 	private Transform _Transform;
 	private float DropTimer;
+
+	// Seconds the ToughCoins stacks last after the last pickup.
+	const float ToughCoinsTime = 3f;
 
 	void Awake()
 	{
@@ -77,6 +81,13 @@ public class MultCoins : MonoBehaviour
 				PhotonNetwork.room.SetCustomProperties(_Hashtable);
 
 				MainNetwork.GameOverStats("CoinsCollected", CoinCount);
+
+				if(_Comp._Player._PlayerStats.ToughCoins)
+				{
+					_Comp._Player.ToughCoinsStacks++;
+					_Comp._Player.ToughCoinsTimer = ToughCoinsTime;
+					_Comp._Player._PlayerStats.SetStats(false);
+				}
 
 				PhotonNetwork.Destroy(gameObject);
 				break;

@@ -11,6 +11,7 @@ public class PoisonShots : MonoBehaviour
     public ParticleSystem Particles;
     public ParticleSystem Particles2;
     public bool isMine = false;
+    public int PlayerID = -1;
     private float Timer;
     private float LifeTimer;
     public Vector3 Dir = Vector3.zero;
@@ -62,7 +63,7 @@ public class PoisonShots : MonoBehaviour
                 // so it is applied once.
                 if (isMine)
                 {
-                    _EnemyVars.DealDamage(0.8f);
+                    _EnemyVars.DealDamage(0.8f, PlayerID);
                 }
             }
         }

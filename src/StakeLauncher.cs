@@ -10,6 +10,7 @@ public class StakeLauncher : MonoBehaviour {
 	
 	public Transform _Parent;
 	public bool isMine;
+	public int PlayerID = -1;
 	
 	public EnemyVars _EnemyVars;
 	
@@ -46,7 +47,7 @@ public class StakeLauncher : MonoBehaviour {
 			// Only the owner deals damage, at half the Damage value; every client shows the hit
 			// effect and plays the sound.
 			if(isMine) {
-				_EnemyVars.DealDamage(Damage * 0.5f);
+				_EnemyVars.DealDamage(Damage * 0.5f, PlayerID);
 			}
 			_EnemyVars.DoHitEffect();
 			
