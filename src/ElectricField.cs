@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The electric field around a player; ScaleRef's scale gives its reach.
+/// The electric field around a player; ScaleRef's scale gives its reach. Player.Update sets Size (the
+/// radius, growing with stacks) and Alpha; the field takes them on as its scale and its colour's alpha.
 /// </summary>
 public class ElectricField : MonoBehaviour
 {
@@ -13,5 +14,13 @@ public class ElectricField : MonoBehaviour
 	public Material _Material
 	{
 		get { return GetComponent<Renderer>().material; }
+	}
+
+	void Update()
+	{
+		transform.localScale = Vector3.one * Size * 2f;
+		Color _Tint = _Material.color;
+		_Tint.a = Alpha;
+		_Material.color = _Tint;
 	}
 }

@@ -131,6 +131,25 @@ namespace MyFunctions
 		}
 
 		/// <summary>
+		/// Hits each enemy with a hitbox within _Range of _Pos once: every copy shows the hit, the owner's
+		/// copy (_isMine) deals _Dmg as player _PlayerID's damage.
+		/// </summary>
+		public static void HitEnemiesInRange(Vector3 _Pos, float _Range, float _Dmg, bool _isMine, int _PlayerID)
+		{
+			HashSet<Transform> _EnemiesHit = new HashSet<Transform>();
+			foreach (Collider _Collider in Physics.OverlapSphere(_Pos, _Range, LayerMask.GetMask("EnemyHitBox")))
+			{
+				Transform _Enemy = _Collider.GetComponent<HitBox>().Enemy;
+				if (!_EnemiesHit.Add(_Enemy))
+					continue;
+				EnemyVars _EnemyVars = _Enemy.GetComponent<EnemyVars>();
+				if (_isMine)
+					_EnemyVars.DealDamage(_Dmg, _PlayerID);
+				_EnemyVars.DoHitEffect();
+			}
+		}
+
+		/// <summary>
 		/// 0..1, repeating, from the shared network time, so every client gets the same value.
 		/// </summary>
 		public static float NetworkTime01(float _Speed)

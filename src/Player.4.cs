@@ -160,6 +160,7 @@ public partial class Player : MonoBehaviour
 		Obj_Script.isMine = _PhotonView.isMine;
 		Obj_Script._Color = Color.HSVToRGB(Mathf.Repeat(_HSV_Value + 0.2f, 1f), 1f, 1f);
 		Obj_Script.DroneUpgrade = _PlayerStats.DroneUpgrade;
+		Obj_Script._PlayerScript = this;
 	}
 
 	[PunRPC]

@@ -1170,6 +1170,7 @@ public partial class Player : MonoBehaviour {
 				main.startColor = new ParticleSystem.MinMaxGradient(Color.HSVToRGB(num5, 1f, 1f), Color.HSVToRGB(Mathf.Repeat(num5 + 0.1f, 1f), 1f, 1f));
 				gameObject2.GetComponent<FireFeet>()._ParticleSystem.Play();
 				gameObject2.GetComponent<FireFeet>().Dmg = 1f + 1f * (Mathf.Clamp(_PlayerStats.AbilitiesCount["FireFeet"] - 1, 0, 5));
+				gameObject2.GetComponent<FireFeet>().PlayerID = _PhotonView.viewID;
 			}
 		}
 		if (_PlayerStats.Drone_001) {
