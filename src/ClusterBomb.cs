@@ -17,6 +17,14 @@ public class ClusterBomb : MonoBehaviour
 	private Vector3 Velocity;
 	private float LifeTimer = 3f;
 
+	/// <summary>The layers it explodes on.</summary>
+	protected virtual int HitMask { get { return 1; } }
+
+	protected virtual Color ExplosionColor(Player _Player)
+	{
+		return _Player._Color;
+	}
+
 	void Start()
 	{
 		_Transform = transform;
@@ -30,7 +38,7 @@ public class ClusterBomb : MonoBehaviour
 		_Transform.position += Velocity * Time.deltaTime;
 
 		LifeTimer -= Time.deltaTime;
-		if(LifeTimer <= 0f || Physics.Raycast(_LastPos, _Transform.position - _LastPos, Vector3.Distance(_LastPos, _Transform.position), 1))
+		if(LifeTimer <= 0f || Physics.Raycast(_LastPos, _Transform.position - _LastPos, Vector3.Distance(_LastPos, _Transform.position), HitMask))
 		{
 			Explosion _Explosion = ((GameObject)Instantiate(Resources.Load("Explosion"), _Transform.position, Quaternion.identity)).GetComponent<Explosion>();
 			_Explosion.Size = Size;
@@ -38,7 +46,7 @@ public class ClusterBomb : MonoBehaviour
 			_Explosion.isMine = isMine;
 			if(PhotonView.Find(PlayerID) != null)
 			{
-				_Explosion._Color = PhotonView.Find(PlayerID).GetComponent<Player>()._Color;
+				_Explosion._Color = ExplosionColor(PhotonView.Find(PlayerID).GetComponent<Player>());
 			}
 			Destroy(gameObject);
 		}

@@ -108,7 +108,8 @@ public class MachineTests
 		for (; uses < 10 && !m.Broken.gameObject.activeSelf; uses++)
 		{
 			Harness.Press(KeyCode.Return);
-			Harness.Frames(240);
+			// The break's bomb explodes after its fuse, so the frames stop at the break.
+			Combat.Until(() => m.Broken.gameObject.activeSelf, 240);
 		}
 		Assert.InRange(uses, 2, 9);
 		Assert.Equal(uses - 1, UnlockManager.NewUnlocks.Count);
