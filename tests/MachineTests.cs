@@ -109,7 +109,8 @@ public class MachineTests
 		{
 			ES3.Save<List<string>>("UnlockedSkins", new List<string> { "Default" }, MainNetwork._ES3Settings);
 			Harness.Press(KeyCode.Return);
-			Harness.Frames(240);
+			// The break's bomb explodes after its fuse, so the frames stop at the break.
+			Combat.Until(() => m.Broken.gameObject.activeSelf, 240);
 		}
 		Assert.InRange(uses, 2, 9);
 		Assert.Single(ES3.Load<List<string>>("UnlockedSkins", MainNetwork._ES3Settings));
