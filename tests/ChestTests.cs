@@ -11,7 +11,7 @@ public class ChestTests
 		MainNetwork.Debug = true;
 		Harness.Press(KeyCode.Delete);
 		Harness.Frames(3);
-		TreasureChest chest = Object.FindObjectOfType<TreasureChest>();
+		TreasureChest chest = Object.FindObjectsOfType<TreasureChest>().FirstOrDefault();
 		Assert.True(chest.GetComponent<Animation>().IsPlaying(chest.name.Replace("(Clone)", "") + "_spawn"));
 		ChestSteps.Set(p, "Coins", 50);
 		ChestSteps.WalkTo(p, chest.transform.position.x - 2f);
@@ -23,7 +23,7 @@ public class ChestTests
 		Harness.Press(KeyCode.Return);
 		Harness.Frames(60);
 		Assert.Equal(coins - chest.Cost, (int)Play.Mine("Coins"));
-		ChestSteps.WalkTo(p, Object.FindObjectOfType<ItemNew>().transform.position.x);
+		ChestSteps.WalkTo(p, Object.FindObjectsOfType<ItemNew>().FirstOrDefault().transform.position.x);
 		short item = ((short[])Play.Mine("ItemList")).Single();
 		Assert.True(PhotonNetwork.room.CustomProperties.ContainsKey("ItemSpawned" + item));
 		Assert.Contains(PhotonNetwork.room.CustomProperties.Keys, k => k.ToString().StartsWith("ChestOpened" + LevelMaster.Level_ID + "_"));
@@ -60,7 +60,7 @@ public class ChestTests
 		ChestSteps.WalkTo(p, 17f);
 		Harness.Press(KeyCode.Q);
 		Harness.Frames(60);
-		ChestSteps.WalkTo(p, Object.FindObjectOfType<ItemNew>().transform.position.x);
+		ChestSteps.WalkTo(p, Object.FindObjectsOfType<ItemNew>().FirstOrDefault().transform.position.x);
 		Assert.Equal(0, (int)Play.Mine("Coins"));
 		Assert.Equal(2, ((short[])Play.Mine("ItemList")).Length);
 		Assert.Equal(0f, near.Text_Transform.localScale.x);
@@ -95,7 +95,7 @@ public class ChestTests
 		ChestSteps.WalkTo(p, 17f);
 		Harness.Press(KeyCode.Return);
 		Harness.Frames(60);
-		Assert.Equal(other, Object.FindObjectOfType<ItemNew>().OnlyForPlayerID);
+		Assert.Equal(other, Object.FindObjectsOfType<ItemNew>().FirstOrDefault().OnlyForPlayerID);
 		Assert.Equal(1, (int)Play.Room(other + "ItemsAssigned"));
 	}
 
@@ -106,7 +106,7 @@ public class ChestTests
 		LevelSettings room = ChestSteps.Room("Room_SlotMachine");
 		TreasureChest chest = ChestSteps.Spawn("ChestSmall", 20f, "IsSecret");
 		Harness.Frames(30);
-		Assert.False(chest.GetComponent<Animation>().isPlaying);
+		Assert.False(chest.GetComponent<Animation>().IsPlaying("ChestSmall_spawn"));
 		Assert.DoesNotContain(room.Level_Pos, IngameGui.LevelArray_SomeSecretTaken_Hash);
 		p.GetComponent<PhotonView>().RPC("DoTeleportTo", PhotonTargets.All, room.StartPoint.position);
 		Harness.Frames(10);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -12,7 +13,7 @@ public class CombatTests
 	{
 		LevelSettings room = Combat.Enter("Room_Split");
 		EnemyVars dog = Combat.Enemy(room, "dog");
-		EnemyHP label = dog.GetComponentInChildren<EnemyHP>();
+		EnemyHP label = dog.GetComponentsInChildren<EnemyHP>()[0];
 		Harness.Frames(1);
 		Assert.Equal(Vector3.zero, label.transform.localScale);
 		Combat.Until(() => dog.IsActive, 300);
@@ -37,7 +38,7 @@ public class CombatTests
 	{
 		LevelSettings room = Combat.Enter("Room_Split");
 		EnemyVars dog = Combat.Enemy(room, "dog");
-		EnemyHP label = dog.GetComponentInChildren<EnemyHP>();
+		EnemyHP label = dog.GetComponentsInChildren<EnemyHP>()[0];
 		Harness.Frames(1);
 		dog.HP = 0f;
 		Harness.Frames(1);
@@ -96,7 +97,7 @@ public class CombatTests
 		EnemyVars dog = Combat.Enemy(room, "dog");
 		Player player = MainNetwork.MyPlayerScript;
 		Combat.Teleport(player, new Vector3(20f, 1f, room.Zpos));
-		Missile shot = Combat.Until(() => UnityEngine.Object.FindObjectOfType<Missile>(), 60);
+		Missile shot = Combat.Until(() => UnityEngine.Object.FindObjectsOfType<Missile>().FirstOrDefault(), 60);
 		float hp = dog.HP, damage = shot.Damage;
 		Assert.Equal(player._PlayerStats.Damage * (shot.DoCrit ? 1.5f : 1f), damage, 3);
 		Combat.Until(() => shot == null, 20);
@@ -113,7 +114,7 @@ public class CombatTests
 		Combat.Give(player, "PiercingShots", "ElectricShots");
 		Combat.Teleport(player, new Vector3(20f, 1f, room.Zpos));
 		dog.HP = 100f;
-		Missile shot = Combat.Until(() => UnityEngine.Object.FindObjectOfType<Missile>(), 60);
+		Missile shot = Combat.Until(() => UnityEngine.Object.FindObjectsOfType<Missile>().FirstOrDefault(), 60);
 		Vector3 start = shot.transform.position, end = start;
 		float hp = dog.HP, damage = shot.Damage;
 		Assert.True(shot.PiercingShots);
@@ -122,7 +123,7 @@ public class CombatTests
 		{
 			end = shot.transform.position;
 			Harness.Frames(1);
-			spark |= UnityEngine.Object.FindObjectOfType<ElectricShots>() != null;
+			spark |= UnityEngine.Object.FindObjectsOfType<ElectricShots>().FirstOrDefault() != null;
 		}
 		Assert.True(shot == null);
 		Assert.InRange(Vector3.Distance(start, end), 29f, 30.01f);
@@ -193,10 +194,10 @@ public class CombatTests
 		dog.HP = 1000f;
 		Player player = MainNetwork.MyPlayerScript;
 		Combat.Teleport(player, dog.transform.position);
-		Combat.Until(() => UnityEngine.Object.FindObjectOfType<SplashDecal>(), 200);
+		Combat.Until(() => UnityEngine.Object.FindObjectsOfType<SplashDecal>().FirstOrDefault(), 200);
 		Assert.Equal(5, (int)Play.Mine("Health"));
 		Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<SplashDecal>().Length);
-		Combat.Until(() => UnityEngine.Object.FindObjectOfType<SplashDecal>() == null, 600);
+		Combat.Until(() => UnityEngine.Object.FindObjectsOfType<SplashDecal>().FirstOrDefault() == null, 600);
 		List<Renderer> stains = Combat.Stains();
 		Assert.NotEmpty(stains);
 		Assert.NotNull(room.WorldAlphaTex);
@@ -256,7 +257,7 @@ public class CombatTests
 		Combat.Give(first, "Malbyte", "Malbyte", "Malbyte");
 		Combat.Give(second, "DamageUp");
 		LevelSettings room = Combat.Enter("Room_Split", false);
-		SplitChallenge challenge = UnityEngine.Object.FindObjectOfType<SplitChallenge>();
+		SplitChallenge challenge = UnityEngine.Object.FindObjectsOfType<SplitChallenge>().FirstOrDefault();
 		Harness.Frames(5);
 		Assert.Equal(second.GetComponent<PhotonView>().viewID, challenge.PlayerID);
 		Harness.Frames(360);
@@ -281,7 +282,7 @@ public class CombatTests
 		Player first = MainNetwork.MyPlayerScript, second = Combat.Local(1);
 		Combat.Give(second, "DamageUp");
 		LevelSettings room = Combat.Enter("Room_Split", false);
-		SplitChallenge challenge = UnityEngine.Object.FindObjectOfType<SplitChallenge>();
+		SplitChallenge challenge = UnityEngine.Object.FindObjectsOfType<SplitChallenge>().FirstOrDefault();
 		Harness.Frames(30);
 		Assert.Equal(second.GetComponent<PhotonView>().viewID, challenge.PlayerID);
 		Combat.SetRoom(first.GetComponent<PhotonView>().viewID + "Health", 0);
@@ -290,14 +291,14 @@ public class CombatTests
 
 		Combat.Enter("Room_Split");
 		Harness.Frames(60);
-		Assert.Equal(-1, UnityEngine.Object.FindObjectOfType<SplitChallenge>().PlayerID);
+		Assert.Equal(-1, UnityEngine.Object.FindObjectsOfType<SplitChallenge>().FirstOrDefault().PlayerID);
 	}
 
 	[Fact]
 	public void SplitNpcFleesPlayersLaughsTauntsAndFliesOffWhenCleared()
 	{
 		LevelSettings room = Combat.Enter("Room_Split");
-		SplitNpc npc = UnityEngine.Object.FindObjectOfType<SplitNpc>();
+		SplitNpc npc = UnityEngine.Object.FindObjectsOfType<SplitNpc>().FirstOrDefault();
 		Vector3 start = npc.transform.position;
 		Harness.Frames(70);
 		Assert.Contains("Your friend wont be able to help you here!! >:D", Harness.Screen());
@@ -406,7 +407,7 @@ static class Combat
 	{
 		dog = Enemy(room, "dog");
 		Teleport(MainNetwork.MyPlayerScript, new Vector3(20f, 1f, room.Zpos));
-		T made = Until(() => UnityEngine.Object.FindObjectOfType<T>(), 60);
+		T made = Until(() => UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(), 60);
 		Teleport(MainNetwork.MyPlayerScript, room.StartPoint.position);
 		return made;
 	}

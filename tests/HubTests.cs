@@ -56,7 +56,7 @@ public class HubTests
 		int seed = PlayerPrefs.GetInt("NibbleInit");
 		Assert.True(seed > 0 && seed != oldSeed, "new stats are rolled from a new seed");
 		Assert.Equal("Nibble", p._CharacterName);
-		Assert.Equal(5, UnityEngine.Object.FindObjectOfType<Hub_Upgrade>().UpgradeCurrency);
+		Assert.Equal(5, UnityEngine.Object.FindObjectsOfType<Hub_Upgrade>().FirstOrDefault().UpgradeCurrency);
 		Assert.Contains("x 5</size>", Harness.Screen());
 
 		object health = Play.Mine("HealthMax");
@@ -173,7 +173,7 @@ public class HubTests
 		Assert.Contains("40%", screen);
 		Assert.Contains("Zone 3/6", screen);
 		Assert.Equal(0, PlayerPrefs.GetInt("RecentlyUnlockedZone"));
-		Hub_Dev board = UnityEngine.Object.FindObjectOfType<Hub_Dev>();
+		Hub_Dev board = UnityEngine.Object.FindObjectsOfType<Hub_Dev>().FirstOrDefault();
 		Transform icons = board.IconPivot;
 		Assert.Equal(new[] { "Zone3" }, Enumerable.Range(0, 6).Select(i => icons.GetChild(i)).Where(t => t.gameObject.activeSelf).Select(t => t.name));
 		Assert.DoesNotContain("Win Streak", screen);
@@ -201,7 +201,7 @@ public class HubTests
 
 		Renderer icon = GameObject.Find("Hub_Character").GetComponent<Hub_Character>().Icon_Renderer;
 		Assert.Equal("2DOutline", icon.materials[1].shader.name);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<Hub_Difficulty>());
+		Assert.NotNull(UnityEngine.Object.FindObjectsOfType<Hub_Difficulty>().FirstOrDefault());
 	}
 }
 

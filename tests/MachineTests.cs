@@ -9,7 +9,7 @@ public class MachineTests
 	public void ItemMachineTradesTheLowestItemForTheShownItem()
 	{
 		Player p = ChestSteps.EnterRun("Room_ItemMachine");
-		ItemMachine m = Object.FindObjectOfType<ItemMachine>();
+		ItemMachine m = Object.FindObjectsOfType<ItemMachine>().FirstOrDefault();
 		string icon = m.Item_Renderer.materials[1].GetTexture("_MainTex").name;
 		short shown = (short)ItemList.ItemNameToID(icon), best = (short)ItemList.ItemNameToID("DamageMultiplierUp");
 		short low = (short)ItemList.ItemNameToID(icon == "DamageUp" ? "FireRateUp" : "DamageUp");
@@ -23,10 +23,10 @@ public class MachineTests
 		Harness.Press(KeyCode.Return);
 		Harness.Frames(2);
 		Assert.Equal(new short[] { best }, (short[])Play.Mine("ItemList"));
-		Assert.Equal(low, Object.FindObjectOfType<Drop_Item>().ItemID);
+		Assert.Equal(low, Object.FindObjectsOfType<Drop_Item>().FirstOrDefault().ItemID);
 		Assert.Equal(used - 1, m.Used);
 		Harness.Frames(420);
-		ItemNew item = Object.FindObjectOfType<ItemNew>();
+		ItemNew item = Object.FindObjectsOfType<ItemNew>().FirstOrDefault();
 		Assert.Equal(p.GetComponent<PhotonView>().viewID, item.OnlyForPlayerID);
 		ChestSteps.WalkTo(p, item.transform.position.x);
 		Assert.Equal(new short[] { best, shown }, (short[])Play.Mine("ItemList"));
@@ -36,7 +36,7 @@ public class MachineTests
 	public void ItemMachineWantsAnItemAndStopsWhenUsedUp()
 	{
 		Player p = ChestSteps.EnterRun("Room_ItemMachine");
-		ItemMachine m = Object.FindObjectOfType<ItemMachine>();
+		ItemMachine m = Object.FindObjectsOfType<ItemMachine>().FirstOrDefault();
 		m.GetComponent<PhotonView>().RPC("SetRarity", PhotonTargets.All, 0);
 		m.GetComponent<PhotonView>().RPC("SetUsed", PhotonTargets.All, 1);
 		short malbyte = (short)ItemList.ItemNameToID("Malbyte"), low = (short)ItemList.ItemNameToID("DamageUp");
@@ -62,7 +62,7 @@ public class MachineTests
 	public void SlotMachineTakesTwentyCoinsAndUnlocksASkinUntilAllAreUnlocked()
 	{
 		Player p = ChestSteps.EnterRun("Room_SlotMachine");
-		SlotMachine m = Object.FindObjectOfType<SlotMachine>();
+		SlotMachine m = Object.FindObjectsOfType<SlotMachine>().FirstOrDefault();
 		ES3.Save<List<string>>("UnlockedSkins", new List<string> { "Default", "Dots", "Glitch 2" }, MainNetwork._ES3Settings);
 		ChestSteps.Set(p, "Coins", 25);
 		ChestSteps.WalkTo(p, m.transform.position.x - 3f);
@@ -88,7 +88,7 @@ public class MachineTests
 	public void SlotMachineRefusesWithoutCoins()
 	{
 		Player p = ChestSteps.EnterRun("Room_SlotMachine");
-		SlotMachine m = Object.FindObjectOfType<SlotMachine>();
+		SlotMachine m = Object.FindObjectsOfType<SlotMachine>().FirstOrDefault();
 		ChestSteps.Set(p, "Coins", 19);
 		ChestSteps.WalkTo(p, m.transform.position.x - 3f);
 		Assert.Contains("<color=#BF0000FF><size=34>Coins x20", Harness.Screen());
@@ -101,7 +101,7 @@ public class MachineTests
 	public void SlotMachineBreaksOnALaterUseAndExplodes()
 	{
 		Player p = ChestSteps.EnterRun("Room_SlotMachine");
-		SlotMachine m = Object.FindObjectOfType<SlotMachine>();
+		SlotMachine m = Object.FindObjectsOfType<SlotMachine>().FirstOrDefault();
 		ChestSteps.Set(p, "Coins", 200);
 		ChestSteps.WalkTo(p, m.transform.position.x - 3f);
 		int uses = 0;
@@ -114,7 +114,7 @@ public class MachineTests
 		}
 		Assert.InRange(uses, 2, 9);
 		Assert.Single(ES3.Load<List<string>>("UnlockedSkins", MainNetwork._ES3Settings));
-		Bomb bomb = Object.FindObjectOfType<Bomb>();
+		Bomb bomb = Object.FindObjectsOfType<Bomb>().FirstOrDefault();
 		Assert.Equal(m.ExplodePoint.bounds.center, bomb.transform.position);
 		Assert.True(bomb.isMine);
 		Assert.DoesNotContain("Coins x20", Harness.Screen());

@@ -27,7 +27,7 @@ public class PopupTests
 		Assert.NotNull(snake);
 		Combat.Until(() => snake.IsActive, 200);
 		Harness.Frames(1);
-		Assert.Equal("\n15", snake.GetComponentInChildren<EnemyHP>()._TextMesh.text);
+		Assert.Equal("\n15", snake.GetComponentsInChildren<EnemyHP>()[0]._TextMesh.text);
 		Vector3 pos = snake.transform.position;
 		Harness.Frames(30);
 		Assert.NotEqual(pos, snake.transform.position);

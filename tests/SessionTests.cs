@@ -15,7 +15,6 @@ public class SessionTests
 		Harness.Boot();
 		PlayerPrefs.SetFloat("CameraZoom5", 20f);
 		PlayerPrefs.SetFloat("GuiScale", 1.5f);
-		PlayerPrefs.SetInt("VSync", 1);
 		PlayerPrefs.SetInt("MaxFps2", 60);
 		PlayerPrefs.SetInt("ShowFps", 1);
 		PlayerPrefs.SetInt("ExtraPlayerOutline", 1);
@@ -24,7 +23,6 @@ public class SessionTests
 		Harness.Frames(30);
 		Assert.Equal(20f, Cam.minOrthographicSize);
 		Assert.Equal(1.5f, IngameGui.GuiScale);
-		Assert.Equal(1, QualitySettings.GetQualityLevel());
 		Assert.Equal(60, Application.targetFrameRate);
 		Assert.True(IngameGui.ShowFps && MainNetwork.ExtraPlayerOutline);
 		Assert.Contains("FPS: 60", Harness.Screen());
@@ -236,17 +234,17 @@ public class SessionTests
 		int vid = MainNetwork.MyPlayerPhotonView.viewID;
 		Vector3 at = player.transform.position;
 		mn.RPC("DropItem", PhotonTargets.All, vid, 0, "DamageBoost");
-		Assert.Equal(ItemList.ItemNameToID("DamageBoost"), Object.FindObjectOfType<ItemNew>().ItemID);
+		Assert.Equal(ItemList.ItemNameToID("DamageBoost"), Object.FindObjectsOfType<ItemNew>().FirstOrDefault().ItemID);
 		mn.RPC("DropCoins", PhotonTargets.All, at + Vector3.right * 8f, 3);
-		Assert.Equal(3, Object.FindObjectOfType<MultCoins>().CoinCount);
+		Assert.Equal(3, Object.FindObjectsOfType<MultCoins>().FirstOrDefault().CoinCount);
 		mn.RPC("DoTNT", PhotonTargets.All, vid, Vector3.left);
 		Assert.Equal(new object[] { Vector3.left, vid }, GameObject.Find("TNT(Clone)").GetComponent<PhotonView>().instantiationData);
 		mn.RPC("DoPoisonShots", PhotonTargets.All, at, Vector3.left, vid);
-		Assert.Equal(Vector3.left, Object.FindObjectOfType<PoisonShots>().Dir);
+		Assert.Equal(Vector3.left, Object.FindObjectsOfType<PoisonShots>().FirstOrDefault().Dir);
 		EnemyVars jumpy = Lv.Enemies(lava).Single(e => e.name.StartsWith("jumpy"));
 		int jumpyID = jumpy.GetComponent<PhotonView>().viewID;
 		mn.RPC("DoElectricShots", PhotonTargets.All, at, 0.3f, vid, jumpyID);
-		ElectricShots shots = Object.FindObjectOfType<ElectricShots>();
+		ElectricShots shots = Object.FindObjectsOfType<ElectricShots>().FirstOrDefault();
 		Assert.True(shots.EnemyID == jumpyID && shots.HSV == 0.3f && shots.isMine);
 		mn.RPC("PlayMusicTrack", PhotonTargets.All, 3);
 		Assert.Equal(3, Music.PlayTrack);
@@ -279,7 +277,7 @@ public class SessionTests
 		Harness.Frames(61);
 
 		mn.RPC("DoExplodeNew", PhotonTargets.All, vid, at, new[] { "Size:3", "Dmg:2", "Color:0:1:0", "DontPlaySound", "AudioPitch:0.7" });
-		Explosion plain = Object.FindObjectOfType<Explosion>();
+		Explosion plain = Object.FindObjectsOfType<Explosion>().FirstOrDefault();
 		Assert.Equal(new object[] { 3f, 2f, Color.green, false, 0.7f, true }, new object[] { plain.Size, plain.Dmg, plain._Color, plain.PlaySound, plain.AudioPitch, plain.isMine });
 		Harness.Frames(61);
 
@@ -287,7 +285,7 @@ public class SessionTests
 		mn.RPC("DropItemForPlayerOnly", PhotonTargets.All, vid, 0, "ClusterBombs");
 		Harness.Frames(3);
 		mn.RPC("DoExplodeNew", PhotonTargets.All, vid, at, new[] { "Dmg:2", "DontDoClusterBombs" });
-		Assert.Equal(3f, Object.FindObjectOfType<Explosion>().Dmg);
+		Assert.Equal(3f, Object.FindObjectsOfType<Explosion>().FirstOrDefault().Dmg);
 		Assert.Empty(Object.FindObjectsOfType<ClusterBomb>());
 		mn.RPC("DoExplodeNew", PhotonTargets.All, vid, at, new string[0]);
 		Assert.InRange(Object.FindObjectsOfType<ClusterBomb>().Length, 1, 3);

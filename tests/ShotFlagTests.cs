@@ -10,6 +10,11 @@ public class ShotFlagTests
 		return P4.All<Missile>().Where(m => m.DefaultSize.x < 1f).ToArray();
 	}
 
+	static double Angle(Vector3 a, Vector3 b)
+	{
+		return System.Math.Acos((a.x * b.x + a.y * b.y + a.z * b.z) / (a.magnitude * b.magnitude)) * 180.0 / System.Math.PI;
+	}
+
 	static void Until(System.Func<bool> done, int frames)
 	{
 		for (int i = 0; i < frames && !done(); i++)
@@ -104,7 +109,7 @@ public class ShotFlagTests
 		hp = shot.HP;
 		Until(() => shot.HP < hp, 30);
 		Assert.Equal(6, Small().Length);
-		Assert.Contains(Small(), x => Small().Any(y => Mathf.Abs(Vector3.Angle(x.TargetDir, y.TargetDir) - 40f) < 0.01f));
+		Assert.Contains(Small(), x => Small().Any(y => System.Math.Abs(Angle(x.TargetDir, y.TargetDir) - 40.0) < 0.01));
 		Harness.Frames(1);
 		Assert.True(behind.HP < 100f, "the explosion reaches the enemy behind");
 	}

@@ -5,6 +5,5 @@ namespace Irc
 	{
 		public string From;
 		public string Message;
-		public string Channel;
 	}
 }

@@ -144,7 +144,6 @@ public class TwitchIrc : MonoBehaviour
 			{
 				Irc.ChannelMessageEventArgs args = new Irc.ChannelMessageEventArgs();
 				args.From = prefix.Split('!')[0];
-				args.Channel = command.Substring(9, textStart - 9);
 				args.Message = command.Substring(textStart + 2);
 				events.Enqueue(() => { if (OnChannelMessage != null) OnChannelMessage(args, tags); });
 				return;

@@ -5,22 +5,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode
-	{
-		Default = 0,
-		Once = 1,
-		Clamp = 1,
-		Loop = 2,
-		PingPong = 4,
-		ClampForever = 8
-	}
-
 	public class AnimationClip : Object
 	{
 		float m_Length = 1f;
-		public float frameRate = 30f;
-		public bool legacy = true;
-		public WrapMode wrapMode = WrapMode.Default;
 
 		public float length { get { return m_Length; } internal set { m_Length = value; } }
 	}
@@ -34,14 +21,11 @@ namespace UnityEngine
 		bool m_Enabled;
 		public string name;
 		public AnimationClip clip;
-		public float weight;
-		public WrapMode wrapMode = WrapMode.Default;
 
 		internal AnimationState(string name, AnimationClip clip)
 		{
 			this.name = name;
 			this.clip = clip;
-			if (clip != null) wrapMode = clip.wrapMode;
 		}
 
 		internal AnimationState Copy()
@@ -52,8 +36,6 @@ namespace UnityEngine
 			s.m_Time = m_Time;
 			s.m_Stamp = m_Stamp;
 			s.m_Enabled = m_Enabled;
-			s.weight = weight;
-			s.wrapMode = wrapMode;
 			return s;
 		}
 
@@ -63,12 +45,11 @@ namespace UnityEngine
 			if (m_Enabled)
 			{
 				m_Time += (now - m_Stamp) * m_Speed;
-				if ((wrapMode == WrapMode.Default || wrapMode == WrapMode.Once) && (m_Speed >= 0f ? m_Time >= length : m_Time <= 0f))
+				if (m_Speed >= 0f ? m_Time >= length : m_Time <= 0f)
 				{
 					m_Time = m_Speed >= 0f ? length : 0f;
 					m_Enabled = false;
 				}
-				else if (wrapMode == WrapMode.ClampForever) m_Time = Mathf.Clamp(m_Time, 0f, length);
 			}
 			m_Stamp = now;
 		}
@@ -84,7 +65,6 @@ namespace UnityEngine
 			Sync();
 			if (!m_Enabled) m_Time = 0f;
 			m_Enabled = true;
-			weight = 1f;
 		}
 
 		internal void Halt()
@@ -92,7 +72,6 @@ namespace UnityEngine
 			Sync();
 			m_Enabled = false;
 			m_Time = 0f;
-			weight = 0f;
 		}
 	}
 
@@ -103,8 +82,6 @@ namespace UnityEngine
 		List<AnimationState> m_States;
 		int m_BuiltFor;
 		AnimationClip m_Clip;
-		public bool playAutomatically = true;
-		public WrapMode wrapMode = WrapMode.Default;
 
 		// The states belong to this very component (a copy made by Instantiate gets its own).
 		List<AnimationState> States
@@ -125,14 +102,13 @@ namespace UnityEngine
 						if (cn == "") continue;
 						AnimationClip c = new AnimationClip();
 						c.name = cn;
-						c.wrapMode = wrapMode;
 						list.Add(new AnimationState(cn, c));
 					}
 				}
 				m_States = list;
 				m_BuiltFor = GetInstanceID();
 				if (m_Clip == null && list.Count > 0) m_Clip = list[0].clip;
-				if (playAutomatically && list.Count > 0 && gameObject.activeInHierarchy) list[0].Start();
+				if (list.Count > 0 && gameObject.activeInHierarchy) list[0].Start();
 				return list;
 			}
 		}
@@ -152,18 +128,6 @@ namespace UnityEngine
 					if (s.name == name) return s;
 				}
 				return null;
-			}
-		}
-
-		public bool isPlaying
-		{
-			get
-			{
-				foreach (AnimationState s in States)
-				{
-					if (s.enabled) return true;
-				}
-				return false;
 			}
 		}
 
@@ -199,12 +163,6 @@ namespace UnityEngine
 			foreach (AnimationState s in States) s.Halt();
 		}
 
-		public void Stop(string name)
-		{
-			AnimationState s = this[name];
-			if (s != null) s.Halt();
-		}
-
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			List<AnimationState> list = States;
@@ -212,14 +170,6 @@ namespace UnityEngine
 			if (old != null) list.Remove(old);
 			list.Add(new AnimationState(newName, clip));
 		}
-
-		public AnimationClip GetClip(string name)
-		{
-			AnimationState s = this[name];
-			return s != null ? s.clip : null;
-		}
-
-		public int GetClipCount() { return States.Count; }
 
 		public IEnumerator GetEnumerator()
 		{

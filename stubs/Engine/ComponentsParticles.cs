@@ -6,10 +6,8 @@ namespace UnityEngine
 		public struct MinMaxCurve
 		{
 			public float constant;
-			public float constantMin;
-			public float constantMax;
 
-			public MinMaxCurve(float constant) { this.constant = constant; constantMin = constant; constantMax = constant; }
+			public MinMaxCurve(float constant) { this.constant = constant; }
 
 			public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
 		}
@@ -17,22 +15,17 @@ namespace UnityEngine
 		public struct MinMaxGradient
 		{
 			public Color color;
-			public Color colorMin;
-			public Color colorMax;
 
-			public MinMaxGradient(Color color) { this.color = color; colorMin = color; colorMax = color; }
-			public MinMaxGradient(Color min, Color max) { color = max; colorMin = min; colorMax = max; }
+			public MinMaxGradient(Color color) { this.color = color; }
+			public MinMaxGradient(Color min, Color max) { color = max; }
 
 			public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
 		}
 
+		// Bursts are not kept: no particles are made.
 		public struct Burst
 		{
-			public float time;
-			public short minCount;
-			public short maxCount;
-
-			public Burst(float time, short count) { this.time = time; minCount = count; maxCount = count; }
+			public Burst(float time, short count) { }
 		}
 
 		// The modules are views: their setters write to the system.
@@ -53,28 +46,24 @@ namespace UnityEngine
 
 			internal EmissionModule(ParticleSystem s) { m_System = s; }
 
-			public bool enabled { get { return m_System.m_EmissionEnabled; } set { m_System.m_EmissionEnabled = value; } }
 			public MinMaxCurve rateOverTime { get { return m_System.m_RateOverTime; } set { m_System.m_RateOverTime = value; } }
 			public float rateOverTimeMultiplier { get { return m_System.m_RateOverTime.constant; } set { m_System.m_RateOverTime = value; } }
 			public float rateOverDistanceMultiplier { get { return m_System.m_RateOverDistance.constant; } set { m_System.m_RateOverDistance = value; } }
 
-			public void SetBursts(Burst[] bursts) { m_System.m_Bursts = bursts == null ? new Burst[0] : (Burst[])bursts.Clone(); }
+			public void SetBursts(Burst[] bursts) { }
 		}
 
 		float m_Duration = 5f;
 		MinMaxCurve m_Gravity = 0f;
 		MinMaxGradient m_StartColor = Color.white;
-		bool m_EmissionEnabled = true;
 		MinMaxCurve m_RateOverTime = 10f;
 		MinMaxCurve m_RateOverDistance = 0f;
-		Burst[] m_Bursts = new Burst[0];
 		bool m_Playing;
 
 		public MainModule main { get { return new MainModule(this); } }
 		public EmissionModule emission { get { return new EmissionModule(this); } }
 
 		public Color startColor { get { return m_StartColor.color; } set { m_StartColor = value; } }
-		public float duration { get { return m_Duration; } }
 		// Off unless the data turns it on: then a copy made by Instantiate starts playing.
 		public bool playOnAwake;
 

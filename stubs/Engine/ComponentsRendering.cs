@@ -97,27 +97,13 @@ namespace UnityEngine
 
 	public class SkinnedMeshRenderer : Renderer
 	{
-		Dictionary<int, float> m_Weights = new Dictionary<int, float>();
-
-		public void SetBlendShapeWeight(int index, float value)
-		{
-			Dictionary<int, float> w = new Dictionary<int, float>(m_Weights);
-			w[index] = value;
-			m_Weights = w;
-		}
-
-		public float GetBlendShapeWeight(int index)
-		{
-			float v;
-			return m_Weights.TryGetValue(index, out v) ? v : 0f;
-		}
+		public void SetBlendShapeWeight(int index, float value) { }
 	}
 
 	public class TrailRenderer : Renderer
 	{
 		public float time = 5f;
 		public float widthMultiplier = 1f;
-		public bool emitting = true;
 
 		public void Clear() { }
 	}
@@ -174,16 +160,7 @@ namespace UnityEngine
 			set { Vector4 v = GetVector("_MainTex_ST"); SetVector("_MainTex_ST", new Vector4(value.x, value.y, v.z, v.w)); }
 		}
 
-		public Vector2 mainTextureOffset
-		{
-			get { Vector4 v = GetVector("_MainTex_ST"); return new Vector2(v.z, v.w); }
-			set { Vector4 v = GetVector("_MainTex_ST"); SetVector("_MainTex_ST", new Vector4(v.x, v.y, value.x, value.y)); }
-		}
-
 		public void SetFloat(string n, float v) { m_Floats[n] = v; }
-		public float GetFloat(string n) { float v; return m_Floats.TryGetValue(n, out v) ? v : 0f; }
-		public void SetInt(string n, int v) { m_Floats[n] = v; }
-		public int GetInt(string n) { return (int)GetFloat(n); }
 		public void SetColor(string n, Color v) { m_Colors[n] = v; }
 		public Color GetColor(string n) { Color v; return m_Colors.TryGetValue(n, out v) ? v : (n == "_Color" ? Color.white : Color.clear); }
 		public void SetTexture(string n, Texture v) { m_Textures[n] = v; }
@@ -217,27 +194,16 @@ namespace UnityEngine
 
 	public enum RenderTextureFormat
 	{
-		ARGB32 = 0,
-		Depth = 1,
-		ARGBHalf = 2,
 		Default = 7
 	}
 
 	public class RenderTexture : Texture
 	{
-		public int depth;
-		public RenderTextureFormat format;
-
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
 		{
 			this.width = width;
 			this.height = height;
-			this.depth = depth;
-			this.format = format;
 		}
-
-		public bool Create() { return true; }
-		public void Release() { }
 	}
 
 	public static class Graphics
@@ -253,19 +219,6 @@ namespace UnityEngine
 		{
 			get { return (Vector3[])m_Vertices.Clone(); }
 			set { m_Vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
-		}
-
-		public int vertexCount { get { return m_Vertices.Length; } }
-
-		public Bounds bounds
-		{
-			get
-			{
-				if (m_Vertices.Length == 0) return new Bounds();
-				Bounds b = new Bounds(m_Vertices[0], Vector3.zero);
-				foreach (Vector3 v in m_Vertices) b.Encapsulate(v);
-				return b;
-			}
 		}
 	}
 
@@ -299,86 +252,32 @@ namespace UnityEngine
 		public Mesh mesh { get { return sharedMesh; } set { m_Mesh = value; } }
 	}
 
-	public enum TextAlignment
-	{
-		Left = 0,
-		Center = 1,
-		Right = 2
-	}
-
 	public class TextMesh : Component
 	{
 		public string text = "";
 		public Color color = Color.white;
 		public int fontSize;
-		public float characterSize = 1f;
-		public float lineSpacing = 1f;
-		public TextAnchor anchor = TextAnchor.UpperLeft;
-		public TextAlignment alignment = TextAlignment.Left;
-	}
-
-	public class Light : Behaviour
-	{
-		public float intensity = 1f;
-		public Color color = Color.white;
-		public float range = 10f;
 	}
 
 	public class Camera : Behaviour
 	{
 		public bool allowMSAA = true;
-		public bool orthographic;
-		public float orthographicSize = 5f;
-		public float fieldOfView = 60f;
-		public Color backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
-
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera c in Object.FindObjectsOfType<Camera>())
-				{
-					if (c.enabled && c.gameObject.activeInHierarchy) return c;
-				}
-				return null;
-			}
-		}
 	}
 
 	public static class QualitySettings
 	{
-		static int s_Level = 2;
-		public static int vSyncCount = 1;
-		public static int antiAliasing;
-
-		public static void SetQualityLevel(int index) { s_Level = index; }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = index; }
-		public static int GetQualityLevel() { return s_Level; }
-	}
-
-	public enum CursorLockMode
-	{
-		None = 0,
-		Locked = 1,
-		Confined = 2
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
 	}
 
 	public static class Cursor
 	{
 		public static bool visible = true;
-		public static CursorLockMode lockState = CursorLockMode.None;
 	}
 
 	// Log lines go to standard error so that standard output stays the host's.
 	public static class Debug
 	{
 		public static void Log(object message) { Console.Error.WriteLine(message); }
-		public static void Log(object message, Object context) { Console.Error.WriteLine(message); }
-		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogFormat(string format, params object[] args) { Console.Error.WriteLine(string.Format(format, args)); }
-		public static void LogException(Exception e) { Console.Error.WriteLine(e); }
 	}
 }

@@ -7,9 +7,7 @@ namespace UnityEngine
 {
 	public enum ScaleMode
 	{
-		StretchToFill = 0,
-		ScaleAndCrop = 1,
-		ScaleToFit = 2
+		StretchToFill = 0
 	}
 
 	public enum TextAnchor
@@ -17,20 +15,7 @@ namespace UnityEngine
 		UpperLeft = 0,
 		UpperCenter = 1,
 		UpperRight = 2,
-		MiddleLeft = 3,
-		MiddleCenter = 4,
-		MiddleRight = 5,
-		LowerLeft = 6,
-		LowerCenter = 7,
 		LowerRight = 8
-	}
-
-	public enum FontStyle
-	{
-		Normal = 0,
-		Bold = 1,
-		Italic = 2,
-		BoldAndItalic = 3
 	}
 
 	public class Font : Object
@@ -41,7 +26,6 @@ namespace UnityEngine
 	{
 		public string text;
 
-		public GUIContent() { text = ""; }
 		public GUIContent(string text) { this.text = text; }
 	}
 
@@ -49,26 +33,14 @@ namespace UnityEngine
 	{
 		public TextAnchor alignment;
 		public int fontSize;
-		public FontStyle fontStyle;
-		public bool richText = true;
-		public bool wordWrap;
 
 		public GUIStyle() { }
-
-		public GUIStyle(GUIStyle other)
-		{
-			alignment = other.alignment;
-			fontSize = other.fontSize;
-			fontStyle = other.fontStyle;
-			richText = other.richText;
-			wordWrap = other.wordWrap;
-		}
 
 		// Rough text extent: half the font size per character, 1.2 font sizes per line (rich-text tags don't count).
 		public Vector2 CalcSize(GUIContent content)
 		{
 			string text = content == null || content.text == null ? "" : content.text;
-			if (richText) text = Regex.Replace(text, "<[^>]*>", "");
+			text = Regex.Replace(text, "<[^>]*>", "");
 			float size = fontSize > 0 ? fontSize : 13f;
 			string[] lines = text.Split('\n');
 			int longest = 0;
@@ -101,14 +73,9 @@ namespace UnityEngine
 		}
 
 		public static void Label(Rect position, string text) { if (!string.IsNullOrEmpty(text)) s_Labels.Add(text); }
-		public static void Label(Rect position, string text, GUIStyle style) { Label(position, text); }
-		public static void Label(Rect position, GUIContent content) { Label(position, content == null ? null : content.text); }
-		public static void Label(Rect position, GUIContent content, GUIStyle style) { Label(position, content); }
 
 		public static void DrawTexture(Rect position, Texture image) { s_Textures.Add((image, position, color)); }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { DrawTexture(position, image); }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { DrawTexture(position, image); }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) { DrawTexture(position, image); }
 
 		internal static void Reset()
 		{

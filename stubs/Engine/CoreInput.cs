@@ -11,33 +11,23 @@ namespace UnityEngine
 	{
 		internal const float Step = 1f / 60f;
 		internal static double s_Time;
-		internal static double s_Unscaled;
 
-		public static float deltaTime { get; private set; } = Step;
-		public static float unscaledDeltaTime { get; private set; } = Step;
+		public static float deltaTime { get { return Step; } }
+		public static float unscaledDeltaTime { get { return Step; } }
 		public static float time { get { return (float)s_Time; } }
-		public static float unscaledTime { get { return (float)s_Unscaled; } }
-		public static float realtimeSinceStartup { get { return (float)s_Unscaled; } }
-		public static float timeScale { get; set; } = 1f;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float realtimeSinceStartup { get { return (float)s_Time; } }
 		public static int frameCount { get; private set; }
 
 		internal static void Advance()
 		{
 			frameCount++;
-			deltaTime = Step * timeScale;
-			unscaledDeltaTime = Step;
-			s_Time += deltaTime;
-			s_Unscaled += Step;
+			s_Time += Step;
 		}
 
 		internal static void Reset()
 		{
 			s_Time = 0;
-			s_Unscaled = 0;
 			frameCount = 0;
-			timeScale = 1f;
-			deltaTime = Step;
 		}
 	}
 
@@ -48,49 +38,12 @@ namespace UnityEngine
 		static readonly Dictionary<KeyCode, int> s_Hold = new Dictionary<KeyCode, int>();
 		static readonly HashSet<KeyCode> s_Latched = new HashSet<KeyCode>();
 		internal static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
-		static readonly HashSet<string> s_Unknown = new HashSet<string>();
 
 		public static bool GetKey(KeyCode key) { return s_Cur.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_Cur.Contains(key) && !s_Prev.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return !s_Cur.Contains(key) && s_Prev.Contains(key); }
-		public static bool GetKey(string name) { KeyCode k; return ToKey(name, out k) && GetKey(k); }
-		public static bool GetKeyDown(string name) { KeyCode k; return ToKey(name, out k) && GetKeyDown(k); }
-		public static bool GetKeyUp(string name) { KeyCode k; return ToKey(name, out k) && GetKeyUp(k); }
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
 		public static float GetAxis(string axisName) { float v; return s_Axes.TryGetValue(axisName, out v) ? v : 0f; }
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-
-		public static bool anyKey { get { return s_Cur.Count > 0; } }
-
-		public static bool anyKeyDown
-		{
-			get
-			{
-				foreach (KeyCode k in s_Cur) if (!s_Prev.Contains(k)) return true;
-				return false;
-			}
-		}
-
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
-
-		public static string[] GetJoystickNames() { return new string[0]; }
-
-		// The engine's key names: "a", "1", "space", "left shift", "up", "joystick 1 button 0", "mouse 0", "f1"…
-		static bool ToKey(string name, out KeyCode key)
-		{
-			string n = name.Trim().ToLowerInvariant();
-			if (n.Length == 1 && char.IsDigit(n[0])) n = "alpha" + n;
-			else if (n == "up" || n == "down" || n == "left" || n == "right") n += "arrow";
-			else if (n.StartsWith("[") && n.EndsWith("]")) n = "keypad" + n.Substring(1, n.Length - 2);
-			else if (n == "enter") n = "keypadenter";
-			n = n.Replace("ctrl", "control").Replace(" ", "");
-			if (Enum.TryParse(n, true, out key)) return true;
-			if (s_Unknown.Add(name)) EngineLoop.LogError("Input Key named: " + name + " is unknown");
-			return false;
-		}
 
 		internal static void Press(KeyCode k, int frames)
 		{
@@ -139,7 +92,6 @@ namespace UnityEngine
 	{
 		public int width { get; set; }
 		public int height { get; set; }
-		public int refreshRate { get; set; }
 	}
 
 	public static class Screen
@@ -152,11 +104,9 @@ namespace UnityEngine
 		{
 			get
 			{
-				return new Resolution[] { new Resolution { width = 1280, height = 720, refreshRate = 60 }, new Resolution { width = 1920, height = 1080, refreshRate = 60 } };
+				return new Resolution[] { new Resolution { width = 1280, height = 720 }, new Resolution { width = 1920, height = 1080 } };
 			}
 		}
-
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 
 		public static void SetResolution(int w, int h, bool fullscreen)
 		{
@@ -173,7 +123,6 @@ namespace UnityEngine
 		public static string dataPath { get { return EngineHost.DataPath; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isMobilePlatform { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
 	}
 
@@ -213,12 +162,9 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void SetInt(string key, int value) { Values[key] = value; Save(); }
 		public static void SetFloat(string key, float value) { Values[key] = value; Save(); }
 		public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 
 		public static void Save()
 		{

@@ -22,15 +22,9 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_Owner;
-		internal IEnumerator m_Root;
-		internal string m_Method;
 		internal Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal object m_Wait;
 		internal int m_Frame;
@@ -47,7 +41,6 @@ namespace UnityEngine
 
 		public bool isDone { get { return m_Done; } }
 		public float progress { get { return m_Done ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	// The MonoBehaviour messages of one type, found by name at any visibility.
@@ -94,7 +87,6 @@ namespace UnityEngine
 		internal static List<Coroutine> Coroutines = new List<Coroutine>();
 		internal static List<KeyValuePair<Object, double>> DestroyQueue = new List<KeyValuePair<Object, double>>();
 		internal static Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
-		internal static string ActiveScene = "";
 		internal static string PendingScene;
 		internal static List<AsyncOperation> PendingOps = new List<AsyncOperation>();
 		internal static int Defer;
@@ -123,7 +115,7 @@ namespace UnityEngine
 			try
 			{
 				object r = m.Invoke(mb, args);
-				if (r is IEnumerator e && m.ReturnType == typeof(IEnumerator)) StartCoroutine(mb, e, null);
+				if (r is IEnumerator e && m.ReturnType == typeof(IEnumerator)) StartCoroutine(mb, e);
 				return r;
 			}
 			catch (Exception ex)
@@ -367,14 +359,14 @@ namespace UnityEngine
 				if (mb == null || mb.m_Destroyed || Named(mb.GetType(), name).Length == 0) continue;
 				received = true;
 				object r = Invoke(mb, name, hasArg, arg);
-				if (r is IEnumerator e) StartCoroutine(mb, e, null);
+				if (r is IEnumerator e) StartCoroutine(mb, e);
 			}
 			if (!received && options == SendMessageOptions.RequireReceiver) LogError("SendMessage " + name + " has no receiver!");
 		}
 
 		// ---- coroutines ----
 
-		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string method)
+		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
 		{
 			if (routine == null) return null;
 			if (!mb.m_GameObject.activeInHierarchy)
@@ -384,8 +376,6 @@ namespace UnityEngine
 			}
 			Coroutine co = new Coroutine();
 			co.m_Owner = mb;
-			co.m_Root = routine;
-			co.m_Method = method;
 			co.m_Stack.Push(routine);
 			if (mb.m_Coroutines == null) mb.m_Coroutines = new List<Coroutine>();
 			mb.m_Coroutines.Add(co);
@@ -532,7 +522,6 @@ namespace UnityEngine
 			{
 				if (!go.m_Destroyed && go.m_Transform.m_Parent == null && !go.m_DontDestroy) DestroyNow(go);
 			}
-			ActiveScene = name;
 			Defer++;
 			try
 			{
@@ -566,7 +555,6 @@ namespace UnityEngine
 			Coroutines.Clear();
 			DestroyQueue.Clear();
 			Scenes.Clear();
-			ActiveScene = "";
 			PendingScene = null;
 			PendingOps.Clear();
 			Defer = 0;
@@ -578,11 +566,6 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene
-	{
-		public string name { get; internal set; }
-	}
-
 	// Scenes are registered by the host (EngineHost.RegisterScene); a load takes place at the start of the next frame.
 	public static class SceneManager
 	{
@@ -593,9 +576,5 @@ namespace UnityEngine.SceneManagement
 			EngineLoop.PendingOps.Add(op);
 			return op;
 		}
-
-		public static void LoadScene(string sceneName) { EngineLoop.PendingScene = sceneName; }
-
-		public static Scene GetActiveScene() { return new Scene { name = EngineLoop.ActiveScene }; }
 	}
 }

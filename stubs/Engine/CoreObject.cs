@@ -46,19 +46,12 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) { return EngineCopy.Instantiate(original, null, false, Vector3.zero, Quaternion.identity, false); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return EngineCopy.Instantiate(original, null, true, position, rotation, false); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return EngineCopy.Instantiate(original, parent, true, position, rotation, false); }
-		public static Object Instantiate(Object original, Transform parent) { return EngineCopy.Instantiate(original, parent, false, Vector3.zero, Quaternion.identity, false); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return EngineCopy.Instantiate(original, parent, false, Vector3.zero, Quaternion.identity, instantiateInWorldSpace); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (!Dead(obj)) EngineLoop.DestroyQueue.Add(new KeyValuePair<Object, double>(obj, Time.s_Time + t)); }
 		public static void DestroyImmediate(Object obj) { EngineLoop.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { EngineLoop.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -73,20 +66,6 @@ namespace UnityEngine
 			T[] r = new T[a.Length];
 			Array.Copy(a, r, a.Length);
 			return r;
-		}
-
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			Object[] a = EngineLoop.LiveObjects(typeof(T));
-			return a.Length > 0 ? (T)a[0] : null;
-		}
-
-		public static Object[] FindObjectsOfType(Type type) { return (Object[])EngineLoop.LiveObjects(type).Clone(); }
-
-		public static Object FindObjectOfType(Type type)
-		{
-			Object[] a = EngineLoop.LiveObjects(type);
-			return a.Length > 0 ? a[0] : null;
 		}
 	}
 
@@ -104,11 +83,6 @@ namespace UnityEngine
 
 		public GameObject(string name) : this(name, false) { }
 
-		public GameObject(string name, params Type[] components) : this(name, false)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
-
 		// Asset templates (prefabs from Resources) are outside the scene: never updated, never found.
 		internal GameObject(string name, bool asset)
 		{
@@ -125,7 +99,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_Transform; } }
-		public GameObject gameObject { get { return this; } }
 		public int layer { get { return m_Layer; } set { m_Layer = value; } }
 		public string tag { get; set; } = "Untagged";
 		public bool activeSelf { get { return m_ActiveSelf; } }
@@ -152,8 +125,6 @@ namespace UnityEngine
 			bool now = activeInHierarchy;
 			if (was != now) EngineLoop.ActiveChanged(this, now);
 		}
-
-		public bool CompareTag(string t) { return tag == t; }
 
 		public static GameObject Find(string name)
 		{
@@ -190,15 +161,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			for (int i = 0; i < m_Components.Count; i++)
-			{
-				if (m_Components[i].GetType().Name == type) return m_Components[i];
-			}
-			return null;
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
@@ -206,40 +168,20 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
-			List<T> list = new List<T>();
-			Collect(this, includeInactive, true, list);
-			return list.Count > 0 ? list[0] : default(T);
-		}
-
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			List<T> list = new List<T>();
-			Collect(this, includeInactive, false, list);
+			Collect(this, includeInactive, list);
 			return list.ToArray();
 		}
 
-		static bool Collect<T>(GameObject go, bool includeInactive, bool first, List<T> list)
+		static void Collect<T>(GameObject go, bool includeInactive, List<T> list)
 		{
-			if (!includeInactive && !go.activeInHierarchy) return false;
-			foreach (Component c in go.m_Components)
-			{
-				if (c is T t)
-				{
-					list.Add(t);
-					if (first) return true;
-				}
-			}
-			for (int i = 0; i < go.m_Transform.m_Children.Count; i++)
-			{
-				if (Collect(go.m_Transform.m_Children[i].m_GameObject, includeInactive, first, list) && first) return true;
-			}
-			return false;
+			if (!includeInactive && !go.activeInHierarchy) return;
+			foreach (Component c in go.m_Components) if (c is T t) list.Add(t);
+			for (int i = 0; i < go.m_Transform.m_Children.Count; i++) Collect(go.m_Transform.m_Children[i].m_GameObject, includeInactive, list);
 		}
 
 		public T GetComponentInParent<T>()
@@ -275,17 +217,9 @@ namespace UnityEngine
 		public GameObject gameObject { get { return m_GameObject; } }
 		public Transform transform { get { return m_GameObject != null ? m_GameObject.m_Transform : null; } }
 		public override string name { get { return m_GameObject != null ? m_GameObject.name : base.name; } set { if (m_GameObject != null) m_GameObject.name = value; else base.name = value; } }
-		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
-
-		public bool CompareTag(string t) { return m_GameObject.tag == t; }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-		public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(false); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
 
 		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
@@ -329,25 +263,12 @@ namespace UnityEngine
 			else EngineLoop.Sleep(this);
 		}
 
-		public Coroutine StartCoroutine(IEnumerator routine) { return EngineLoop.StartCoroutine(this, routine, null); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return EngineLoop.StartCoroutine(this, routine); }
 
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			object r = EngineLoop.Invoke(this, methodName, value != null, value);
-			return r is IEnumerator e ? EngineLoop.StartCoroutine(this, e, methodName) : null;
-		}
-
-		public void StopCoroutine(IEnumerator routine) { Stop(c => c.m_Root == routine); }
-		public void StopCoroutine(Coroutine routine) { Stop(c => c == routine); }
-		public void StopCoroutine(string methodName) { Stop(c => c.m_Method == methodName); }
-		public void StopAllCoroutines() { Stop(c => true); }
-
-		void Stop(Predicate<Coroutine> which)
+		public void StopAllCoroutines()
 		{
 			if (m_Coroutines == null) return;
-			foreach (Coroutine c in m_Coroutines.ToArray()) if (which(c)) EngineLoop.Finish(c);
+			foreach (Coroutine c in m_Coroutines.ToArray()) EngineLoop.Finish(c);
 		}
 
 		public static void print(object message) { Console.Error.WriteLine(message); }

@@ -11,11 +11,9 @@ namespace UnityEngine
 {
 	public class TextAsset : Object
 	{
-		public TextAsset() : this("") { }
 		public TextAsset(string text) { this.text = text; }
 
 		public string text { get; private set; }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
 
 		public override string ToString() { return text; }
 	}
@@ -24,12 +22,6 @@ namespace UnityEngine
 	{
 		static string[] s_Names;
 		static string s_For;
-		int m_Mask;
-
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-		public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
 
 		// Layer table: the engine's built-in layers, then the lines "N Name" of Resources/Layers.txt.
 		static string[] Names
@@ -63,8 +55,6 @@ namespace UnityEngine
 
 		public static int NameToLayer(string layerName) { return Array.IndexOf(Names, layerName); }
 
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? Names[layer] ?? "" : ""; }
-
 		public static int GetMask(params string[] layerNames)
 		{
 			int mask = 0;
@@ -82,7 +72,7 @@ namespace UnityEngine
 	// Resource name = path under the resources folder without extension; the extension gives the asset type.
 	public static class Resources
 	{
-		static readonly string[] s_Kinds = { ".prefab", ".mat", ".tex", ".audio", ".mixer", ".txt", ".xml" };
+		static readonly string[] s_Kinds = { ".prefab", ".mat", ".tex", ".mixer", ".txt", ".xml" };
 		static SortedDictionary<string, List<string>> s_Index;
 		static string s_IndexFor;
 		static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
@@ -115,8 +105,6 @@ namespace UnityEngine
 		static string Clean(string path) { return (path ?? "").Replace('\\', '/').Trim().Trim('/'); }
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
-
-		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
 		// A component type gives that component of the prefab's root.
 		public static Object Load(string path, Type systemTypeInstance)
@@ -185,10 +173,7 @@ namespace UnityEngine
 					o = ParseMaterial(file);
 					break;
 				case ".tex":
-					o = ParseTexture(file);
-					break;
-				case ".audio":
-					o = new AudioClip();
+					o = new Texture2D(64, 64);
 					break;
 				case ".mixer":
 					AudioMixer mixer = new AudioMixer();
@@ -204,22 +189,7 @@ namespace UnityEngine
 			return o;
 		}
 
-		static Texture ParseTexture(string file)
-		{
-			int w = 64, h = 64;
-			foreach (string line in File.ReadAllLines(file))
-			{
-				string[] p = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-				if (p.Length == 3 && p[0] == "size")
-				{
-					w = int.Parse(p[1], CultureInfo.InvariantCulture);
-					h = int.Parse(p[2], CultureInfo.InvariantCulture);
-				}
-			}
-			return new Texture2D(w, h);
-		}
-
-		// Lines: shader NAME | color r g b a | float _P v | colorprop _P r g b a | texture _P ResourceName | vector _P x y z w
+		// Lines: shader NAME | color r g b a | float _P v | colorprop _P r g b a
 		static Material ParseMaterial(string file)
 		{
 			Material m = new Material(Shader.Find("Standard"));
@@ -238,8 +208,6 @@ namespace UnityEngine
 						case "color": m.color = (Color)PrefabParser.Value(typeof(Color), Rest(p, 1)); break;
 						case "float": m.SetFloat(p[1], PrefabParser.Float(p[2])); break;
 						case "colorprop": m.SetColor(p[1], (Color)PrefabParser.Value(typeof(Color), Rest(p, 2))); break;
-						case "texture": m.SetTexture(p[1], Load(p[2], typeof(Texture)) as Texture); break;
-						case "vector": m.SetVector(p[1], (Vector4)PrefabParser.Value(typeof(Vector4), Rest(p, 2))); break;
 						default: throw new FormatException("unknown line");
 					}
 				}
@@ -371,9 +339,7 @@ namespace UnityEngine
 						if (go.layer < 0) { go.layer = 0; Error("unknown layer '" + rest + "'"); }
 						break;
 					case "active": go.m_ActiveSelf = bool.Parse(rest); break;
-					case "tag": go.tag = rest; break;
 					case "position": go.m_Transform.localPosition = (Vector3)Value(typeof(Vector3), rest); break;
-					case "euler": go.m_Transform.localEulerAngles = (Vector3)Value(typeof(Vector3), rest); break;
 					case "scale":
 						float[] s = Floats(rest);
 						go.m_Transform.localScale = s.Length == 1 ? Vector3.one * s[0] : (Vector3)Value(typeof(Vector3), rest);
@@ -506,31 +472,16 @@ namespace UnityEngine
 			return f;
 		}
 
-		// Plain values by type: numbers, bool, string (the rest of the line), enum names, math types as numbers.
+		// Plain values by type: numbers, bool, string (the rest of the line), Vector3 and Color as numbers.
 		internal static object Value(Type t, string s)
 		{
 			CultureInfo ci = CultureInfo.InvariantCulture;
 			if (t == typeof(string) || t == typeof(object)) return s;
 			if (t == typeof(int)) return int.Parse(s, ci);
 			if (t == typeof(float)) return Float(s);
-			if (t == typeof(double)) return double.Parse(s, ci);
 			if (t == typeof(bool)) return s == "1" || (s != "0" && bool.Parse(s));
-			if (t == typeof(short)) return short.Parse(s, ci);
-			if (t == typeof(byte)) return byte.Parse(s, ci);
-			if (t == typeof(long)) return long.Parse(s, ci);
-			if (t.IsEnum) return Enum.Parse(t, s, true);
-			if (t == typeof(LayerMask))
-			{
-				int n;
-				return int.TryParse(s, out n) ? (LayerMask)n : (LayerMask)LayerMask.GetMask(s.Split(new[] { ',', '|' }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
-			}
-			if (t == typeof(Vector2)) { float[] f = Need(s, 2, 2); return new Vector2(f[0], f[1]); }
 			if (t == typeof(Vector3)) { float[] f = Need(s, 3, 3); return new Vector3(f[0], f[1], f[2]); }
-			if (t == typeof(Vector4)) { float[] f = Need(s, 4, 4); return new Vector4(f[0], f[1], f[2], f[3]); }
-			if (t == typeof(Quaternion)) { float[] f = Need(s, 3, 3); return Quaternion.Euler(f[0], f[1], f[2]); }
 			if (t == typeof(Color)) { float[] f = Need(s, 3, 4); return new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1f); }
-			if (t == typeof(Rect)) { float[] f = Need(s, 4, 4); return new Rect(f[0], f[1], f[2], f[3]); }
-			if (t == typeof(Bounds)) { float[] f = Need(s, 6, 6); return new Bounds(new Vector3(f[0], f[1], f[2]), new Vector3(f[3], f[4], f[5])); }
 			throw new FormatException("can't read a " + t.Name + " from '" + s + "'");
 		}
 	}

@@ -5,11 +5,6 @@ namespace UnityEngine
 {
 	public class Collider : Component
 	{
-		bool m_Enabled = true;
-		public bool isTrigger;
-
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-
 		// World AABB of the shape.
 		public Bounds bounds
 		{
@@ -22,23 +17,14 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3 ClosestPoint(Vector3 p)
-		{
-			float r;
-			Bounds b = CoreBounds(out r);
-			Vector3 q = b.ClosestPoint(p);
-			Vector3 d = p - q;
-			return d.magnitude <= r ? p : q + d.normalized * r;
-		}
-
-		// The shape is this box swept by a sphere of radius r (box: r = 0, sphere: a point, capsule: a segment).
+		// The shape is this box swept by a sphere of radius r (box: r = 0, character controller: a segment).
 		internal virtual Bounds CoreBounds(out float r)
 		{
 			r = 0f;
 			return new Bounds(transform.position, Vector3.zero);
 		}
 
-		internal bool IsLive { get { return m_Enabled && gameObject.activeInHierarchy; } }
+		internal bool IsLive { get { return gameObject.activeInHierarchy; } }
 
 		internal static Vector3 AbsScale(Transform t)
 		{
@@ -66,59 +52,13 @@ namespace UnityEngine
 		}
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-
-		internal override Bounds CoreBounds(out float r)
-		{
-			Transform t = transform;
-			Vector3 s = AbsScale(t);
-			r = radius * Math.Max(s.x, Math.Max(s.y, s.z));
-			return new Bounds(t.TransformPoint(center), Vector3.zero);
-		}
-	}
-
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-		public float height = 2f;
-		public int direction = 1;
-
-		internal override Bounds CoreBounds(out float r)
-		{
-			return CapsuleCore(transform, center, radius, height, direction, out r);
-		}
-
-		internal static Bounds CapsuleCore(Transform t, Vector3 center, float radius, float height, int direction, out float r)
-		{
-			Vector3 s = AbsScale(t);
-			Vector3 axis = direction == 0 ? Vector3.right : (direction == 2 ? Vector3.forward : Vector3.up);
-			float hs = s[direction];
-			float rs = 0f;
-			for (int i = 0; i < 3; i++) if (i != direction) rs = Math.Max(rs, s[i]);
-			r = radius * rs;
-			float half = Math.Max(height * hs * 0.5f - r, 0f);
-			Vector3 c = t.TransformPoint(center);
-			Vector3 a = t.rotation * axis * half;
-			Bounds b = new Bounds(c + a, Vector3.zero);
-			b.Encapsulate(c - a);
-			return b;
-		}
-	}
-
 	[Flags]
 	public enum CollisionFlags
 	{
 		None = 0,
 		Sides = 1,
-		CollidedSides = 1,
 		Above = 2,
-		CollidedAbove = 2,
-		Below = 4,
-		CollidedBelow = 4
+		Below = 4
 	}
 
 	public class CharacterController : Collider
@@ -126,23 +66,22 @@ namespace UnityEngine
 		public Vector3 center = Vector3.zero;
 		public float radius = 0.5f;
 		public float height = 2f;
-		public float slopeLimit = 45f;
-		public float stepOffset = 0.3f;
-		public float skinWidth = 0.08f;
-		bool m_Grounded;
-		Vector3 m_Velocity;
-		CollisionFlags m_Flags;
 
-		public bool isGrounded { get { return m_Grounded; } }
-		public Vector3 velocity { get { return m_Velocity; } }
-		public CollisionFlags collisionFlags { get { return m_Flags; } }
-
+		// An upright capsule: the segment between the centres of its end spheres.
 		internal override Bounds CoreBounds(out float r)
 		{
-			return CapsuleCollider.CapsuleCore(transform, center, radius, height, 1, out r);
+			Transform t = transform;
+			Vector3 s = AbsScale(t);
+			r = radius * Math.Max(s.x, s.z);
+			float half = Math.Max(height * s.y * 0.5f - r, 0f);
+			Vector3 c = t.TransformPoint(center);
+			Vector3 a = t.rotation * Vector3.up * half;
+			Bounds b = new Bounds(c + a, Vector3.zero);
+			b.Encapsulate(c - a);
+			return b;
 		}
 
-		// Moves by motion, stopping at non-trigger colliders on layer Default; axes in the order y, x, z.
+		// Moves by motion, stopping at colliders on layer Default; axes in the order y, x, z.
 		public CollisionFlags Move(Vector3 motion)
 		{
 			Transform t = transform;
@@ -169,55 +108,20 @@ namespace UnityEngine
 				moved += step;
 			}
 			t.position = start + moved;
-			m_Flags = flags;
-			m_Grounded = (flags & CollisionFlags.Below) != 0;
-			float dt = Time.deltaTime;
-			m_Velocity = dt > 0f ? moved / dt : Vector3.zero;
 			return flags;
 		}
 	}
 
 	public enum ForceMode
 	{
-		Force = 0,
-		Impulse = 1,
-		VelocityChange = 2,
-		Acceleration = 5
+		VelocityChange = 2
 	}
 
-	// A plain holder: forces change the stored velocities; nothing moves the transform.
+	// A placeholder: no body is simulated, forces change nothing.
 	public class Rigidbody : Component
 	{
-		public Vector3 velocity;
-		public Vector3 angularVelocity;
-		public float mass = 1f;
-		public bool isKinematic;
-		public bool useGravity = true;
+		public void AddForce(Vector3 force, ForceMode mode) { }
 
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-
-		public void AddForce(Vector3 force, ForceMode mode)
-		{
-			velocity += Change(force, mode);
-		}
-
-		public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
-
-		public void AddTorque(Vector3 torque, ForceMode mode)
-		{
-			angularVelocity += Change(torque, mode);
-		}
-
-		Vector3 Change(Vector3 f, ForceMode mode)
-		{
-			if (isKinematic) return Vector3.zero;
-			switch (mode)
-			{
-				case ForceMode.Force: return f * Time.deltaTime / mass;
-				case ForceMode.Impulse: return f / mass;
-				case ForceMode.Acceleration: return f * Time.deltaTime;
-				default: return f;
-			}
-		}
+		public void AddTorque(Vector3 torque) { }
 	}
 }

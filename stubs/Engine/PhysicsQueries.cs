@@ -15,13 +15,11 @@ namespace UnityEngine
 
 		public Collider collider { get { return m_Collider; } }
 		public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.GetComponent<Rigidbody>() : null; } }
 	}
 
-	// Every shape is an AABB core swept by a sphere (box: radius 0; sphere: a point core; capsule: its segment's AABB).
+	// Every shape is an AABB core swept by a sphere (box: radius 0; character controller: its segment's AABB).
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
 		public const int AllLayers = -1;
 
@@ -40,7 +38,7 @@ namespace UnityEngine
 			List<Collider> list = new List<Collider>();
 			foreach (Collider c in Live(1))
 			{
-				if (!c.isTrigger && c.gameObject != self.gameObject) list.Add(c);
+				if (c.gameObject != self.gameObject) list.Add(c);
 			}
 			return list.ToArray();
 		}
@@ -195,17 +193,6 @@ namespace UnityEngine
 		{
 			RaycastHit hit;
 			return Raycast(origin, direction, out hit, maxDistance, layerMask);
-		}
-
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(start, end - start, out hitInfo, Vector3.Distance(start, end), layerMask);
-		}
-
-		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit hit;
-			return Linecast(start, end, out hit, layerMask);
 		}
 
 		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)

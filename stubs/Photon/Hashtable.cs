@@ -7,8 +7,6 @@ namespace ExitGames.Client.Photon
 	{
 		public Hashtable() { }
 
-		public Hashtable(int capacity) : base(capacity) { }
-
 		// A missing key reads as null, as with the engine's Hashtable.
 		public new object this[object key]
 		{

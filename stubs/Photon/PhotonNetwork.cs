@@ -9,7 +9,7 @@ public static class PhotonNetwork
 	public static AuthenticationValues AuthValues;
 	public static ClientState connectionStateDetailed { get; private set; } = ClientState.PeerCreated;
 	public static Room room { get; private set; }
-	public static PhotonPlayer player { get; private set; } = new PhotonPlayer(true, 1, "");
+	public static PhotonPlayer player { get; private set; } = new PhotonPlayer(1);
 
 	private static bool isOfflineMode;
 	private static int lastPlayerViewSubId;
@@ -24,21 +24,8 @@ public static class PhotonNetwork
 				return;
 			isOfflineMode = value;
 			room = null;
-			if (value)
-			{
-				connectionStateDetailed = ClientState.ConnectedToMaster;
-				SendMonoMessage("OnConnectedToMaster", null);
-			}
-			else
-			{
-				connectionStateDetailed = ClientState.PeerCreated;
-			}
+			connectionStateDetailed = value ? ClientState.ConnectedToMaster : ClientState.PeerCreated;
 		}
-	}
-
-	public static bool connected
-	{
-		get { return isOfflineMode; }
 	}
 
 	public static bool inRoom
@@ -74,10 +61,8 @@ public static class PhotonNetwork
 			Debug.LogError("CreateRoom failed: not offline or already in a room.");
 			return false;
 		}
-		connectionStateDetailed = ClientState.Joining;
-		room = new Room(roomName, roomOptions);
+		room = new Room(roomName);
 		connectionStateDetailed = ClientState.Joined;
-		SendMonoMessage("OnCreatedRoom", null);
 		SendMonoMessage("OnJoinedRoom", null);
 		return true;
 	}

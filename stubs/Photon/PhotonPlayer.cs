@@ -2,26 +2,16 @@
 public class PhotonPlayer
 {
 	private int actorID;
-	private bool isLocal;
 
-	public PhotonPlayer(bool isLocal, int actorID, string nickName)
+	public PhotonPlayer(int actorID)
 	{
-		this.isLocal = isLocal;
 		this.actorID = actorID;
-		NickName = nickName;
-	}
-
-	public bool IsLocal
-	{
-		get { return isLocal; }
 	}
 
 	public int ID
 	{
 		get { return actorID; }
 	}
-
-	public string NickName { get; set; }
 
 	public bool IsMasterClient
 	{

@@ -12,34 +12,14 @@ public enum PhotonTargets
 	Others,
 	MasterClient,
 	AllBuffered,
-	OthersBuffered,
-	AllViaServer,
-	AllBufferedViaServer
+	OthersBuffered
 }
 
 public enum ClientState
 {
-	Uninitialized,
 	PeerCreated,
-	Queued,
-	Authenticated,
-	JoinedLobby,
-	DisconnectingFromMasterserver,
-	ConnectingToGameserver,
-	ConnectedToGameserver,
-	Joining,
 	Joined,
-	Leaving,
-	DisconnectingFromGameserver,
-	ConnectingToMasterserver,
-	QueuedComingFromGameserver,
-	Disconnecting,
-	Disconnected,
-	ConnectedToMaster,
-	ConnectingToNameServer,
-	ConnectedToNameServer,
-	DisconnectingFromNameServer,
-	Authenticating
+	ConnectedToMaster
 }
 
 public class RoomOptions
@@ -47,8 +27,6 @@ public class RoomOptions
 	public byte MaxPlayers;
 	public int PlayerTtl;
 	public int EmptyRoomTtl;
-	public bool IsVisible = true;
-	public bool IsOpen = true;
 }
 
 public class TypedLobby
@@ -58,18 +36,11 @@ public class TypedLobby
 
 public class AuthenticationValues
 {
-	public string UserId;
-
-	public AuthenticationValues() { }
-
 	public AuthenticationValues(string userId)
 	{
-		UserId = userId;
 	}
 }
 
 public struct PhotonMessageInfo
 {
-	public PhotonPlayer sender;
-	public double timestamp;
 }

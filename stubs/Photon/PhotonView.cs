@@ -35,9 +35,10 @@ public class PhotonView : MonoBehaviour
 		get { return ownerField; }
 	}
 
+	// One machine: an owned view is always the local player's.
 	public bool isMine
 	{
-		get { return ownerField != null ? ownerField.IsLocal : PhotonNetwork.isMasterClient; }
+		get { return ownerField != null || PhotonNetwork.isMasterClient; }
 	}
 
 	// A view placed in scene or level data gets a fresh scene id.

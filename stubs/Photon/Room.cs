@@ -4,19 +4,12 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 public class Room
 {
 	public string Name;
-	public int MaxPlayers;
-	public bool IsVisible;
-	public bool IsOpen;
+	public bool IsVisible = true;
 	public Hashtable CustomProperties = new Hashtable();
 
-	public Room(string name, RoomOptions options)
+	public Room(string name)
 	{
 		Name = name;
-		if (options == null)
-			options = new RoomOptions();
-		MaxPlayers = options.MaxPlayers;
-		IsVisible = options.IsVisible;
-		IsOpen = options.IsOpen;
 	}
 
 	public int PlayerCount

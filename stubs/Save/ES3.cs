@@ -9,22 +9,17 @@ using UnityEngine;
 
 public static class ES3
 {
-	public enum EncryptionType { None, AES }
+	public enum EncryptionType { AES }
 
-	public enum Location { File, PlayerPrefs, Memory }
+	public enum Location { File }
 
-	public enum Directory { PersistentDataPath, DataPath }
+	public enum Directory { DataPath }
 
 	private class Entry
 	{
 		public string type { get; set; }
 		public JsonElement value { get; set; }
 	}
-
-	// The last file read or written: its path, write time and keys.
-	private static string cachedPath;
-	private static DateTime cachedTime;
-	private static Dictionary<string, Entry> cachedKeys;
 
 	public static void Save<T>(string key, T value, ES3Settings settings)
 	{
@@ -55,7 +50,7 @@ public static class ES3
 		return ReadFile(FilePath(settings), settings).ContainsKey(key);
 	}
 
-	// Both directories resolve under Application.dataPath; ".." parts are normalised.
+	// The path is under Application.dataPath; ".." parts are normalised.
 	private static string FilePath(ES3Settings settings)
 	{
 		return Path.GetFullPath(Path.Combine(Application.dataPath, settings.path));
@@ -65,29 +60,14 @@ public static class ES3
 	{
 		if (!File.Exists(file))
 			return new Dictionary<string, Entry>();
-		DateTime time = File.GetLastWriteTimeUtc(file);
-		if (file == cachedPath && time == cachedTime)
-			return cachedKeys;
-		byte[] bytes = File.ReadAllBytes(file);
-		if (settings.encryptionType == EncryptionType.AES)
-			bytes = Decrypt(bytes, settings.encryptionPassword);
-		Dictionary<string, Entry> keys = JsonSerializer.Deserialize<Dictionary<string, Entry>>(bytes);
-		cachedPath = file;
-		cachedTime = time;
-		cachedKeys = keys;
-		return keys;
+		byte[] bytes = Decrypt(File.ReadAllBytes(file), settings.encryptionPassword);
+		return JsonSerializer.Deserialize<Dictionary<string, Entry>>(bytes);
 	}
 
 	private static void WriteFile(string file, Dictionary<string, Entry> keys, ES3Settings settings)
 	{
 		System.IO.Directory.CreateDirectory(Path.GetDirectoryName(file));
-		byte[] bytes = JsonSerializer.SerializeToUtf8Bytes(keys);
-		if (settings.encryptionType == EncryptionType.AES)
-			bytes = Encrypt(bytes, settings.encryptionPassword);
-		File.WriteAllBytes(file, bytes);
-		cachedPath = file;
-		cachedTime = File.GetLastWriteTimeUtc(file);
-		cachedKeys = keys;
+		File.WriteAllBytes(file, Encrypt(JsonSerializer.SerializeToUtf8Bytes(keys), settings.encryptionPassword));
 	}
 
 	// The random IV is written in front of the data and is also the salt of the key.
