@@ -52,15 +52,6 @@ namespace UnityEngine
 		}
 	}
 
-	[Flags]
-	public enum CollisionFlags
-	{
-		None = 0,
-		Sides = 1,
-		Above = 2,
-		Below = 4
-	}
-
 	public class CharacterController : Collider
 	{
 		public Vector3 center = Vector3.zero;
@@ -82,13 +73,12 @@ namespace UnityEngine
 		}
 
 		// Moves by motion, stopping at colliders on layer Default; axes in the order y, x, z.
-		public CollisionFlags Move(Vector3 motion)
+		public void Move(Vector3 motion)
 		{
 			Transform t = transform;
 			Vector3 start = t.position;
 			Bounds box = bounds;
 			Collider[] others = Physics.Blockers(this);
-			CollisionFlags flags = CollisionFlags.None;
 			Vector3 moved = Vector3.zero;
 			int[] order = { 1, 0, 2 };
 			foreach (int a in order)
@@ -96,19 +86,12 @@ namespace UnityEngine
 				float d = motion[a];
 				if (d == 0f) continue;
 				float allowed = Physics.SweepAxis(box, a, d, others);
-				if (Math.Abs(allowed) < Math.Abs(d))
-				{
-					if (a != 1) flags |= CollisionFlags.Sides;
-					else if (d < 0f) flags |= CollisionFlags.Below;
-					else flags |= CollisionFlags.Above;
-				}
 				Vector3 step = Vector3.zero;
 				step[a] = allowed;
 				box.center += step;
 				moved += step;
 			}
 			t.position = start + moved;
-			return flags;
 		}
 	}
 
