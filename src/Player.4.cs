@@ -615,7 +615,7 @@ public partial class Player : MonoBehaviour
 						_EnemyVars = Element.transform.GetComponent<HitBox>().Enemy.GetComponent<EnemyVars>();
 						if (_PhotonView.isMine)
 						{
-							_EnemyVars.DealDamage(10f);
+							_EnemyVars.DealDamage(10f, _PhotonView.viewID);
 						}
 						_EnemyVars.DoHitEffect();
 					}

@@ -71,7 +71,7 @@ public partial class Player: MonoBehaviour {
 						EnemiesAround.Add(col.transform.GetComponent<HitBox>().Enemy);
 						EnemyVars _EnemyVars = col.transform.GetComponent<HitBox>().Enemy.GetComponent<EnemyVars>();
 						if(_PhotonView.isMine){
-							_EnemyVars.DealDamage(8);
+							_EnemyVars.DealDamage(8, _PhotonView.viewID);
 						}
 						_EnemyVars.DoHitEffect();
 					}

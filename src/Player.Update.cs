@@ -653,7 +653,7 @@ public partial class Player : MonoBehaviour {
 					Transform enemy = hit.collider.transform.GetComponent<HitBox>().Enemy;
 					EnemyVars component = enemy.GetComponent<EnemyVars>();
 					// Stomp damage is applied here on the diving client, at the full Damage stat.
-					component.DealDamage(_PlayerStats.Damage * 1f);
+					component.DealDamage(_PlayerStats.Damage * 1f, _PhotonView.viewID);
 					component.DoHitEffect();
 					float num = 1f + 0.1f * (float)(DiveBounces - 1);
 					if (DiveBounces == 3) {
@@ -1238,7 +1238,7 @@ public partial class Player : MonoBehaviour {
 						hashSet2.Add(collider.transform.GetComponent<HitBox>().Enemy);
 						EnemyVars component2 = collider.transform.GetComponent<HitBox>().Enemy.GetComponent<EnemyVars>();
 						if (_PhotonView.isMine) {
-							component2.DealDamage(0.3f + 0.3f * (Mathf.Clamp(_PlayerStats.AbilitiesCount["ElectricField"] - 1, 0, 5)));
+							component2.DealDamage(0.3f + 0.3f * (Mathf.Clamp(_PlayerStats.AbilitiesCount["ElectricField"] - 1, 0, 5)), _PhotonView.viewID);
 						}
 						component2.DoHitEffect();
 					}
@@ -1552,7 +1552,7 @@ public partial class Player : MonoBehaviour {
 							if (collider3.GetComponent<HitBox>().Enemy == _PlayerItems.HeadPlant_ToAttack.GetComponent<HitBox>().Enemy) {
 								EnemyVars component5 = collider3.transform.GetComponent<HitBox>().Enemy.GetComponent<EnemyVars>();
 								if (_PhotonView.isMine) {
-									component5.DealDamage(_PlayerStats.Damage * 2f);
+									component5.DealDamage(_PlayerStats.Damage * 2f, _PhotonView.viewID);
 								}
 								component5.DoHitEffect();
 								_PlayerItems.HeadPlant_Audio.pitch = UnityEngine.Random.Range(1.05f, 1.3f) * 1.2f;
@@ -1730,7 +1730,7 @@ public partial class Player : MonoBehaviour {
 								_PlayerItems.GlitchBossLaser_EnemiesHit.Add(collider4.transform.GetComponent<HitBox>().Enemy.gameObject);
 								EnemyVars component7 = collider4.transform.GetComponent<HitBox>().Enemy.GetComponent<EnemyVars>();
 								if (_PhotonView.isMine) {
-									component7.DealDamage(3.5f);
+									component7.DealDamage(3.5f, _PhotonView.viewID);
 								}
 								component7.DoHitEffect();
 								UnityEngine.GameObject gameObject9 = UnityEngine.Object.Instantiate(Resources.Load("GlitchLaserHitParticles"), Vector3.Lerp(transform2.position, collider4.transform.position, 0.5f) - Vector3.forward * 10f, Quaternion.identity) as GameObject;

@@ -85,6 +85,27 @@ public class PlayerTests
 	}
 
 	[Fact]
+	public void APlayerWalkingOutOfTheLavaPitEndsOnTheFloorNeverBelowIt()
+	{
+		Player p = P4.Run("Room_Lava");
+		P4.Set("Health", 12);
+		// High enough that the teleport's lava grace is over before the player reaches the pit.
+		P4.To(p, -32f, 60f);
+		for (int i = 0; i < 300 && p.transform.position.y > 0f; i++)
+			Harness.Frames(1);
+		EngineHost.SetKey(KeyCode.RightArrow, true);
+		for (int i = 0; i < 300 && p.transform.position.x < -20f; i++)
+		{
+			Harness.Frames(1);
+			Assert.False(p.transform.position.x > -30f && p.transform.position.y < 0f, "under the floor at " + p.transform.position);
+		}
+		EngineHost.SetKey(KeyCode.RightArrow, false);
+		Harness.Frames(60);
+		Assert.InRange(p.transform.position.x, -20f, -10f);
+		Assert.Equal(1f, p.transform.position.y, 1);
+	}
+
+	[Fact]
 	public void LavaBootsCountDownThreeFreeBouncesBeforeLavaHurts()
 	{
 		Player p = P4.Run("Room_Lava");

@@ -59,6 +59,20 @@ public class ShotFlagTests
 	}
 
 	[Fact]
+	public void AStompKillRaisesTheStompersFuriousStacks()
+	{
+		Player p = P4.Run("Room_ItemMachine");
+		P4.Items("Furious");
+		P4.To(p, p.transform.position + Vector3.up * 9f);
+		EnemyVars enemy = P4.Enemy(new Vector3(p.transform.position.x, 1f, p.transform.position.z));
+		enemy.HP = 1f;
+		EngineHost.SetKey(KeyCode.DownArrow, true);
+		Until(() => enemy == null, 60);
+		EngineHost.SetKey(KeyCode.DownArrow, false);
+		Assert.Equal(1, p.FuriousStacks);
+	}
+
+	[Fact]
 	public void ACoinACritAndAMissStartTheirTimedStacks()
 	{
 		Player p = P4.Run("Room_ItemMachine");
