@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// An enemy's shared state. It reads its instantiation data ("EnemyID:n", "SpawnDelay:x", "HP:x",
@@ -63,9 +64,9 @@ public class EnemyVars : MonoBehaviour
 				}
 				string[] parts = option.Split(':');
 				if(parts[0] == "EnemyID") { enemyID = int.Parse(parts[1]); }
-				if(parts[0] == "SpawnDelay") { SpawnDelay = float.Parse(parts[1]); }
-				if(parts[0] == "HP") { HP = float.Parse(parts[1]); }
-				if(parts[0] == "GoldenAmulet_Timer") { GoldenAmulet_Timer = float.Parse(parts[1]); }
+				if(parts[0] == "SpawnDelay") { SpawnDelay = float.Parse(parts[1], CultureInfo.InvariantCulture); }
+				if(parts[0] == "HP") { HP = float.Parse(parts[1], CultureInfo.InvariantCulture); }
+				if(parts[0] == "GoldenAmulet_Timer") { GoldenAmulet_Timer = float.Parse(parts[1], CultureInfo.InvariantCulture); }
 				if(option == "StrongerEnemy") { StrongerEnemy = true; }
 				if(option == "PloppingEnemy") { PloppingEnemy = true; }
 				if(option == "TwitchEnemy") { TwitchEnemy = true; }

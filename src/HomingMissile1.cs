@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// A homing missile (network prefabs NewHomingMissile, SuperMissile, MissileBoots, MissileBarrage;
@@ -36,7 +37,7 @@ public class HomingMissile1 : ItemObject
 			}
 			if(_Option[0] == "Color")
 			{
-				_Color = Color.HSVToRGB(float.Parse(_Option[1]), 1f, 1f);
+				_Color = Color.HSVToRGB(float.Parse(_Option[1], CultureInfo.InvariantCulture), 1f, 1f);
 			}
 			if(_Option[0] == "PlayerID")
 			{

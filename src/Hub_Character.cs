@@ -321,6 +321,7 @@ public class Hub_Character : MonoBehaviour
 				foreach (var item in RecentlyUnlockedChars) {
 					PlayerPrefs.SetInt("NewUnlockedChar" + item, 0);
 				}
+				RecentlyUnlockedChars.Clear();
 			}
 
 			// Leaves input locked, so the next capture waits for a neutral stick.

@@ -113,7 +113,8 @@ public class ItemMachine : MonoBehaviour
         if (_Rarity == 20) { Item_Renderer.material.color = new Color(0.81960784313725490196078431372549f, 0f, 1f); }
         if (_Rarity == 999) { Item_Renderer.material.color = new Color(0.47450980392156862745098039215686f, 0.30980392156862745098039215686275f, 1f); }
         Item_Renderer.material.color = Color.Lerp(Item_Renderer.material.color, Color.blue, 0.25f);
-        Item_Transform.localScale = new Vector3(-5f * (_Tex.width * 1f / (_Tex.height * 1f)), 5f, 1f) * (1f / transform.localScale.y);
+        if (_Tex != null)
+            Item_Transform.localScale = new Vector3(-5f * (_Tex.width * 1f / (_Tex.height * 1f)), 5f, 1f) * (1f / transform.localScale.y);
         Vector3 _ItemPos = ((LevelSettings)LevelMaster._LevelSettings_Hash[Mathf.RoundToInt(transform.position.z / 100) * 100]).EnemySpawnPoints[0];
         _ItemPos.z = transform.position.z;
         Item_Transform.position = _ItemPos;

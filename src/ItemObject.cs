@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// An object that an item spawns (bombs, missiles, thrown balls, waves, bolts). It moves by Velocity,
@@ -125,7 +126,7 @@ public class ItemObject : MonoBehaviour
 	{
 		if(isMine)
 		{
-			MainNetwork._PhotonView.RPC("DoExplodeNew", PhotonTargets.All, PlayerID, _Transform.position, new string[] { "Size:" + Size, "Dmg:" + Damage, "Color:" + _Color.r + ":" + _Color.g + ":" + _Color.b });
+			MainNetwork._PhotonView.RPC("DoExplodeNew", PhotonTargets.All, PlayerID, _Transform.position, new string[] { "Size:" + Size.ToString(CultureInfo.InvariantCulture), "Dmg:" + Damage.ToString(CultureInfo.InvariantCulture), "Color:" + _Color.r.ToString(CultureInfo.InvariantCulture) + ":" + _Color.g.ToString(CultureInfo.InvariantCulture) + ":" + _Color.b.ToString(CultureInfo.InvariantCulture) });
 		}
 	}
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Audio;
+using System.Globalization;
 
 public class MainNetwork : MonoBehaviour
 {
@@ -376,7 +377,7 @@ public class MainNetwork : MonoBehaviour
             {
                 foreach (MyFunctions.PlayerComponents playerComponents2 in MainNetwork.PlayersComponents)
                 {
-                    if ((int)PhotonNetwork.room.CustomProperties[playerComponents2._PhotonView.viewID.ToString() + "Health"] <= 0)
+                    if ((int?)PhotonNetwork.room.CustomProperties[playerComponents2._PhotonView.viewID.ToString() + "Health"] <= 0)
                     {
                         ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
                         hashtable.Add(playerComponents2._PhotonView.viewID.ToString() + "Health", 1);
@@ -905,7 +906,7 @@ public class MainNetwork : MonoBehaviour
                         {
                             foreach (MyFunctions.PlayerComponents playerComponents2 in MainNetwork.PlayersComponents)
                             {
-                                if ((Vector2)PhotonNetwork.room.CustomProperties[playerComponents2._PhotonView.viewID.ToString() + "CurrentLevel"] == component.Level_Pos)
+                                if ((Vector2?)PhotonNetwork.room.CustomProperties[playerComponents2._PhotonView.viewID.ToString() + "CurrentLevel"] == component.Level_Pos)
                                 {
                                     UnityEngine.Random.InitState(LevelMaster.Level_ID + Mathf.RoundToInt(component.Level_Pos.x + component.Level_Pos.y + transform.position.z));
                                     bool flag4 = false;
@@ -1126,10 +1127,13 @@ public class MainNetwork : MonoBehaviour
                 LevelSettings component = ((Transform)obj).GetComponent<LevelSettings>();
                 component.EndTimeSet = true;
                 component.RoomTimer = _Timer;
-                MainNetwork._PhotonView.RPC("Set_RoomTime_RoomClearedMsg", PhotonTargets.All, new object[]
+                if (PhotonNetwork.isMasterClient)
                 {
-                    Mathf.FloorToInt(_Timer)
-                });
+                    MainNetwork._PhotonView.RPC("Set_RoomTime_RoomClearedMsg", PhotonTargets.All, new object[]
+                    {
+                        Mathf.FloorToInt(_Timer)
+                    });
+                }
             }
         }
         this.Set_WorldTimer();
@@ -1356,22 +1360,22 @@ public class MainNetwork : MonoBehaviour
                 string text = array[i];
                 if (text.Contains("Size"))
                 {
-                    size = float.Parse(text.Split(":"[0])[1]);
+                    size = float.Parse(text.Split(":"[0])[1], CultureInfo.InvariantCulture);
                 }
                 if (text.Contains("Dmg"))
                 {
-                    dmg = float.Parse(text.Split(":"[0])[1]);
+                    dmg = float.Parse(text.Split(":"[0])[1], CultureInfo.InvariantCulture);
                 }
                 if (text.Contains("Color"))
                 {
                     string[] array2 = text.Split(":"[0]);
                     if (array2.Length == 2)
                     {
-                        color = Color.HSVToRGB(float.Parse(array2[1]), 1f, 1f);
+                        color = Color.HSVToRGB(float.Parse(array2[1], CultureInfo.InvariantCulture), 1f, 1f);
                     }
                     else if (array2.Length == 4)
                     {
-                        color = new Color(float.Parse(array2[1]), float.Parse(array2[2]), float.Parse(array2[3]));
+                        color = new Color(float.Parse(array2[1], CultureInfo.InvariantCulture), float.Parse(array2[2], CultureInfo.InvariantCulture), float.Parse(array2[3], CultureInfo.InvariantCulture));
                     }
                 }
                 if (text.Contains("DontPlaySound"))
@@ -1380,13 +1384,13 @@ public class MainNetwork : MonoBehaviour
                 }
                 if (text.Contains("AudioPitch"))
                 {
-                    audioPitch = float.Parse(text.Split(":"[0])[1]);
+                    audioPitch = float.Parse(text.Split(":"[0])[1], CultureInfo.InvariantCulture);
                 }
                 if (text.Contains("DontDoClusterBombs"))
                 {
                     flag = true;
                 }
-                if (text.Contains("ClusterBombsChance") && UnityEngine.Random.value <= float.Parse(text.Split(":"[0])[1]))
+                if (text.Contains("ClusterBombsChance") && UnityEngine.Random.value <= float.Parse(text.Split(":"[0])[1], CultureInfo.InvariantCulture))
                 {
                     flag = true;
                 }
@@ -1408,7 +1412,7 @@ public class MainNetwork : MonoBehaviour
             {
                 component.Dmg *= 1.5f;
             }
-            if (component2._PlayerStats.ClusterBombs && !flag)
+            if (component2._PlayerStats.ClusterBombs && !flag && component.isMine)
             {
                 this.ClusterBombID++;
                 MainNetwork._PhotonView.RPC("DoClusterBomb", PhotonTargets.All, new object[]
@@ -1430,8 +1434,8 @@ public class MainNetwork : MonoBehaviour
     [PunRPC]
     private void DoClusterBomb(Vector3 _pos, int PlayerID, int _rnd)
     {
-        int num = UnityEngine.Random.Range(1, 4);
         UnityEngine.Random.InitState(_rnd);
+        int num = UnityEngine.Random.Range(1, 4);
         while (num > 0)
         {
             GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ClusterBomb"), _pos, Quaternion.identity);
@@ -1466,7 +1470,7 @@ public class MainNetwork : MonoBehaviour
             if (!Physics.Raycast(transform.position, bounds.center - transform.position, out raycastHit, Vector3.Distance(transform.position, bounds.center), 1))
             {
                 List<object> list = new List<object>();
-                list.Add("HP:" + component.HP);
+                list.Add("HP:" + component.HP.ToString(CultureInfo.InvariantCulture));
                 PhotonNetwork.InstantiateSceneObject("JumpyMagicStick", bounds.center, Quaternion.identity, 0, list.ToArray());
                 MainNetwork._PhotonView.RPC("DoMagicStickEffect", PhotonTargets.All, new object[]
                 {
@@ -1635,7 +1639,7 @@ public class MainNetwork : MonoBehaviour
                         List<string> list = new List<string>();
                         list.Add("Size:4");
                         list.Add("Dmg:2");
-                        list.Add("Color:" + _Player._HSV_Value.ToString());
+                        list.Add("Color:" + _Player._HSV_Value.ToString(CultureInfo.InvariantCulture));
                         list.Add("AudioPitch:0.8");
                         if (UnityEngine.Random.value <= 0.9f)
                         {
@@ -1673,14 +1677,14 @@ public class MainNetwork : MonoBehaviour
             {
                 "Size:4",
                 "Dmg:6",
-                "Color:" + _ExploColor.r.ToString() + ":" + _ExploColor.g.ToString() + ":" + _ExploColor.b.ToString(),
+                "Color:" + _ExploColor.r.ToString(CultureInfo.InvariantCulture) + ":" + _ExploColor.g.ToString(CultureInfo.InvariantCulture) + ":" + _ExploColor.b.ToString(CultureInfo.InvariantCulture),
                 "DontDoClusterBombs"
             };
             List<string> _options2 = new List<string>
             {
                 "Size:3.5",
                 "Dmg:6",
-                "Color:" + _ExploColor.r.ToString() + ":" + _ExploColor.g.ToString() + ":" + _ExploColor.b.ToString(),
+                "Color:" + _ExploColor.r.ToString(CultureInfo.InvariantCulture) + ":" + _ExploColor.g.ToString(CultureInfo.InvariantCulture) + ":" + _ExploColor.b.ToString(CultureInfo.InvariantCulture),
                 "DontPlaySound",
                 "DontDoClusterBombs"
             };
@@ -1688,7 +1692,7 @@ public class MainNetwork : MonoBehaviour
             {
                 "Size:3",
                 "Dmg:6",
-                "Color:" + _ExploColor.r.ToString() + ":" + _ExploColor.g.ToString() + ":" + _ExploColor.b.ToString(),
+                "Color:" + _ExploColor.r.ToString(CultureInfo.InvariantCulture) + ":" + _ExploColor.g.ToString(CultureInfo.InvariantCulture) + ":" + _ExploColor.b.ToString(CultureInfo.InvariantCulture),
                 "DontPlaySound"
             };
             _PhotonView.RPC("DoExplodeNew", PhotonTargets.All, new object[]

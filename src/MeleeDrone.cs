@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// MeleeDrone and KamikazeBomb (network objects, data [owner view id]): they follow their player as
@@ -53,7 +54,7 @@ public class MeleeDrone : Drone1
 		}
 		else if (isMine)
 		{
-			MainNetwork._PhotonView.RPC("DoExplodeNew", PhotonTargets.All, _PlayerScript._PhotonView.viewID, transform.position, new string[] { ExplosionSize, ExplosionDmg, "Color:" + _PlayerScript._HSV_Value });
+			MainNetwork._PhotonView.RPC("DoExplodeNew", PhotonTargets.All, _PlayerScript._PhotonView.viewID, transform.position, new string[] { ExplosionSize, ExplosionDmg, "Color:" + _PlayerScript._HSV_Value.ToString(CultureInfo.InvariantCulture) });
 			PhotonNetwork.Destroy(gameObject);
 		}
 	}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// A player shot, spawned locally on every client. It flies along TargetDir (turning toward
@@ -145,7 +146,7 @@ public class Missile : MonoBehaviour
 	{
 		if (PhotonView.Find(PlayerID) != null)
 		{
-			MainNetwork._PhotonView.RPC("DoExplodeNew", PhotonTargets.All, PlayerID, _Transform.position, new string[] { "Size:" + ExplosionSize, "Dmg:" + Damage * ExplosionDamage, "Color:" + _HSV_Value });
+			MainNetwork._PhotonView.RPC("DoExplodeNew", PhotonTargets.All, PlayerID, _Transform.position, new string[] { "Size:" + ExplosionSize.ToString(CultureInfo.InvariantCulture), "Dmg:" + (Damage * ExplosionDamage).ToString(CultureInfo.InvariantCulture), "Color:" + _HSV_Value.ToString(CultureInfo.InvariantCulture) });
 			return;
 		}
 		Explosion _Explosion = ((GameObject)Instantiate(Resources.Load("Explosion"), _Transform.position, Quaternion.identity)).GetComponent<Explosion>();

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using MyFunctions;
+using System.Globalization;
 
 public partial class Player : MonoBehaviour
 {
@@ -411,7 +412,7 @@ public partial class Player : MonoBehaviour
 				TargetID = hit_Enemys[Random.Range(0, hit_Enemys.Count)].transform.GetComponent<HitBox>().Enemy.GetComponent<PhotonView>().viewID;
 			}
 			List<object> _Options = new List<object>();
-			_Options.Add("Color:" + Mathf.Repeat(_HSV_Value + 0.1552f, 1f));
+			_Options.Add("Color:" + Mathf.Repeat(_HSV_Value + 0.1552f, 1f).ToString(CultureInfo.InvariantCulture));
 			_Options.Add("PlayerID:" + _PhotonView.viewID);
 			PhotonNetwork.Instantiate("MissileBarrage", _Animation_Transform.position, Quaternion.Euler(0f, 0f, 90f + Random.Range(-20f, 20f)), 0, _Options.ToArray());
 			yield return new WaitForSeconds(0.1f);

@@ -1,6 +1,7 @@
 using UnityEngine;
 using ExitGames.Client.Photon;
 using System.Collections.Generic;
+using System.Globalization;
 
 public partial class Player : MonoBehaviour {
 
@@ -664,7 +665,7 @@ public partial class Player : MonoBehaviour {
 						List<string> vals = new List<string>();
 						vals.Add("Size:7");
 						vals.Add("Dmg:5");
-						vals.Add("Color:" + _HSV_Value);
+						vals.Add("Color:" + _HSV_Value.ToString(CultureInfo.InvariantCulture));
 						MainNetwork._PhotonView.RPC("DoExplodeNew", PhotonTargets.All, _PhotonView.viewID, _Transform.position - Vector3.up * 3f, vals.ToArray());
 					}
 					if (_PlayerStats.SplashStomps || _PlayerStats.ExplosiveSplashes) {
@@ -678,7 +679,7 @@ public partial class Player : MonoBehaviour {
 						// missiles.
 						for (int i = UnityEngine.Random.Range(2, 4); i > 0; i--) {
 							List<object> list = new List<object>();
-							list.Add("Color:" + Mathf.Repeat(_HSV_Value + 0.3435f, 1f).ToString());
+							list.Add("Color:" + Mathf.Repeat(_HSV_Value + 0.3435f, 1f).ToString(CultureInfo.InvariantCulture));
 							list.Add("PlayerID:" + _PhotonView.viewID.ToString());
 							if (_PlayerStats.MissileMadness) {
 								list.Add("MissileMadness");
@@ -1259,7 +1260,7 @@ public partial class Player : MonoBehaviour {
 				if (ToAttack != null && _PlayerItems.HomingMissile1 == null) {
 					List<object> list2 = new List<object>();
 					list2.Add("EnemyID:" + ToAttack.GetComponent<HitBox>().Enemy.GetComponent<PhotonView>().viewID.ToString());
-					list2.Add("Color:" + Mathf.Repeat(_HSV_Value + 0.3152f, 1f).ToString());
+					list2.Add("Color:" + Mathf.Repeat(_HSV_Value + 0.3152f, 1f).ToString(CultureInfo.InvariantCulture));
 					list2.Add("PlayerID:" + _PhotonView.viewID.ToString());
 					if (_PlayerStats.MissileMadness) {
 						list2.Add("MissileMadness");
@@ -1275,7 +1276,7 @@ public partial class Player : MonoBehaviour {
 				if (ToAttack != null && _PlayerItems.SuperMissile == null) {
 					List<object> list3 = new List<object>();
 					list3.Add("EnemyID:" + ToAttack.GetComponent<HitBox>().Enemy.GetComponent<PhotonView>().viewID.ToString());
-					list3.Add("Color:" + Mathf.Repeat(_HSV_Value + 0.5442f, 1f).ToString());
+					list3.Add("Color:" + Mathf.Repeat(_HSV_Value + 0.5442f, 1f).ToString(CultureInfo.InvariantCulture));
 					list3.Add("PlayerID:" + _PhotonView.viewID.ToString());
 					if (_PlayerStats.MissileMadness) {
 						list3.Add("MissileMadness");

@@ -19,6 +19,7 @@ public class StackingItemEff : MonoBehaviour {
 	float TimerB;
 	
 	Color IconColor;
+	Material EffMaterial;
 	public TextMesh _Text;
 	
 	// Use this for initialization
@@ -79,7 +80,11 @@ public class StackingItemEff : MonoBehaviour {
 		
 		
 		
-		Material EffMaterial = (Material) Instantiate(Icon_Renderer.material);
+		// The copies of the last enable are gone, so their material goes too.
+		if(EffMaterial != null) {
+			Destroy(EffMaterial);
+		}
+		EffMaterial = (Material) Instantiate(Icon_Renderer.material);
 		EffMaterial.color = new Color(0.1f, 0.1f, 0.1f, 0.1f);
 		
 		

@@ -240,17 +240,16 @@ public class Twitch : MonoBehaviour
 						EnemyVote_VoteResultList.Add(0);
 					}
 				}
-				
-				if(MainNetwork.MyPlayer != null && MainNetwork.MyPlayerScript.Current_LevelSettings != null)
+			}
+			
+			if(MainNetwork.MyPlayer != null && MainNetwork.MyPlayerScript.Current_LevelSettings != null)
+			{
+				// While the current level section has no enemies left, the timer is held at
+				// 10, so the countdown only runs during combat.
+				if(MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyCount <= 0)
 				{
-					// While the current level section has no enemies left, the timer is held at
-					// 10, so the countdown only runs during combat.
-					if(MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyCount <= 0)
-					{
-						VoteTimer = 10;
-					}
+					VoteTimer = 10;
 				}
-
 			}
 			
 			VoteTimer -= Time.deltaTime;
@@ -539,8 +538,8 @@ public class Twitch : MonoBehaviour
         // FullChat carries rich-text color tags while FullChatBlack holds the same text without
         // them, so the black shadow label drawn under it shows no colored text. Both strings grow
         // with every message and are only emptied when the connection state is not "Connected".
-        FullChat += channelMessageArgs.From + ": <color=#9E9E9EFF>" + channelMessageArgs.Message + "</color>\n";
-        FullChatBlack += channelMessageArgs.From + ": " + channelMessageArgs.Message + "\n";
+        FullChat += channelMessageArgs.From + ": <color=#9E9E9EFF>" + channelMessageArgs.Message.Replace("<", "<\u200B") + "</color>\n";
+        FullChatBlack += channelMessageArgs.From + ": " + channelMessageArgs.Message.Replace("<", "<\u200B") + "\n";
 		
 		// Cheer data arrives as semicolon-separated key=value pairs. Only the first part
 		// containing "bits=" is read, and only a positive integer amount is passed on.

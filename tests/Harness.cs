@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -17,6 +18,7 @@ public static class Harness
 	public static void Boot()
 	{
 		EngineHost.Reset();
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		UnityEngine.Random.InitState(1);
 		ResetStatics();
 		// The save file lies beside the data folder ("../SaveData.glitch"), so each test gets a folder of its own.
@@ -98,6 +100,15 @@ public static class Harness
 					}
 				}
 			}
+	}
+
+	/// <summary>Numbers as a comma-decimal machine writes and reads them: 3.5 is "3,5", and "3.5" reads as 35.</summary>
+	public static void CommaDecimals()
+	{
+		CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
 	}
 
 	static object Copy(object value)

@@ -37,6 +37,7 @@ public class LevelTests
 	public void WavesSpawnOneAfterTheOtherThenTheRewardChest()
 	{
 		Player player = Play.StartInHub();
+		Harness.CommaDecimals();
 		MainNetwork.GenerateLevel(true, false);
 		Harness.Frames(5);
 		LevelSettings room = Lv.Enter("Room_Lava");

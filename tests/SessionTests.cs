@@ -269,11 +269,13 @@ public class SessionTests
 		PhotonView mn = MainNetwork._PhotonView;
 		int vid = MainNetwork.MyPlayerPhotonView.viewID;
 		Vector3 at = player.transform.position + Vector3.right * 10f;
-		mn.RPC("ExplodeOnKill", PhotonTargets.All, at, 0.5f, vid);
+		Harness.CommaDecimals();
+		mn.RPC("ExplodeOnKill", PhotonTargets.All, at, 0.25f, vid);
 		Harness.Frames(40);
 		Assert.Empty(Object.FindObjectsOfType<Explosion>());
 		Harness.Frames(10);
-		Assert.Equal(9, Object.FindObjectsOfType<Explosion>().Count(e => e.Dmg == 6f && e._Color == Color.HSVToRGB(0.5f, 1f, 1f)));
+		Assert.Equal(9, Object.FindObjectsOfType<Explosion>().Count(e => e.Dmg == 6f && e._Color == Color.HSVToRGB(0.25f, 1f, 1f)));
+		Assert.Contains(Object.FindObjectsOfType<Explosion>(), e => e.Size == 3.5f);
 		Harness.Frames(61);
 
 		mn.RPC("DoExplodeNew", PhotonTargets.All, vid, at, new[] { "Size:3", "Dmg:2", "Color:0:1:0", "DontPlaySound", "AudioPitch:0.7" });
