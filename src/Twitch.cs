@@ -538,8 +538,10 @@ public class Twitch : MonoBehaviour
         // FullChat carries rich-text color tags while FullChatBlack holds the same text without
         // them, so the black shadow label drawn under it shows no colored text. Both strings grow
         // with every message and are only emptied when the connection state is not "Connected".
-        FullChat += channelMessageArgs.From + ": <color=#9E9E9EFF>" + channelMessageArgs.Message.Replace("<", "<\u200B") + "</color>\n";
-        FullChatBlack += channelMessageArgs.From + ": " + channelMessageArgs.Message.Replace("<", "<\u200B") + "\n";
+        // A zero-width space after each "<" shows the viewer's tags as text.
+        string Message = channelMessageArgs.Message.Replace("<", "<\u200B");
+        FullChat += channelMessageArgs.From + ": <color=#9E9E9EFF>" + Message + "</color>\n";
+        FullChatBlack += channelMessageArgs.From + ": " + Message + "\n";
 		
 		// Cheer data arrives as semicolon-separated key=value pairs. Only the first part
 		// containing "bits=" is read, and only a positive integer amount is passed on.
