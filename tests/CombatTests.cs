@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 8: enemy HP labels, the snake, shots, stakes, poison, paint, the stacking popup, the split challenge.</summary>
+/// <summary>Enemy HP labels, the snake, shots, stakes, poison, paint, the stacking popup, the split challenge.</summary>
 public class CombatTests
 {
 	[Fact]

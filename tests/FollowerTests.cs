@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 13: the objects that followers, orbiters and drones spawn hurt enemies without the player's own shots.</summary>
+/// <summary>The objects that followers, orbiters and drones spawn hurt enemies without the player's own shots.</summary>
 public class FollowerTests
 {
 	[Fact]

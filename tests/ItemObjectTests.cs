@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 13: the bomb and the objects that items spawn act on an enemy (the player's own shots removed) and go.</summary>
+/// <summary>The bomb and the objects that items spawn act on an enemy (the player's own shots removed) and go.</summary>
 public class ItemObjectTests
 {
 	[Fact]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 16: the room headline, Room_Lava's snake as a player meets it, a second local player's stick.</summary>
+/// <summary>The room headline, Room_Lava's snake as a player meets it, a second local player's stick.</summary>
 public class PopupTests
 {
 	[Fact]

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 14: what a kill, a coin, a crit and a miss set off, and the flags a shot is handed.</summary>
+/// <summary>What a kill, a coin, a crit and a miss set off, and the flags a shot is handed.</summary>
 public class ShotFlagTests
 {
 	static Missile[] Small()
