@@ -201,20 +201,20 @@ public partial class Player : MonoBehaviour
 		for (int i = 6; i > 0; i--)
 		{
 			GameObject obj = (GameObject)Instantiate(Resources.Load("Missile"), _pos, Quaternion.identity);
-			Missile obj2 = obj.GetComponent<Missile>();
-			obj2.isMine = _PhotonView.isMine;
-			obj2._Color = _Color * 1.4f;
-			obj2.TargetDir = Quaternion.Euler(0f, 0f, Random.Range(-10f, 10f)) * _dir;
-			obj2.DefaultSize = new Vector3(1.3f, 1.3f, 1f);
-			obj2.ShotSpeed = Random.Range(0.5f, 1f) * 2f;
-			obj2.Damage = _PlayerStats.Damage;
-			obj2.Range = 35f;
-			obj2.Gravity = Random.Range(2f, 25f);
+			Missile missile = obj.GetComponent<Missile>();
+			missile.isMine = _PhotonView.isMine;
+			missile._Color = _Color * 1.4f;
+			missile.TargetDir = Quaternion.Euler(0f, 0f, Random.Range(-10f, 10f)) * _dir;
+			missile.DefaultSize = new Vector3(1.3f, 1.3f, 1f);
+			missile.ShotSpeed = Random.Range(0.5f, 1f) * 2f;
+			missile.Damage = _PlayerStats.Damage;
+			missile.Range = 35f;
+			missile.Gravity = Random.Range(2f, 25f);
 			if (Random.value <= 0.2f)
 			{
-				obj2.Gravity = Random.Range(30f, 35f);
+				missile.Gravity = Random.Range(30f, 35f);
 			}
-			obj2.GravitySpeed = -Random.Range(50f, 90f);
+			missile.GravitySpeed = -Random.Range(50f, 90f);
 		}
 		Random.InitState(Mathf.RoundToInt(Time.realtimeSinceStartup * 10f));
 	}
@@ -226,24 +226,24 @@ public partial class Player : MonoBehaviour
 		for (int i = 4; i > 0; i--)
 		{
 			GameObject obj = (GameObject)Instantiate(Resources.Load("Missile"), _pos, Quaternion.identity);
-			Missile obj2 = obj.GetComponent<Missile>();
-			obj2.isMine = _PhotonView.isMine;
-			obj2._Color = _Color * 0.75f;
-			obj2.TargetDir = new Vector3(Random.Range(-1.3f, 1.3f), -1.4f, 0f);
-			obj2.DefaultSize = new Vector3(1.1f, 1.1f, 1f);
-			obj2.ShotSpeed = Random.Range(0.5f, 1f);
-			obj2.Damage = _PlayerStats.Damage;
-			obj2.Range = 15f;
-			obj2.Gravity = -Random.Range(10f, 15f);
+			Missile missile = obj.GetComponent<Missile>();
+			missile.isMine = _PhotonView.isMine;
+			missile._Color = _Color * 0.75f;
+			missile.TargetDir = new Vector3(Random.Range(-1.3f, 1.3f), -1.4f, 0f);
+			missile.DefaultSize = new Vector3(1.1f, 1.1f, 1f);
+			missile.ShotSpeed = Random.Range(0.5f, 1f);
+			missile.Damage = _PlayerStats.Damage;
+			missile.Range = 15f;
+			missile.Gravity = -Random.Range(10f, 15f);
 			if (i > 1)
 			{
-				obj2.DoPlayShootSound = false;
+				missile.DoPlayShootSound = false;
 			}
 			if (_PlayerStats.SpikyJumpShots)
 			{
-				obj2.PiercingShots = true;
-				obj2.DoPlayShootSound = false;
-				obj2._Color = Color.HSVToRGB(Mathf.Repeat(_HSV_Value + 0.341f, 1f), 1f, 0.6f);
+				missile.PiercingShots = true;
+				missile.DoPlayShootSound = false;
+				missile._Color = Color.HSVToRGB(Mathf.Repeat(_HSV_Value + 0.341f, 1f), 1f, 0.6f);
 			}
 		}
 		Random.InitState(Mathf.RoundToInt(Time.realtimeSinceStartup * 10f));
@@ -269,25 +269,25 @@ public partial class Player : MonoBehaviour
 		for (int i = 4; i > 0; i--)
 		{
 			GameObject obj = (GameObject)Instantiate(Resources.Load("Missile"), _pos, Quaternion.identity);
-			Missile obj2 = obj.GetComponent<Missile>();
-			obj2.isMine = _PhotonView.isMine;
-			obj2._Color = _Color * 0.75f;
-			obj2.TargetDir = _dir + Quaternion.Euler(0f, 0f, Random.Range(-80f, 80f)) * _dir;
-			obj2.DefaultSize = new Vector3(1.7f, 1.1f, 1f);
-			obj2.ShotSpeed = Random.Range(0.5f, 1f);
-			obj2.Damage = _PlayerStats.Damage;
-			obj2.Range = 40f;
-			obj2.Gravity = Random.Range(10f, 15f);
-			obj2.GravitySpeed = -30f;
-			obj2.PiercingShots = true;
+			Missile missile = obj.GetComponent<Missile>();
+			missile.isMine = _PhotonView.isMine;
+			missile._Color = _Color * 0.75f;
+			missile.TargetDir = _dir + Quaternion.Euler(0f, 0f, Random.Range(-80f, 80f)) * _dir;
+			missile.DefaultSize = new Vector3(1.7f, 1.1f, 1f);
+			missile.ShotSpeed = Random.Range(0.5f, 1f);
+			missile.Damage = _PlayerStats.Damage;
+			missile.Range = 40f;
+			missile.Gravity = Random.Range(10f, 15f);
+			missile.GravitySpeed = -30f;
+			missile.PiercingShots = true;
 			if (_PlayerStats.SpikyJumpShots)
 			{
-				obj2._Color = Color.HSVToRGB(Mathf.Repeat(_HSV_Value + 0.341f, 1f), 1f, 0.6f);
-				obj2.Range = 50f;
+				missile._Color = Color.HSVToRGB(Mathf.Repeat(_HSV_Value + 0.341f, 1f), 1f, 0.6f);
+				missile.Range = 50f;
 			}
 			if (i > 1)
 			{
-				obj2.DoPlayShootSound = false;
+				missile.DoPlayShootSound = false;
 			}
 		}
 		Random.InitState(Mathf.RoundToInt(Time.realtimeSinceStartup * 10f));
@@ -299,15 +299,15 @@ public partial class Player : MonoBehaviour
 		Random.InitState(_rnd);
 		GameObject obj = (GameObject)Instantiate(Resources.Load("Grenade"), _pos, Quaternion.identity);
 		obj.name = "Grenade" + _rnd;
-		Grenade obj2 = obj.GetComponent<Grenade>();
-		obj2.PlayerID = _PhotonView.viewID;
-		obj2.isMine = _PhotonView.isMine;
-		obj2.Speed = 14f + Random.Range(-1f, 1f);
-		obj2.Gravity = 6f + Random.Range(-1f, 1f);
-		obj2.Dir = _dir.normalized;
-		obj2.HSV_Value = _HSV_Value;
-		obj2.Size = _size;
-		obj2.Damage = _dmg;
+		Grenade grenade = obj.GetComponent<Grenade>();
+		grenade.PlayerID = _PhotonView.viewID;
+		grenade.isMine = _PhotonView.isMine;
+		grenade.Speed = 14f + Random.Range(-1f, 1f);
+		grenade.Gravity = 6f + Random.Range(-1f, 1f);
+		grenade.Dir = _dir.normalized;
+		grenade.HSV_Value = _HSV_Value;
+		grenade.Size = _size;
+		grenade.Damage = _dmg;
 		Random.InitState(Mathf.RoundToInt(Time.realtimeSinceStartup * 10f));
 	}
 
