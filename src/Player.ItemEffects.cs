@@ -571,7 +571,7 @@ public partial class Player : MonoBehaviour
 				SawMassacreDirLerp = Vector2.Lerp(SawMassacreDirLerp, SawMassacreDir, 10f * Time.deltaTime);
 				if (!_Animation_Renderer.isVisible)
 				{
-					SawMassacreDir = (Vector2)((Cam._Transform.position - _Transform.position).normalized * 20f);
+					SawMassacreDir = (Cam._Transform.position - _Transform.position).normalized * 20f;
 					SawMassacreDirLerp = SawMassacreDir;
 				}
 				DoJump = 0;
@@ -670,7 +670,7 @@ public partial class Player : MonoBehaviour
 			if (MyInputManager.Input_MoveDir[LocalPlayer] != Vector2.zero)
 			{
 				DashVal = 1f;
-				DashDir = (Vector3)MyInputManager.Input_MoveDir[LocalPlayer];
+				DashDir = MyInputManager.Input_MoveDir[LocalPlayer];
 				DashDir = DashDir.normalized;
 				Invincible = DashVal;
 			}
