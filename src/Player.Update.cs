@@ -217,9 +217,9 @@ public partial class Player : MonoBehaviour {
 						}
 						// The count only drops outside the tutorial, the hub and CrazyBombs.
 						if (!Current_LevelSettings.IsTutorial && Current_LevelSettings.Event != "Hub" && !CrazyBombs) {
-							Hashtable hashtable = new Hashtable();
-							hashtable.Add(_PhotonView.viewID + "Bombs", (int)PhotonNetwork.room.CustomProperties[_PhotonView.viewID + "Bombs"] - 1);
-							PhotonNetwork.room.SetCustomProperties(hashtable, null, false);
+							Hashtable bombCountProps = new Hashtable();
+							bombCountProps.Add(_PhotonView.viewID + "Bombs", (int)PhotonNetwork.room.CustomProperties[_PhotonView.viewID + "Bombs"] - 1);
+							PhotonNetwork.room.SetCustomProperties(bombCountProps, null, false);
 							MainNetwork.GameOverStats("BombsUsed", 1);
 						}
 						if (!CrazyBombs) {
@@ -432,7 +432,7 @@ public partial class Player : MonoBehaviour {
 					DoJumpStop = 1f;
 					jumpspeed = 60f;
 					fallspeed = 0f;
-					moveDirection.x = 35f * (float)(walltouch * -1);
+					moveDirection.x = 35f * (walltouch * -1);
 					JumpIncrease = 0f;
 					Do_Audio = 1;
 					DoDoubleJump = 1;
@@ -441,7 +441,7 @@ public partial class Player : MonoBehaviour {
 					BoostedJumps_Active = false;
 					if (_PlayerStats.EmitSpikes && _PlayerItems.EmitSpikes_Timer <= 0f) {
 						_PlayerItems.EmitSpikes_Timer = 1f;
-						_PhotonView.RPC("DoEmitSpikes", PhotonTargets.All, _Transform.position - Vector3.right * 0.9f * (float)walltouch, Vector3.right * (float)walltouch * -1f, Mathf.RoundToInt(Time.realtimeSinceStartup * 10f));
+						_PhotonView.RPC("DoEmitSpikes", PhotonTargets.All, _Transform.position - Vector3.right * 0.9f * walltouch, Vector3.right * walltouch * -1f, Mathf.RoundToInt(Time.realtimeSinceStartup * 10f));
 					}
 					if (Rope_Pos != Vector3.zero) {
 						_PhotonView.RPC("DoHookRopeEnd", PhotonTargets.All);
@@ -646,21 +646,21 @@ public partial class Player : MonoBehaviour {
 					DoDive = false;
 					DoJump = 1;
 					DoJumpStop = 1f;
-					jumpspeed = 50f + 5f * (float)(DiveBounces - 1);
+					jumpspeed = 50f + 5f * (DiveBounces - 1);
 					Invincible = 0.2f;
 					DoDiveDelay = 0.5f;
 					DidDive = false;
 					DoDoubleJump = 0;
 					Transform enemy = hit.collider.transform.GetComponent<HitBox>().Enemy;
-					EnemyVars component = enemy.GetComponent<EnemyVars>();
+					EnemyVars enemyVars = enemy.GetComponent<EnemyVars>();
 					// Stomp damage is applied here on the diving client, at the full Damage stat.
-					component.DealDamage(_PlayerStats.Damage * 1f, _PhotonView.viewID);
-					component.DoHitEffect();
-					float num = 1f + 0.1f * (float)(DiveBounces - 1);
+					enemyVars.DealDamage(_PlayerStats.Damage * 1f, _PhotonView.viewID);
+					enemyVars.DoHitEffect();
+					float effectSize = 1f + 0.1f * (DiveBounces - 1);
 					if (DiveBounces == 3) {
-						num = 1.4f;
+						effectSize = 1.4f;
 					}
-					_PhotonView.RPC("DiveHitEffect", PhotonTargets.All, hit.point, num);
+					_PhotonView.RPC("DiveHitEffect", PhotonTargets.All, hit.point, effectSize);
 					if (_PlayerStats.BlastingBoots) {
 						List<string> vals = new List<string>();
 						vals.Add("Size:7");
@@ -678,13 +678,13 @@ public partial class Player : MonoBehaviour {
 						// The integer Random.Range excludes its upper bound, so this fires 2 or 3
 						// missiles.
 						for (int i = UnityEngine.Random.Range(2, 4); i > 0; i--) {
-							List<object> list = new List<object>();
-							list.Add("Color:" + Mathf.Repeat(_HSV_Value + 0.3435f, 1f).ToString(CultureInfo.InvariantCulture));
-							list.Add("PlayerID:" + _PhotonView.viewID.ToString());
+							List<object> bootsMissileOptions = new List<object>();
+							bootsMissileOptions.Add("Color:" + Mathf.Repeat(_HSV_Value + 0.3435f, 1f).ToString(CultureInfo.InvariantCulture));
+							bootsMissileOptions.Add("PlayerID:" + _PhotonView.viewID.ToString());
 							if (_PlayerStats.MissileMadness) {
-								list.Add("MissileMadness");
+								bootsMissileOptions.Add("MissileMadness");
 							}
-							PhotonNetwork.Instantiate("MissileBoots", _Animation_Transform.position + Vector3.up, Quaternion.Euler(0f, 0f, 90f + UnityEngine.Random.Range(-20f, 20f)), 0, list.ToArray());
+							PhotonNetwork.Instantiate("MissileBoots", _Animation_Transform.position + Vector3.up, Quaternion.Euler(0f, 0f, 90f + UnityEngine.Random.Range(-20f, 20f)), 0, bootsMissileOptions.ToArray());
 						}
 					}
 				}
@@ -766,8 +766,8 @@ public partial class Player : MonoBehaviour {
 					_PhotonView.RPC("DoTeleportTo", PhotonTargets.All, LastStablePos);
 					TakeDmg();
 					Do_Audio = 3;
-					GameObject gameObject = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Portal_SpawnEffect"), LastStablePos, Quaternion.identity) as GameObject;
-					gameObject.GetComponent<Renderer>().material.color = _Color;
+					GameObject spawnEffect = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Portal_SpawnEffect"), LastStablePos, Quaternion.identity) as GameObject;
+					spawnEffect.GetComponent<Renderer>().material.color = _Color;
 				}
 			}
 			// Cast from last frame's position, pulled 2 back in z, to the new one. Default
@@ -891,25 +891,25 @@ public partial class Player : MonoBehaviour {
 		}
 		// Targeting runs on every copy. The radius is 12.5, doubled to 25 during a damage boost.
 		// Hitboxes hidden behind Default geometry are nulled out.
-		Collider[] array = Physics.OverlapSphere(_Transform.position, range, LayerMask.GetMask("EnemyHitBox"));
+		Collider[] hitBoxesInRange = Physics.OverlapSphere(_Transform.position, range, LayerMask.GetMask("EnemyHitBox"));
 		ToAttack = null;
-		for (int i = 0; i < array.Length; i++) {
-			if (Physics.Raycast(_Transform.position, array[i].transform.position - _Transform.position, out hit, Vector3.Distance(_Transform.position, array[i].transform.position), 1)) {
-				array[i] = null;
+		for (int i = 0; i < hitBoxesInRange.Length; i++) {
+			if (Physics.Raycast(_Transform.position, hitBoxesInRange[i].transform.position - _Transform.position, out hit, Vector3.Distance(_Transform.position, hitBoxesInRange[i].transform.position), 1)) {
+				hitBoxesInRange[i] = null;
 			}
 		}
-		float num2 = 9999f;
-		for (int j = 0; j < array.Length; j++) {
-			if (array[j] != null) {
+		float closestDistance = 9999f;
+		for (int j = 0; j < hitBoxesInRange.Length; j++) {
+			if (hitBoxesInRange[j] != null) {
 				if (ToAttack == null) {
-					ToAttack = array[j].transform;
+					ToAttack = hitBoxesInRange[j].transform;
 					// Vector2.Distance drops z, so the nearest target is picked by screen-plane
 					// distance to the collider bounds, not by depth.
-					num2 = Vector2.Distance(_Transform.position, array[j].bounds.ClosestPoint(_Transform.position));
+					closestDistance = Vector2.Distance(_Transform.position, hitBoxesInRange[j].bounds.ClosestPoint(_Transform.position));
 				}
-				if (Vector2.Distance(_Transform.position, array[j].bounds.ClosestPoint(_Transform.position)) < num2) {
-					ToAttack = array[j].transform;
-					num2 = Vector2.Distance(_Transform.position, array[j].bounds.ClosestPoint(_Transform.position));
+				if (Vector2.Distance(_Transform.position, hitBoxesInRange[j].bounds.ClosestPoint(_Transform.position)) < closestDistance) {
+					ToAttack = hitBoxesInRange[j].transform;
+					closestDistance = Vector2.Distance(_Transform.position, hitBoxesInRange[j].bounds.ClosestPoint(_Transform.position));
 				}
 			}
 		}
@@ -928,22 +928,22 @@ public partial class Player : MonoBehaviour {
 			MainNetwork.GameOverStats("ShotsFired", 1);
 			// Every client spawns its own local missile. isMine carries ownership from the photon
 			// view.
-			GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Missile"), _Transform.position, Quaternion.identity) as GameObject;
-			Missile component = gameObject.GetComponent<Missile>();
-			component.PlayerID = _PhotonView.viewID;
-			component.isMine = _PhotonView.isMine;
-			component._Color = _Color;
-			component.TargetDir = ToAttack.position - _Transform.position;
-			component.DefaultSize = new Vector3(0.65f, 0.65f, 1f) * 2f;
-			component.ShotSpeed = _PlayerStats.ShotSpeed;
-			component.Damage = _PlayerStats.Damage;
-			component._HSV_Value = _HSV_Value;
-			component.Gravity = 10f;
-			component.GravitySpeed = -40f;
-			component.Range = 30f;
-			component._LevelSettings = Current_LevelSettings;
-			component._Player = _Transform;
-			component._PlayerScript = this;
+			GameObject mainMissileObject = UnityEngine.Object.Instantiate(Resources.Load("Missile"), _Transform.position, Quaternion.identity) as GameObject;
+			Missile mainMissile = mainMissileObject.GetComponent<Missile>();
+			mainMissile.PlayerID = _PhotonView.viewID;
+			mainMissile.isMine = _PhotonView.isMine;
+			mainMissile._Color = _Color;
+			mainMissile.TargetDir = ToAttack.position - _Transform.position;
+			mainMissile.DefaultSize = new Vector3(0.65f, 0.65f, 1f) * 2f;
+			mainMissile.ShotSpeed = _PlayerStats.ShotSpeed;
+			mainMissile.Damage = _PlayerStats.Damage;
+			mainMissile._HSV_Value = _HSV_Value;
+			mainMissile.Gravity = 10f;
+			mainMissile.GravitySpeed = -40f;
+			mainMissile.Range = 30f;
+			mainMissile._LevelSettings = Current_LevelSettings;
+			mainMissile._Player = _Transform;
+			mainMissile._PlayerScript = this;
 
 			// 15% chance, rolled by the owner only. 57.29578 converts radians to degrees.
 			if (_PlayerStats.ElectricGun && _PhotonView.isMine && UnityEngine.Random.value <= 0.15f) {
@@ -954,57 +954,57 @@ public partial class Player : MonoBehaviour {
 			// BigShots then multiplies that. SpikedPendant replaces the colour; CritRing and the
 			// damage boost blend from whatever colour is current.
 			if (_PlayerStats.DemonicScepter) {
-				component._Color = _Color * 0.5f;
-				component.DefaultSize *= 1.8f;
+				mainMissile._Color = _Color * 0.5f;
+				mainMissile.DefaultSize *= 1.8f;
 			} 
 
 			if (_PlayerStats.HeavyHammer && Input_MoveDir == 0f && Physics.CheckBox(_Transform.position - new Vector3(0f, 0.5f, 0f), new Vector3(0.98f, 0.52f, 0.2f), Quaternion.identity, 1)) {
-				component.DefaultSize *= 1.7f;
-				component.Damage *= 1.35f;
+				mainMissile.DefaultSize *= 1.7f;
+				mainMissile.Damage *= 1.35f;
 			}
 			if (_PlayerStats.Furious) {
-				component.DefaultSize += Vector3.one * 0.15f * (float)FuriousStacks;
+				mainMissile.DefaultSize += Vector3.one * 0.15f * FuriousStacks;
 			}
 
 			if (_PlayerStats.ToughCoins && ToughCoinsStacks > 0) {
-				component.DefaultSize += Vector3.one * 0.2f * ToughCoinsStacks;
+				mainMissile.DefaultSize += Vector3.one * 0.2f * ToughCoinsStacks;
 			}
 
 			if (_PlayerStats.SpikedPendant) {
-				component._Color = Color.Lerp(Color.HSVToRGB(Mathf.Repeat(_HSV_Value + 0.15f, 1f), 1f, 1f), Color.white, 0.1f);
+				mainMissile._Color = Color.Lerp(Color.HSVToRGB(Mathf.Repeat(_HSV_Value + 0.15f, 1f), 1f, 1f), Color.white, 0.1f);
 			}
 
 			if (_PlayerStats.CritRing && CritRing_Timer > 0f) {
-				component._Color = Color.Lerp(component._Color, Color.white, CritRing_FireRateScale * 0.5f);
+				mainMissile._Color = Color.Lerp(mainMissile._Color, Color.white, CritRing_FireRateScale * 0.5f);
 			}
 
 			if (_PlayerStats.StakeLauncher) {
-				component.DefaultSize = new Vector3(2.1f, 0.5f, 1f);
+				mainMissile.DefaultSize = new Vector3(2.1f, 0.5f, 1f);
 			}
 
 			if (_PlayerStats.BigShots) {
-				component.DefaultSize *= 2.5f;
+				mainMissile.DefaultSize *= 2.5f;
 			}
 
 			if (_PlayerStats.MoneyPower) {
-				component.MoneyPower = true;
-				component.MoneyPower_Amount = Mathf.Clamp01(_PlayerStats.Coins / 100f);
+				mainMissile.MoneyPower = true;
+				mainMissile.MoneyPower_Amount = Mathf.Clamp01(_PlayerStats.Coins / 100f);
 			}
 
 			if (DoDmgBoost > 0f) {
-				component._Color = Color.Lerp(component._Color, Color.white - component._Color, 0.8f);
+				mainMissile._Color = Color.Lerp(mainMissile._Color, Color.white - mainMissile._Color, 0.8f);
 			}
 
 			if (DoDmgBoost > 0f) {
 				// Adding two unit vectors bisects them, so a random ±20° rotation deflects the
 				// shot by at most ±10°, with a length up to 2.
-				component.TargetDir = component.TargetDir.normalized + Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-20f, 20f)) * component.TargetDir.normalized;
+				mainMissile.TargetDir = mainMissile.TargetDir.normalized + Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-20f, 20f)) * mainMissile.TargetDir.normalized;
 			}
 			if (DoDmgBoost > 0f) {
-				component.ShotSpeed = _PlayerStats.ShotSpeed * 2f;
+				mainMissile.ShotSpeed = _PlayerStats.ShotSpeed * 2f;
 			}
 			if (DoDmgBoost > 0f) {
-				component.Range = 60f;
+				mainMissile.Range = 60f;
 			}
 
 			// CritChance is a percentage; 25 gives a 0.25 chance. Each pending determined shot
@@ -1012,11 +1012,11 @@ public partial class Player : MonoBehaviour {
 			// InfinitySword.
 			if (UnityEngine.Random.value <= _PlayerStats.CritChance / 100f || DoDeterminedShots > 0) {
 				if (_PlayerStats.InfinitySword) {
-					component.Damage *= 2f;
+					mainMissile.Damage *= 2f;
 				} else {
-					component.Damage *= 1.5f;
+					mainMissile.Damage *= 1.5f;
 				}
-				component.DoCrit = true;
+				mainMissile.DoCrit = true;
 				if (DoDeterminedShots > 0) {
 					DoDeterminedShots--;
 				}
@@ -1024,67 +1024,67 @@ public partial class Player : MonoBehaviour {
 
 			// Flags are copied before RainbowShots, so rainbow can only add an effect, never
 			// remove one.
-			component.PiercingShots = _PlayerStats.PiercingShots;
-			component.SplitShots = _PlayerStats.SplitShots;
-			component.ShortRangePowerShots = _PlayerStats.ShortRangePowerShots;
-			component.ShieldedShots = _PlayerStats.ShieldedShots;
-			component.StakeLauncher = _PlayerStats.StakeLauncher;
-			component.FastShots = _PlayerStats.FastShots;
-			component.PlopShots = _PlayerStats.PlopShots;
-			component.ExplodingShots = _PlayerStats.ExplodingShots;
-			component.ElectricShots = _PlayerStats.ElectricShots;
-			component.PoisonShots = _PlayerStats.PoisonShots;
-			component.CritRing = _PlayerStats.CritRing;
+			mainMissile.PiercingShots = _PlayerStats.PiercingShots;
+			mainMissile.SplitShots = _PlayerStats.SplitShots;
+			mainMissile.ShortRangePowerShots = _PlayerStats.ShortRangePowerShots;
+			mainMissile.ShieldedShots = _PlayerStats.ShieldedShots;
+			mainMissile.StakeLauncher = _PlayerStats.StakeLauncher;
+			mainMissile.FastShots = _PlayerStats.FastShots;
+			mainMissile.PlopShots = _PlayerStats.PlopShots;
+			mainMissile.ExplodingShots = _PlayerStats.ExplodingShots;
+			mainMissile.ElectricShots = _PlayerStats.ElectricShots;
+			mainMissile.PoisonShots = _PlayerStats.PoisonShots;
+			mainMissile.CritRing = _PlayerStats.CritRing;
 			// An 80% chance. The roll then falls into one of seven equal bands of 1/7 ≈ 0.1429,
 			// and the last band ends at 1, so one effect is always picked.
 			if (_PlayerStats.RainbowShots && UnityEngine.Random.value < 0.8f) {
-				component._Color = Color.HSVToRGB(UnityEngine.Random.value, 1f, 1f);
-				float num3 = UnityEngine.Random.value;
-				float num4 = 0.14285715f;
-				if (num3 <= num4 * 1f) {
-					component.PiercingShots = true;
-				} else if (num3 <= num4 * 2f) {
-					component.SplitShots = true;
-				} else if (num3 <= num4 * 3f) {
-					component.ShortRangePowerShots = true;
-					component.ShotSpeed *= 2f;
-				} else if (num3 <= num4 * 4f) {
-					component.ShieldedShots = true;
-				} else if (num3 <= num4 * 5f) {
-					component.PlopShots = true;
-				} else if (num3 <= num4 * 6f) {
-					component.ExplodingShots = true;
-				} else if (num3 <= num4 * 7f) {
-					component.HomingShots = true;
+				mainMissile._Color = Color.HSVToRGB(UnityEngine.Random.value, 1f, 1f);
+				float rainbowRoll = UnityEngine.Random.value;
+				float bandWidth = 0.14285715f;
+				if (rainbowRoll <= bandWidth * 1f) {
+					mainMissile.PiercingShots = true;
+				} else if (rainbowRoll <= bandWidth * 2f) {
+					mainMissile.SplitShots = true;
+				} else if (rainbowRoll <= bandWidth * 3f) {
+					mainMissile.ShortRangePowerShots = true;
+					mainMissile.ShotSpeed *= 2f;
+				} else if (rainbowRoll <= bandWidth * 4f) {
+					mainMissile.ShieldedShots = true;
+				} else if (rainbowRoll <= bandWidth * 5f) {
+					mainMissile.PlopShots = true;
+				} else if (rainbowRoll <= bandWidth * 6f) {
+					mainMissile.ExplodingShots = true;
+				} else if (rainbowRoll <= bandWidth * 7f) {
+					mainMissile.HomingShots = true;
 				}
 			}
-			if (_PlayerStats.HomingShots || component.HomingShots) {
-				component.HomingShots = true;
-				component.Target = ToAttack;
-				component.HomingShots_Delayed = UnityEngine.Random.Range(0.1f, 0.4f);
+			if (_PlayerStats.HomingShots || mainMissile.HomingShots) {
+				mainMissile.HomingShots = true;
+				mainMissile.Target = ToAttack;
+				mainMissile.HomingShots_Delayed = UnityEngine.Random.Range(0.1f, 0.4f);
 			}
 			// Each BuffedShots stack adds 20%; five stacks trigger every shot.
 			if (_PlayerStats.BuffedShots && UnityEngine.Random.value <= 0.2f * _PlayerStats.AbilitiesCount["BuffedShots"]) {
-				component.DefaultSize.x *= 1.2f;
-				component.DefaultSize.y *= 1.6f;
-				component.Damage *= 1.2f;
-				component._Color = Color.Lerp(component._Color, Color.white - component._Color, 0.8f);
+				mainMissile.DefaultSize.x *= 1.2f;
+				mainMissile.DefaultSize.y *= 1.6f;
+				mainMissile.Damage *= 1.2f;
+				mainMissile._Color = Color.Lerp(mainMissile._Color, Color.white - mainMissile._Color, 0.8f);
 			}
 
 			// One extra missile per other enemy in range, at half damage and 0.65 size. The set
 			// holds Enemy roots, because one enemy can own several hitboxes and should get only
 			// one missile.
 			if (_PlayerStats.Multithreading) {
-				HashSet<Transform> hashSet = new HashSet<Transform>();
-				hashSet.Add(ToAttack.GetComponent<HitBox>().Enemy);
-				for (int k = 0; k < array.Length; k++) {
-					if (array[k] != null && ToAttack != array[k] && !hashSet.Contains(array[k].transform.GetComponent<HitBox>().Enemy)) {
-						hashSet.Add(array[k].transform.GetComponent<HitBox>().Enemy);
+				HashSet<Transform> targetedEnemies = new HashSet<Transform>();
+				targetedEnemies.Add(ToAttack.GetComponent<HitBox>().Enemy);
+				for (int k = 0; k < hitBoxesInRange.Length; k++) {
+					if (hitBoxesInRange[k] != null && ToAttack != hitBoxesInRange[k] && !targetedEnemies.Contains(hitBoxesInRange[k].transform.GetComponent<HitBox>().Enemy)) {
+						targetedEnemies.Add(hitBoxesInRange[k].transform.GetComponent<HitBox>().Enemy);
 						// These extra shots are cloned from the main missile object after it has
 						// been configured.
-						UnityEngine.GameObject missileMT = UnityEngine.Object.Instantiate(gameObject, _Transform.position, Quaternion.identity);
+						UnityEngine.GameObject missileMT = UnityEngine.Object.Instantiate(mainMissileObject, _Transform.position, Quaternion.identity);
 						Missile missile = missileMT.GetComponent<Missile>();
-						missile.TargetDir = array[k].transform.position - _Transform.position;
+						missile.TargetDir = hitBoxesInRange[k].transform.position - _Transform.position;
 						missile.TargetDir.z = 0f;
 						missile.HomingShots_Delayed = UnityEngine.Random.Range(0.2f, 0.5f);
 						missile.DefaultSize *= 0.65f;
@@ -1095,42 +1095,42 @@ public partial class Player : MonoBehaviour {
 			}
 			// Adds two missiles at ±20° from the aim, on top of the main shot.
 			if (_PlayerStats.TripleShots) {
-				UnityEngine.GameObject missileR = UnityEngine.Object.Instantiate(gameObject, _Transform.position, Quaternion.identity);
-				Missile missile2 = missileR.GetComponent<Missile>();
-				missile2.TargetDir = ToAttack.position - _Transform.position;
-				missile2.TargetDir.z = 0f;
-				missile2.TargetDir = Quaternion.Euler(0f, 0f, -20f) * missile2.TargetDir.normalized;
-				missile2.HomingShots_Delayed = UnityEngine.Random.Range(0.2f, 0.5f);
-				UnityEngine.GameObject missileL = UnityEngine.Object.Instantiate(gameObject, _Transform.position, Quaternion.identity);
-				Missile missile3 = missileL.GetComponent<Missile>();
-				missile3.TargetDir = ToAttack.position - _Transform.position;
-				missile3.TargetDir.z = 0f;
-				missile3.TargetDir = Quaternion.Euler(0f, 0f, 20f) * missile3.TargetDir.normalized;
-				missile3.HomingShots_Delayed = UnityEngine.Random.Range(0.2f, 0.5f);
+				UnityEngine.GameObject missileR = UnityEngine.Object.Instantiate(mainMissileObject, _Transform.position, Quaternion.identity);
+				Missile rightMissile = missileR.GetComponent<Missile>();
+				rightMissile.TargetDir = ToAttack.position - _Transform.position;
+				rightMissile.TargetDir.z = 0f;
+				rightMissile.TargetDir = Quaternion.Euler(0f, 0f, -20f) * rightMissile.TargetDir.normalized;
+				rightMissile.HomingShots_Delayed = UnityEngine.Random.Range(0.2f, 0.5f);
+				UnityEngine.GameObject missileL = UnityEngine.Object.Instantiate(mainMissileObject, _Transform.position, Quaternion.identity);
+				Missile leftMissile = missileL.GetComponent<Missile>();
+				leftMissile.TargetDir = ToAttack.position - _Transform.position;
+				leftMissile.TargetDir.z = 0f;
+				leftMissile.TargetDir = Quaternion.Euler(0f, 0f, 20f) * leftMissile.TargetDir.normalized;
+				leftMissile.HomingShots_Delayed = UnityEngine.Random.Range(0.2f, 0.5f);
 				MainNetwork.GameOverStats("ShotsFired", 2);
 			}
 			// The clone moves one unit to one side and the original one unit to the other, giving
 			// two parallel shots 2 units apart.
 			if (_PlayerStats.DoubleShots) {
-				UnityEngine.GameObject missileD = UnityEngine.Object.Instantiate(gameObject, _Transform.position, Quaternion.identity);
-				Missile missile3 = missileD.GetComponent<Missile>();
-				missile3.HomingShots_Delayed = UnityEngine.Random.Range(0.2f, 0.5f);
+				UnityEngine.GameObject missileD = UnityEngine.Object.Instantiate(mainMissileObject, _Transform.position, Quaternion.identity);
+				Missile doubleMissile = missileD.GetComponent<Missile>();
+				doubleMissile.HomingShots_Delayed = UnityEngine.Random.Range(0.2f, 0.5f);
 				missileD.transform.position += Quaternion.Euler(0f, 0f, 90f) * (ToAttack.position - _Transform.position).normalized;
-				gameObject.transform.position += Quaternion.Euler(0f, 0f, -90f) * (ToAttack.position - _Transform.position).normalized;
+				mainMissileObject.transform.position += Quaternion.Euler(0f, 0f, -90f) * (ToAttack.position - _Transform.position).normalized;
 				MainNetwork.GameOverStats("ShotsFired", 1);
 			}
 			// ExtraShot chance is 0.15 + stacks / 6 × 0.85: one stack gives about 0.29, six stacks
 			// give 1.
-			if (_PlayerStats.ExtraShot && UnityEngine.Random.value <= 0.15f + (float)_PlayerStats.AbilitiesCount["ExtraShot"] / 6f * 0.85f) {
-				UnityEngine.GameObject missileE = UnityEngine.Object.Instantiate(gameObject, _Transform.position, Quaternion.identity);
-				Missile missile7 = missileE.GetComponent<Missile>();
-				missile7._Color *= 1.5f;
-				missile7.ShotSpeed *= 1.1f;
-				missile7.HomingShots_Delayed = UnityEngine.Random.Range(0.2f, 0.5f);
-				if (missile7.TargetDir.x > 0f) {
-					missile7.TargetDir = Quaternion.Euler(0f, 0f, 11f) * missile7.TargetDir;
+			if (_PlayerStats.ExtraShot && UnityEngine.Random.value <= 0.15f + _PlayerStats.AbilitiesCount["ExtraShot"] / 6f * 0.85f) {
+				UnityEngine.GameObject missileE = UnityEngine.Object.Instantiate(mainMissileObject, _Transform.position, Quaternion.identity);
+				Missile extraMissile = missileE.GetComponent<Missile>();
+				extraMissile._Color *= 1.5f;
+				extraMissile.ShotSpeed *= 1.1f;
+				extraMissile.HomingShots_Delayed = UnityEngine.Random.Range(0.2f, 0.5f);
+				if (extraMissile.TargetDir.x > 0f) {
+					extraMissile.TargetDir = Quaternion.Euler(0f, 0f, 11f) * extraMissile.TargetDir;
 				} else {
-					missile7.TargetDir = Quaternion.Euler(0f, 0f, -11f) * missile7.TargetDir;
+					extraMissile.TargetDir = Quaternion.Euler(0f, 0f, -11f) * extraMissile.TargetDir;
 				}
 			}
 			// Seeds Unity's shared generator from the rounded position sum, for example x 10.4 and
@@ -1138,40 +1138,40 @@ public partial class Player : MonoBehaviour {
 			// then reseeds from time × 10. Every later Random call in the frame follows that seed.
 			if (_PlayerStats.RandomShots) {
 				UnityEngine.Random.InitState(Mathf.RoundToInt(_Transform.position.x + _Transform.position.y));
-				UnityEngine.GameObject missileF = UnityEngine.Object.Instantiate(gameObject, _Transform.position, Quaternion.identity);
+				UnityEngine.GameObject missileF = UnityEngine.Object.Instantiate(mainMissileObject, _Transform.position, Quaternion.identity);
 				missileF.GetComponent<Missile>().TargetDir = new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), 0f).normalized;
 				UnityEngine.Random.InitState(Mathf.RoundToInt(Time.realtimeSinceStartup * 10f));
 				missileF.GetComponent<Missile>().HomingShots_Delayed = UnityEngine.Random.Range(0.2f, 0.5f);
 				MainNetwork.GameOverStats("ShotsFired", 1);
 			}
 			if (_PlayerStats.SwirlShots) {
-				UnityEngine.GameObject missileG = UnityEngine.Object.Instantiate(gameObject, _Transform.position, Quaternion.identity);
-				Missile missile9 = missileG.GetComponent<Missile>();
+				UnityEngine.GameObject missileG = UnityEngine.Object.Instantiate(mainMissileObject, _Transform.position, Quaternion.identity);
+				Missile swirlMissile = missileG.GetComponent<Missile>();
 				// Aim comes from network time, the same formula that spins the swirl visual below,
 				// so the shot matches what every client sees.
-				missile9.GetComponent<Missile>().TargetDir = Quaternion.Euler(0f, 0f, 360f * MyFunctions.MyFunctions.NetworkTime01(0.20123f)) * Vector3.up;
-				missile9.GetComponent<Missile>().Damage *= 0.75f;
-				missile9.GetComponent<Missile>().HomingShots_Delayed = UnityEngine.Random.Range(0.2f, 0.5f);
-				missile9._Color *= 0.7f;
-				missile9.DefaultSize *= 0.75f;
+				swirlMissile.GetComponent<Missile>().TargetDir = Quaternion.Euler(0f, 0f, 360f * MyFunctions.MyFunctions.NetworkTime01(0.20123f)) * Vector3.up;
+				swirlMissile.GetComponent<Missile>().Damage *= 0.75f;
+				swirlMissile.GetComponent<Missile>().HomingShots_Delayed = UnityEngine.Random.Range(0.2f, 0.5f);
+				swirlMissile._Color *= 0.7f;
+				swirlMissile.DefaultSize *= 0.75f;
 			}
 		}
 		// FireFeet places at most one flame per rounded x, only on Default ground within 1.03, and
 		// skips spots that already hold one. Stacks are clamped so the hue steps 0.15 per extra
 		// stack and wraps: 3 stacks give 0.3. Damage runs from 1 to 6.
 		if (_PlayerStats.FireFeet && Physics.Raycast(_Transform.position, Vector3.down, out hit, 1.03f, LayerMask.GetMask("Default"))) {
-			RaycastHit raycastHit2;
-			if (!Physics.Raycast(new Vector3(Mathf.Round(_Transform.position.x), hit.point.y + 0.5f, _Transform.position.z), Vector3.forward, out raycastHit2, 2.1f, LayerMask.GetMask("FireFeet"))) {
-				GameObject gameObject2 = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("FireFeet"), new Vector3(Mathf.Round(_Transform.position.x), hit.point.y - 0.3f, _Transform.position.z), Quaternion.identity) as GameObject;
-				var emission = gameObject2.GetComponent<FireFeet>()._ParticleSystem.emission;
+			RaycastHit flameHit;
+			if (!Physics.Raycast(new Vector3(Mathf.Round(_Transform.position.x), hit.point.y + 0.5f, _Transform.position.z), Vector3.forward, out flameHit, 2.1f, LayerMask.GetMask("FireFeet"))) {
+				GameObject flame = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("FireFeet"), new Vector3(Mathf.Round(_Transform.position.x), hit.point.y - 0.3f, _Transform.position.z), Quaternion.identity) as GameObject;
+				var emission = flame.GetComponent<FireFeet>()._ParticleSystem.emission;
 				emission.rateOverTime = UnityEngine.Random.Range(0.5f, 2f) * 1.5f;
-				var main = gameObject2.GetComponent<FireFeet>()._ParticleSystem.main;
+				var main = flame.GetComponent<FireFeet>()._ParticleSystem.main;
 				main.gravityModifier = UnityEngine.Random.Range(-0.8f, -1.2f);
-				float num5 = Mathf.Repeat(1f + 0.15f * (Mathf.Clamp(_PlayerStats.AbilitiesCount["FireFeet"] - 1, 0, 5)), 1f);
-				main.startColor = new ParticleSystem.MinMaxGradient(Color.HSVToRGB(num5, 1f, 1f), Color.HSVToRGB(Mathf.Repeat(num5 + 0.1f, 1f), 1f, 1f));
-				gameObject2.GetComponent<FireFeet>()._ParticleSystem.Play();
-				gameObject2.GetComponent<FireFeet>().Dmg = 1f + 1f * (Mathf.Clamp(_PlayerStats.AbilitiesCount["FireFeet"] - 1, 0, 5));
-				gameObject2.GetComponent<FireFeet>().PlayerID = _PhotonView.viewID;
+				float flameHue = Mathf.Repeat(1f + 0.15f * (Mathf.Clamp(_PlayerStats.AbilitiesCount["FireFeet"] - 1, 0, 5)), 1f);
+				main.startColor = new ParticleSystem.MinMaxGradient(Color.HSVToRGB(flameHue, 1f, 1f), Color.HSVToRGB(Mathf.Repeat(flameHue + 0.1f, 1f), 1f, 1f));
+				flame.GetComponent<FireFeet>()._ParticleSystem.Play();
+				flame.GetComponent<FireFeet>().Dmg = 1f + 1f * (Mathf.Clamp(_PlayerStats.AbilitiesCount["FireFeet"] - 1, 0, 5));
+				flame.GetComponent<FireFeet>().PlayerID = _PhotonView.viewID;
 			}
 		}
 		if (_PlayerStats.Drone_001) {
@@ -1230,18 +1230,18 @@ public partial class Player : MonoBehaviour {
 			_PlayerItems.ElectricField_Script.AttackTimer -= Time.deltaTime;
 			if (_PlayerItems.ElectricField_Script.AttackTimer <= 0f) {
 				_PlayerItems.ElectricField_Script.AttackTimer = 0.1f;
-				HashSet<Transform> hashSet2 = new HashSet<Transform>();
+				HashSet<Transform> zappedEnemies = new HashSet<Transform>();
 				// Ticks every 0.1 s and hits each enemy root once per tick. Only the owner deals
 				// the 0.3 to 1.8 damage; every copy plays the hit effect.
-				Collider[] array2 = Physics.OverlapSphere(_Transform.position, _PlayerItems.ElectricField_Script.ScaleRef.lossyScale.x * 0.5f, LayerMask.GetMask("EnemyHitBox"));
-				foreach (Collider collider in array2) {
-					if (!hashSet2.Contains(collider.transform.GetComponent<HitBox>().Enemy)) {
-						hashSet2.Add(collider.transform.GetComponent<HitBox>().Enemy);
-						EnemyVars component2 = collider.transform.GetComponent<HitBox>().Enemy.GetComponent<EnemyVars>();
+				Collider[] fieldHitBoxes = Physics.OverlapSphere(_Transform.position, _PlayerItems.ElectricField_Script.ScaleRef.lossyScale.x * 0.5f, LayerMask.GetMask("EnemyHitBox"));
+				foreach (Collider collider in fieldHitBoxes) {
+					if (!zappedEnemies.Contains(collider.transform.GetComponent<HitBox>().Enemy)) {
+						zappedEnemies.Add(collider.transform.GetComponent<HitBox>().Enemy);
+						EnemyVars enemyVars = collider.transform.GetComponent<HitBox>().Enemy.GetComponent<EnemyVars>();
 						if (_PhotonView.isMine) {
-							component2.DealDamage(0.3f + 0.3f * (Mathf.Clamp(_PlayerStats.AbilitiesCount["ElectricField"] - 1, 0, 5)), _PhotonView.viewID);
+							enemyVars.DealDamage(0.3f + 0.3f * (Mathf.Clamp(_PlayerStats.AbilitiesCount["ElectricField"] - 1, 0, 5)), _PhotonView.viewID);
 						}
-						component2.DoHitEffect();
+						enemyVars.DoHitEffect();
 					}
 				}
 			}
@@ -1258,14 +1258,14 @@ public partial class Player : MonoBehaviour {
 					_PlayerItems.HomingMissile1_Timer = 0.3f;
 				}
 				if (ToAttack != null && _PlayerItems.HomingMissile1 == null) {
-					List<object> list2 = new List<object>();
-					list2.Add("EnemyID:" + ToAttack.GetComponent<HitBox>().Enemy.GetComponent<PhotonView>().viewID.ToString());
-					list2.Add("Color:" + Mathf.Repeat(_HSV_Value + 0.3152f, 1f).ToString(CultureInfo.InvariantCulture));
-					list2.Add("PlayerID:" + _PhotonView.viewID.ToString());
+					List<object> homingMissileOptions = new List<object>();
+					homingMissileOptions.Add("EnemyID:" + ToAttack.GetComponent<HitBox>().Enemy.GetComponent<PhotonView>().viewID.ToString());
+					homingMissileOptions.Add("Color:" + Mathf.Repeat(_HSV_Value + 0.3152f, 1f).ToString(CultureInfo.InvariantCulture));
+					homingMissileOptions.Add("PlayerID:" + _PhotonView.viewID.ToString());
 					if (_PlayerStats.MissileMadness) {
-						list2.Add("MissileMadness");
+						homingMissileOptions.Add("MissileMadness");
 					}
-					_PlayerItems.HomingMissile1 = PhotonNetwork.Instantiate("NewHomingMissile", _Transform.position, Quaternion.Euler(0f, 0f, 90f + UnityEngine.Random.Range(-20f, 20f)), 0, list2.ToArray());
+					_PlayerItems.HomingMissile1 = PhotonNetwork.Instantiate("NewHomingMissile", _Transform.position, Quaternion.Euler(0f, 0f, 90f + UnityEngine.Random.Range(-20f, 20f)), 0, homingMissileOptions.ToArray());
 				}
 			}
 		}
@@ -1274,14 +1274,14 @@ public partial class Player : MonoBehaviour {
 			if (_PlayerItems.SuperMissile_Timer <= 0f) {
 				_PlayerItems.SuperMissile_Timer = 0.7f;
 				if (ToAttack != null && _PlayerItems.SuperMissile == null) {
-					List<object> list3 = new List<object>();
-					list3.Add("EnemyID:" + ToAttack.GetComponent<HitBox>().Enemy.GetComponent<PhotonView>().viewID.ToString());
-					list3.Add("Color:" + Mathf.Repeat(_HSV_Value + 0.5442f, 1f).ToString(CultureInfo.InvariantCulture));
-					list3.Add("PlayerID:" + _PhotonView.viewID.ToString());
+					List<object> superMissileOptions = new List<object>();
+					superMissileOptions.Add("EnemyID:" + ToAttack.GetComponent<HitBox>().Enemy.GetComponent<PhotonView>().viewID.ToString());
+					superMissileOptions.Add("Color:" + Mathf.Repeat(_HSV_Value + 0.5442f, 1f).ToString(CultureInfo.InvariantCulture));
+					superMissileOptions.Add("PlayerID:" + _PhotonView.viewID.ToString());
 					if (_PlayerStats.MissileMadness) {
-						list3.Add("MissileMadness");
+						superMissileOptions.Add("MissileMadness");
 					}
-					_PlayerItems.SuperMissile = PhotonNetwork.Instantiate("SuperMissile", _Transform.position, Quaternion.Euler(0f, 0f, 90f + UnityEngine.Random.Range(-20f, 20f)), 0, list3.ToArray());
+					_PlayerItems.SuperMissile = PhotonNetwork.Instantiate("SuperMissile", _Transform.position, Quaternion.Euler(0f, 0f, 90f + UnityEngine.Random.Range(-20f, 20f)), 0, superMissileOptions.ToArray());
 				}
 			}
 		}
@@ -1323,8 +1323,8 @@ public partial class Player : MonoBehaviour {
 				// Owner-only network objects. They are spawned once and destroyed for everyone
 				// when the item is lost.
 				if (_PlayerItems.KamikazeBomb_GameObject == null) {
-					GameObject gameObject3 = PhotonNetwork.Instantiate("KamikazeBomb", _Transform.position, Quaternion.identity, 0, new object[] { _PhotonView.viewID });
-					_PlayerItems.KamikazeBomb_GameObject = gameObject3;
+					GameObject kamikazeBomb = PhotonNetwork.Instantiate("KamikazeBomb", _Transform.position, Quaternion.identity, 0, new object[] { _PhotonView.viewID });
+					_PlayerItems.KamikazeBomb_GameObject = kamikazeBomb;
 				}
 			} else if (_PlayerItems.KamikazeBomb_GameObject != null) {
 				PhotonNetwork.Destroy(_PlayerItems.KamikazeBomb_GameObject);
@@ -1333,8 +1333,8 @@ public partial class Player : MonoBehaviour {
 		if (_PhotonView.isMine) {
 			if (_PlayerStats.MeleeDrone) {
 				if (_PlayerItems.MeleeDrone_GameObject == null) {
-					GameObject gameObject4 = PhotonNetwork.Instantiate("MeleeDrone", _Transform.position, Quaternion.identity, 0, new object[] { _PhotonView.viewID });
-					_PlayerItems.MeleeDrone_GameObject = gameObject4;
+					GameObject meleeDrone = PhotonNetwork.Instantiate("MeleeDrone", _Transform.position, Quaternion.identity, 0, new object[] { _PhotonView.viewID });
+					_PlayerItems.MeleeDrone_GameObject = meleeDrone;
 				}
 			} else if (_PlayerItems.MeleeDrone_GameObject != null) {
 				PhotonNetwork.Destroy(_PlayerItems.MeleeDrone_GameObject);
@@ -1394,16 +1394,16 @@ public partial class Player : MonoBehaviour {
 					_PlayerItems.GatlingGun_ToAttackDir = (ToAttack.position - _Transform.position).normalized;
 				}
 				if (_PlayerItems.GatlingGun_ToAttackDir != Vector3.zero) {
-					GameObject gameObject5 = UnityEngine.Object.Instantiate(Resources.Load("Missile"), _Transform.position, Quaternion.identity) as GameObject;
-					Missile component3 = gameObject5.GetComponent<Missile>();
-					component3.isMine = _PhotonView.isMine;
-					component3._Color = Color.HSVToRGB(Mathf.Repeat(_HSV_Value + 0.723f, 1f), 1f, 1f);
-					component3.TargetDir = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-26f, 26f)) * _PlayerItems.GatlingGun_ToAttackDir;
-					component3.DefaultSize = new Vector3(1.25f, 0.7f, 1f) * 1f;
-					component3.ShotSpeed = 1.6f;
-					component3.Damage = _PlayerStats.Damage * 0.3f;
-					component3._HSV_Value = Mathf.Repeat(_HSV_Value + 0.3f, 1f);
-					component3.Range = 30f;
+					GameObject gatlingMissileObject = UnityEngine.Object.Instantiate(Resources.Load("Missile"), _Transform.position, Quaternion.identity) as GameObject;
+					Missile gatlingMissile = gatlingMissileObject.GetComponent<Missile>();
+					gatlingMissile.isMine = _PhotonView.isMine;
+					gatlingMissile._Color = Color.HSVToRGB(Mathf.Repeat(_HSV_Value + 0.723f, 1f), 1f, 1f);
+					gatlingMissile.TargetDir = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-26f, 26f)) * _PlayerItems.GatlingGun_ToAttackDir;
+					gatlingMissile.DefaultSize = new Vector3(1.25f, 0.7f, 1f) * 1f;
+					gatlingMissile.ShotSpeed = 1.6f;
+					gatlingMissile.Damage = _PlayerStats.Damage * 0.3f;
+					gatlingMissile._HSV_Value = Mathf.Repeat(_HSV_Value + 0.3f, 1f);
+					gatlingMissile.Range = 30f;
 				}
 			}
 		}
@@ -1411,34 +1411,34 @@ public partial class Player : MonoBehaviour {
 			_PlayerItems.MagicStick_Timer -= Time.deltaTime;
 			if (_PlayerItems.MagicStick_Timer <= 0f) {
 				_PlayerItems.MagicStick_Timer = 8f;
-				Collider[] array3 = Physics.OverlapSphere(_Transform.position, 15f, LayerMask.GetMask("EnemyHitBox"));
-				List<Transform> list4 = new List<Transform>();
-				foreach (Collider collider2 in array3) {
-					Transform transform = collider2.transform.GetComponent<HitBox>().Enemy;
-					EnemyVars component4 = transform.GetComponent<EnemyVars>();
-					Bounds bounds = component4._Renderer[0].bounds;
-					foreach (Renderer renderer in component4._Renderer) {
+				Collider[] nearbyHitBoxes = Physics.OverlapSphere(_Transform.position, 15f, LayerMask.GetMask("EnemyHitBox"));
+				List<Transform> stickTargets = new List<Transform>();
+				foreach (Collider enemyCollider in nearbyHitBoxes) {
+					Transform enemy = enemyCollider.transform.GetComponent<HitBox>().Enemy;
+					EnemyVars enemyVars = enemy.GetComponent<EnemyVars>();
+					Bounds bounds = enemyVars._Renderer[0].bounds;
+					foreach (Renderer renderer in enemyVars._Renderer) {
 						bounds.Encapsulate(renderer.bounds);
 					}
 					// Bounds z is snapped to the nearest 100, the level slot depth, so the
 					// line-of-sight ray stays on the player's plane.
 					bounds.center = new Vector3(bounds.center.x, bounds.center.y, Mathf.Round(bounds.center.z / 100f) * 100f);
-					if (!list4.Contains(transform) && !transform.gameObject.name.Contains("Jumpy") && !transform.gameObject.name.Contains("EvilBat") && !transform.gameObject.name.Contains("Mimic") && !Physics.Raycast(_Transform.position, bounds.center - _Transform.position, out hit, Vector3.Distance(_Transform.position, bounds.center), 1)) {
+					if (!stickTargets.Contains(enemy) && !enemy.gameObject.name.Contains("Jumpy") && !enemy.gameObject.name.Contains("EvilBat") && !enemy.gameObject.name.Contains("Mimic") && !Physics.Raycast(_Transform.position, bounds.center - _Transform.position, out hit, Vector3.Distance(_Transform.position, bounds.center), 1)) {
 						// Enemies whose shrunken bounds, at 70% size, overlap Default geometry are
 						// never picked.
 						if (!Physics.CheckBox(bounds.center, bounds.extents * 0.7f, Quaternion.identity, 1)) {
-							if (!component4.IsBoss && component4.BombsInstakill && component4.GoldenAmulet_Timer <= 0f) {
-								list4.Add(transform);
+							if (!enemyVars.IsBoss && enemyVars.BombsInstakill && enemyVars.GoldenAmulet_Timer <= 0f) {
+								stickTargets.Add(enemy);
 							}
 						} else {
 							print("NJJHBJHBNUNJHBNJHBHBBH");
 						}
 					}
 				}
-				if (list4.Count > 0) {
+				if (stickTargets.Count > 0) {
 					// An enemy is picked at random; the integer Random.Range excludes Count, so
 					// the index is always valid. The master client receives the request.
-					MainNetwork._PhotonView.RPC("DoMagicStick", PhotonTargets.MasterClient, new object[] { list4[UnityEngine.Random.Range(0, list4.Count)].GetComponent<PhotonView>().viewID, _PhotonView.viewID });
+					MainNetwork._PhotonView.RPC("DoMagicStick", PhotonTargets.MasterClient, new object[] { stickTargets[UnityEngine.Random.Range(0, stickTargets.Count)].GetComponent<PhotonView>().viewID, _PhotonView.viewID });
 				}
 			}
 		}
@@ -1455,15 +1455,15 @@ public partial class Player : MonoBehaviour {
 				// The interval is 1.5 / stacks with stacks capped at 6: 1 stack gives 1.5 s, 3
 				// give 0.5 s, 6 give 0.25 s. Size grows 0.25 per extra stack.
 				_PlayerItems.Grenade_Timer = 1.5f / (Mathf.Clamp(_PlayerStats.AbilitiesCount["Grenade"], 0, 6));
-				Vector3 vector = ToAttack.position - _Transform.position;
-				vector.z = 0f;
-				vector = vector.normalized;
+				Vector3 throwDir = ToAttack.position - _Transform.position;
+				throwDir.z = 0f;
+				throwDir = throwDir.normalized;
 				float Size = 1f + 0.25f * (Mathf.Clamp(_PlayerStats.AbilitiesCount["Grenade"] - 1, 0, 6));
 				float Dmg = 5f;
 				// No throw if Default geometry fills the box 4 units ahead. The timer has already
 				// reset, so the next try waits a full interval.
-				if (!Physics.CheckBox(_Transform.position + vector.normalized * 4f, Vector3.one * 2f, Quaternion.identity, LayerMask.GetMask(new string[] { "Default" }))) {
-					_PhotonView.RPC("DoGrenade", PhotonTargets.All, _Transform.position + vector * 2f, vector, Size, Dmg, Mathf.RoundToInt(Time.realtimeSinceStartup * 10f));
+				if (!Physics.CheckBox(_Transform.position + throwDir.normalized * 4f, Vector3.one * 2f, Quaternion.identity, LayerMask.GetMask(new string[] { "Default" }))) {
+					_PhotonView.RPC("DoGrenade", PhotonTargets.All, _Transform.position + throwDir * 2f, throwDir, Size, Dmg, Mathf.RoundToInt(Time.realtimeSinceStartup * 10f));
 				}
 			}
 		}
@@ -1545,17 +1545,16 @@ public partial class Player : MonoBehaviour {
 					_PlayerItems.HeadPlant_DamageTimer -= Time.deltaTime;
 					if (_PlayerItems.HeadPlant_DamageTimer <= 0f) {
 						_PlayerItems.HeadPlant_DamageTimer = 0.3f;
-						Collider[] array4 = Physics.OverlapSphere(_PlayerItems.HeadPlant_MouthPivot.position, 3f, LayerMask.GetMask("EnemyHitBox"));
-						Collider[] array5 = array4;
+						Collider[] biteHitBoxes = Physics.OverlapSphere(_PlayerItems.HeadPlant_MouthPivot.position, 3f, LayerMask.GetMask("EnemyHitBox"));
 						// Every 0.3 s the mouth bites only the targeted enemy, once per tick
 						// thanks to the break. Only the owner deals the 2× damage.
-						foreach (Collider collider3 in array5) {
-							if (collider3.GetComponent<HitBox>().Enemy == _PlayerItems.HeadPlant_ToAttack.GetComponent<HitBox>().Enemy) {
-								EnemyVars component5 = collider3.transform.GetComponent<HitBox>().Enemy.GetComponent<EnemyVars>();
+						foreach (Collider enemyCollider in biteHitBoxes) {
+							if (enemyCollider.GetComponent<HitBox>().Enemy == _PlayerItems.HeadPlant_ToAttack.GetComponent<HitBox>().Enemy) {
+								EnemyVars enemyVars = enemyCollider.transform.GetComponent<HitBox>().Enemy.GetComponent<EnemyVars>();
 								if (_PhotonView.isMine) {
-									component5.DealDamage(_PlayerStats.Damage * 2f, _PhotonView.viewID);
+									enemyVars.DealDamage(_PlayerStats.Damage * 2f, _PhotonView.viewID);
 								}
-								component5.DoHitEffect();
+								enemyVars.DoHitEffect();
 								_PlayerItems.HeadPlant_Audio.pitch = UnityEngine.Random.Range(1.05f, 1.3f) * 1.2f;
 								_PlayerItems.HeadPlant_Audio.Play();
 								break;
@@ -1650,16 +1649,16 @@ public partial class Player : MonoBehaviour {
 			if (_PlayerItems.HookRope_AttackTimer <= 0f) {
 				// While hooked, every copy fires a missile in a random direction every 0.13 s.
 				_PlayerItems.HookRope_AttackTimer = 0.13f;
-				GameObject gameObject7 = UnityEngine.Object.Instantiate(Resources.Load("Missile"), _Animation_Parent.position, Quaternion.identity) as GameObject;
-				Missile component6 = gameObject7.GetComponent<Missile>();
-				component6.isMine = _PhotonView.isMine;
-				component6._Color = _Color * 0.8f;
-				component6.TargetDir = Quaternion.Euler(0f, 0f, UnityEngine.Random.value * 360f) * Vector3.up;
-				component6.DefaultSize = new Vector3(1.3f, 1.3f, 1f);
-				component6.ShotSpeed = 1.2f;
-				component6.Damage = _PlayerStats.Damage;
-				component6.Gravity = 15f;
-				component6.GravitySpeed = -70f;
+				GameObject ropeMissileObject = UnityEngine.Object.Instantiate(Resources.Load("Missile"), _Animation_Parent.position, Quaternion.identity) as GameObject;
+				Missile ropeMissile = ropeMissileObject.GetComponent<Missile>();
+				ropeMissile.isMine = _PhotonView.isMine;
+				ropeMissile._Color = _Color * 0.8f;
+				ropeMissile.TargetDir = Quaternion.Euler(0f, 0f, UnityEngine.Random.value * 360f) * Vector3.up;
+				ropeMissile.DefaultSize = new Vector3(1.3f, 1.3f, 1f);
+				ropeMissile.ShotSpeed = 1.2f;
+				ropeMissile.Damage = _PlayerStats.Damage;
+				ropeMissile.Gravity = 15f;
+				ropeMissile.GravitySpeed = -70f;
 			}
 		} else if (_PlayerItems.HookRope_GameObject.activeSelf) {
 			_PlayerItems.HookRope_GameObject.SetActive(false);
@@ -1668,13 +1667,13 @@ public partial class Player : MonoBehaviour {
 			// Keeps four stars, each given its index, and removes them from the front when the
 			// item is gone.
 			while (_PlayerItems.WhimsicalStar_List.Count < 4) {
-				GameObject gameObject8 = PhotonNetwork.Instantiate("WhimsicalStar", _Transform.position, Quaternion.identity, 0, new object[] {
+				GameObject star = PhotonNetwork.Instantiate("WhimsicalStar", _Transform.position, Quaternion.identity, 0, new object[] {
 					_PhotonView.viewID,
 					_HSV_Value,
 					_PlayerItems.WhimsicalStar_List.Count
 				});
-				gameObject8.GetComponent<WhimsicalStar>();
-				_PlayerItems.WhimsicalStar_List.Add(gameObject8);
+				star.GetComponent<WhimsicalStar>();
+				_PlayerItems.WhimsicalStar_List.Add(star);
 			}
 		} else {
 			while (_PlayerItems.WhimsicalStar_List.Count > 0) {
@@ -1711,41 +1710,40 @@ public partial class Player : MonoBehaviour {
 			_PlayerItems.GlitchBossLaser_BendReduce = (-1f + Mathf.SmoothStep(0f, 1f, Mathf.PingPong(MyFunctions.MyFunctions.NetworkTime999() * 2f, 1f)) * 2f) * -0.35f;
 			_PlayerItems.GlitchBossLaser_EnemiesHit.Clear();
 			_PlayerItems.GlitchBossLaser_LaserHitTimer -= Time.deltaTime;
-			float num6 = 1f;
-			Transform transform2 = _PlayerItems.GlitchBossLaser_Joint1;
-			// Walks the first-child chain of joints. Each joint bends less as num6 shrinks by
+			float bendScale = 1f;
+			Transform joint = _PlayerItems.GlitchBossLaser_Joint1;
+			// Walks the first-child chain of joints. Each joint bends less as bendScale shrinks by
 			// BendReduce at every step.
-			while (transform2 != null) {
-				transform2.localEulerAngles = new Vector3(0f, 0f, _PlayerItems.GlitchBossLaser_Bend * num6);
-				transform2.localPosition = new Vector3(3f * _PlayerItems.GlitchBossLaser_Length, 0f, 0f);
-				num6 -= _PlayerItems.GlitchBossLaser_BendReduce;
+			while (joint != null) {
+				joint.localEulerAngles = new Vector3(0f, 0f, _PlayerItems.GlitchBossLaser_Bend * bendScale);
+				joint.localPosition = new Vector3(3f * _PlayerItems.GlitchBossLaser_Length, 0f, 0f);
+				bendScale -= _PlayerItems.GlitchBossLaser_BendReduce;
 				if (_PlayerItems.GlitchBossLaser_LaserHitTimer <= 0f) {
-					Collider[] array6 = Physics.OverlapBox(transform2.position, new Vector3(3f, 3f, 30f), Quaternion.identity, LayerMask.GetMask("EnemyHitBox"));
-					if (array6.Length > 0) {
-						Collider[] array7 = array6;
-						foreach (Collider collider4 in array7) {
+					Collider[] jointHitBoxes = Physics.OverlapBox(joint.position, new Vector3(3f, 3f, 30f), Quaternion.identity, LayerMask.GetMask("EnemyHitBox"));
+					if (jointHitBoxes.Length > 0) {
+						foreach (Collider enemyCollider in jointHitBoxes) {
 							// The hit list is cleared every frame, so each enemy is hit at most
 							// once per 0.05 s tick across all joints. Only the owner applies the
 							// 3.5 damage.
-							if (collider4.gameObject.layer == 12 && !_PlayerItems.GlitchBossLaser_EnemiesHit.Contains(collider4.transform.GetComponent<HitBox>().Enemy.gameObject)) {
-								_PlayerItems.GlitchBossLaser_EnemiesHit.Add(collider4.transform.GetComponent<HitBox>().Enemy.gameObject);
-								EnemyVars component7 = collider4.transform.GetComponent<HitBox>().Enemy.GetComponent<EnemyVars>();
+							if (enemyCollider.gameObject.layer == 12 && !_PlayerItems.GlitchBossLaser_EnemiesHit.Contains(enemyCollider.transform.GetComponent<HitBox>().Enemy.gameObject)) {
+								_PlayerItems.GlitchBossLaser_EnemiesHit.Add(enemyCollider.transform.GetComponent<HitBox>().Enemy.gameObject);
+								EnemyVars enemyVars = enemyCollider.transform.GetComponent<HitBox>().Enemy.GetComponent<EnemyVars>();
 								if (_PhotonView.isMine) {
-									component7.DealDamage(3.5f, _PhotonView.viewID);
+									enemyVars.DealDamage(3.5f, _PhotonView.viewID);
 								}
-								component7.DoHitEffect();
-								UnityEngine.GameObject gameObject9 = UnityEngine.Object.Instantiate(Resources.Load("GlitchLaserHitParticles"), Vector3.Lerp(transform2.position, collider4.transform.position, 0.5f) - Vector3.forward * 10f, Quaternion.identity) as GameObject;
-								gameObject9.GetComponent<ParticleSystem>().startColor = Color.Lerp(Color.white, _Color, 0.8f);
-								gameObject9.GetComponent<ParticleSystem>().Play();
-								UnityEngine.Object.Destroy(gameObject9, 2f);
+								enemyVars.DoHitEffect();
+								UnityEngine.GameObject hitParticles = UnityEngine.Object.Instantiate(Resources.Load("GlitchLaserHitParticles"), Vector3.Lerp(joint.position, enemyCollider.transform.position, 0.5f) - Vector3.forward * 10f, Quaternion.identity) as GameObject;
+								hitParticles.GetComponent<ParticleSystem>().startColor = Color.Lerp(Color.white, _Color, 0.8f);
+								hitParticles.GetComponent<ParticleSystem>().Play();
+								UnityEngine.Object.Destroy(hitParticles, 2f);
 							}
 						}
 					}
 				}
-				if (transform2.childCount > 0) {
-					transform2 = transform2.GetChild(0);
+				if (joint.childCount > 0) {
+					joint = joint.GetChild(0);
 				} else {
-					transform2 = null;
+					joint = null;
 				}
 			}
 			if (_PlayerItems.GlitchBossLaser_LaserHitTimer <= 0f) {
@@ -1763,11 +1761,11 @@ public partial class Player : MonoBehaviour {
 				_PlayerItems.SafetyDuck_Renderer.material.color = Color.Lerp(_Color, Color.white, Mathf.PingPong(Time.time * 10f, 1f) * 0.5f);
 				// During a dive, destroys enemy projectiles within 4.25, across 20 units of depth
 				// either way. Only parents whose name contains "Projectile" are removed.
-				Collider[] array8 = Physics.OverlapCapsule(_Animation_Parent.position - Vector3.forward * 20f, _Animation_Parent.position + Vector3.forward * 20f, 4.25f, LayerMask.GetMask("EnemyProjectile"));
-				foreach (Collider collider5 in array8) {
-					if (collider5.gameObject.layer == 13 && collider5.gameObject.transform.parent != null) {
-						if (collider5.gameObject.transform.parent.gameObject.name.Contains("Projectile")) {
-							UnityEngine.Object.DestroyImmediate(collider5.gameObject.transform.parent.gameObject);
+				Collider[] nearbyProjectiles = Physics.OverlapCapsule(_Animation_Parent.position - Vector3.forward * 20f, _Animation_Parent.position + Vector3.forward * 20f, 4.25f, LayerMask.GetMask("EnemyProjectile"));
+				foreach (Collider projectileCollider in nearbyProjectiles) {
+					if (projectileCollider.gameObject.layer == 13 && projectileCollider.gameObject.transform.parent != null) {
+						if (projectileCollider.gameObject.transform.parent.gameObject.name.Contains("Projectile")) {
+							UnityEngine.Object.DestroyImmediate(projectileCollider.gameObject.transform.parent.gameObject);
 						}
 					}
 				}
@@ -1821,8 +1819,8 @@ public partial class Player : MonoBehaviour {
 			if (!_PlayerItems.GlitchHSV_Particles.isPlaying) {
 				_PlayerItems.GlitchHSV_Particles.Play();
 			}
-			ParticleSystem.EmissionModule emission2 = _PlayerItems.GlitchHSV_Particles.emission;
-			emission2.rateOverTimeMultiplier = GlitchHSVTimer * 70f;
+			ParticleSystem.EmissionModule glitchEmission = _PlayerItems.GlitchHSV_Particles.emission;
+			glitchEmission.rateOverTimeMultiplier = GlitchHSVTimer * 70f;
 			// Inside the glitch zone Hit is held at 0.1 or more, so the hit flash and shake keep
 			// showing.
 			if (Hit <= 0.1f) {
@@ -2075,9 +2073,9 @@ public partial class Player : MonoBehaviour {
 			}
 			if (DoLavaParticles) {
 				DoLavaParticles = false;
-				GameObject gameObject10 = UnityEngine.Object.Instantiate(Resources.Load("PlayerInLavaParticles"), _Transform.position - Vector3.up * 2f - Vector3.forward * 20f, Quaternion.Euler(-90f, 0f, 0f)) as GameObject;
-				gameObject10.GetComponent<ParticleSystem>().startColor = ((LevelSettings)LevelMaster._LevelSettings_Hash[Mathf.RoundToInt(_Transform.position.z / 100f) * 100]).Lava_Blocks_Color;
-				UnityEngine.Object.Destroy(gameObject10, 5f);
+				GameObject lavaParticles = UnityEngine.Object.Instantiate(Resources.Load("PlayerInLavaParticles"), _Transform.position - Vector3.up * 2f - Vector3.forward * 20f, Quaternion.Euler(-90f, 0f, 0f)) as GameObject;
+				lavaParticles.GetComponent<ParticleSystem>().startColor = ((LevelSettings)LevelMaster._LevelSettings_Hash[Mathf.RoundToInt(_Transform.position.z / 100f) * 100]).Lava_Blocks_Color;
+				UnityEngine.Object.Destroy(lavaParticles, 5f);
 			}
 		} else {
 			DoLavaParticles = true;
