@@ -34,14 +34,14 @@ public class MainNetwork : MonoBehaviour
         this.MainCamera_Camera = this.MainCamera_Transform.GetComponent<Camera>();
         foreach (object obj in base.transform)
         {
-            Transform transform = (Transform)obj;
-            if (transform.gameObject.name == "Players")
+            Transform child = (Transform)obj;
+            if (child.gameObject.name == "Players")
             {
-                MainNetwork._Players = transform;
+                MainNetwork._Players = child;
             }
-            if (transform.gameObject.name == "LoadedLevels")
+            if (child.gameObject.name == "LoadedLevels")
             {
-                MainNetwork._Level_Transform = transform;
+                MainNetwork._Level_Transform = child;
             }
         }
         this.Levels = Resources.LoadAll("Levels");
@@ -111,12 +111,12 @@ public class MainNetwork : MonoBehaviour
             ES3.Save<bool>("WinStreak_CurrentlyInGame", false, MainNetwork._ES3Settings);
         }
         float realtimeSinceStartup = Time.realtimeSinceStartup;
-        UnityEngine.Object[] array = Resources.LoadAll(string.Empty);
+        UnityEngine.Object[] preloadedResources = Resources.LoadAll(string.Empty);
         print("PreloadResources Time: " + (Time.realtimeSinceStartup - realtimeSinceStartup).ToString());
         string[] commandLineArgs = Environment.GetCommandLineArgs();
-        foreach (string text in commandLineArgs)
+        foreach (string arg in commandLineArgs)
         {
-            if (text.Contains("Twitch"))
+            if (arg.Contains("Twitch"))
             {
                 Twitch.IsActive = true;
                 break;
@@ -213,31 +213,31 @@ public class MainNetwork : MonoBehaviour
         {
             for (int i = 1; i < 4; i++)
             {
-                Transform transform = null;
+                Transform localPlayerTransform = null;
                 foreach (MyFunctions.PlayerComponents playerComponents in MainNetwork.PlayersComponents)
                 {
                     if (playerComponents._Player.LocalPlayer == i)
                     {
-                        transform = playerComponents._Transform;
+                        localPlayerTransform = playerComponents._Transform;
                         break;
                     }
                 }
-                if (MainNetwork.LocalPlayersEnabled[i] && transform == null)
+                if (MainNetwork.LocalPlayersEnabled[i] && localPlayerTransform == null)
                 {
-                    GameObject gameObject = PhotonNetwork.Instantiate("Player", MainNetwork.MyPlayer.position, Quaternion.identity, 0, new object[]
+                    GameObject newPlayer = PhotonNetwork.Instantiate("Player", MainNetwork.MyPlayer.position, Quaternion.identity, 0, new object[]
                     {
                         Mathf.Repeat(PlayerPrefs.GetFloat("PlayerColor") + (float)i * 0.25f, 1f),
                         "P" + (i + 1).ToString(),
                         i
                     });
-                    gameObject.GetComponent<PhotonView>().RPC("DoTeleportTo", PhotonTargets.All, new object[]
+                    newPlayer.GetComponent<PhotonView>().RPC("DoTeleportTo", PhotonTargets.All, new object[]
                     {
                         MainNetwork.MyPlayer.position + Vector3.right * UnityEngine.Random.Range(-3f, 3f)
                     });
                 }
-                if (!MainNetwork.LocalPlayersEnabled[i] && transform != null)
+                if (!MainNetwork.LocalPlayersEnabled[i] && localPlayerTransform != null)
                 {
-                    PhotonNetwork.Destroy(transform.gameObject);
+                    PhotonNetwork.Destroy(localPlayerTransform.gameObject);
                 }
             }
         }
@@ -338,10 +338,10 @@ public class MainNetwork : MonoBehaviour
 
                 if (MainNetwork.MyPlayerScript.Current_LevelSettings.StartTimeSet && !MainNetwork.MyPlayerScript.Current_LevelSettings.EndTimeSet && MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyCount > 0)
                 {
-                    int num = Mathf.FloorToInt((float)MainNetwork.WorldTimerAll + MainNetwork.MyPlayerScript.Current_LevelSettings.RoomTimer);
-                    int num2 = Mathf.RoundToInt((float)Mathf.FloorToInt((float)num / 60f));
-                    int num3 = Mathf.FloorToInt((float)num) - num2 * 60;
-                    MainNetwork.WorldTimer = string.Format("{0:D2}:{1:D2}", num2, num3);
+                    int totalSeconds = Mathf.FloorToInt(MainNetwork.WorldTimerAll + MainNetwork.MyPlayerScript.Current_LevelSettings.RoomTimer);
+                    int minutes = Mathf.RoundToInt(Mathf.FloorToInt(totalSeconds / 60f));
+                    int seconds = Mathf.FloorToInt(totalSeconds) - minutes * 60;
+                    MainNetwork.WorldTimer = string.Format("{0:D2}:{1:D2}", minutes, seconds);
                 }
             }
 
@@ -375,14 +375,14 @@ public class MainNetwork : MonoBehaviour
 			//Revive players at 0 health once the room is cleared.
             if (!MainNetwork.AllPlayersDead && PhotonNetwork.isMasterClient && MainNetwork.MyPlayer != null && MainNetwork.MyPlayerScript.Current_LevelSettings != null && !MainNetwork.IsVillainScene && MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyCount <= 0 && MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyWave >= MainNetwork.MyPlayerScript.Current_LevelSettings.EnemyList.Count)
             {
-                foreach (MyFunctions.PlayerComponents playerComponents2 in MainNetwork.PlayersComponents)
+                foreach (MyFunctions.PlayerComponents playerComponentsRevive in MainNetwork.PlayersComponents)
                 {
-                    if ((int?)PhotonNetwork.room.CustomProperties[playerComponents2._PhotonView.viewID.ToString() + "Health"] <= 0)
+                    if ((int?)PhotonNetwork.room.CustomProperties[playerComponentsRevive._PhotonView.viewID.ToString() + "Health"] <= 0)
                     {
-                        ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
-                        hashtable.Add(playerComponents2._PhotonView.viewID.ToString() + "Health", 1);
-                        PhotonNetwork.room.SetCustomProperties(hashtable, null, false);
-                        playerComponents2._PhotonView.RPC("DoTeleportTo", PhotonTargets.All, new object[]
+                        ExitGames.Client.Photon.Hashtable healthProperty = new ExitGames.Client.Photon.Hashtable();
+                        healthProperty.Add(playerComponentsRevive._PhotonView.viewID.ToString() + "Health", 1);
+                        PhotonNetwork.room.SetCustomProperties(healthProperty, null, false);
+                        playerComponentsRevive._PhotonView.RPC("DoTeleportTo", PhotonTargets.All, new object[]
                         {
                             MainNetwork.MyPlayerScript.Current_LevelSettings.Portal.position
                         });
@@ -424,22 +424,22 @@ public class MainNetwork : MonoBehaviour
 			//Follow the master client when it is in another room.
             if (!MainNetwork.FreeRoam && !PhotonNetwork.isMasterClient && MainNetwork.MyPlayer != null && MainNetwork.MasterClientPlayer != null && !LevelMaster.IsCurrentlyLoadingLevel && Mathf.Abs(MainNetwork.MyPlayer.position.z - MainNetwork.MasterClientPlayer.position.z) > 5f && !Portal.PlayerIsPorting_Fade)
             {
-                LevelSettings levelSettings = (LevelSettings)LevelMaster._LevelSettings_Hash[Mathf.RoundToInt(MainNetwork.MyPlayer.position.z / 100f) * 100];
-                LevelSettings levelSettings2 = (LevelSettings)LevelMaster._LevelSettings_Hash[Mathf.RoundToInt(MainNetwork.MasterClientPlayer.position.z / 100f) * 100];
-                if (levelSettings != null && levelSettings2 != null && levelSettings2.Portal != null)
+                LevelSettings myLevelSettings = (LevelSettings)LevelMaster._LevelSettings_Hash[Mathf.RoundToInt(MainNetwork.MyPlayer.position.z / 100f) * 100];
+                LevelSettings masterLevelSettings = (LevelSettings)LevelMaster._LevelSettings_Hash[Mathf.RoundToInt(MainNetwork.MasterClientPlayer.position.z / 100f) * 100];
+                if (myLevelSettings != null && masterLevelSettings != null && masterLevelSettings.Portal != null)
                 {
                     Portal.PlayerIsPorting_Fade = true;
-                    Cam._Cam_Script.StartCoroutine(Cam._Cam_Script.CamFade(MainNetwork.MasterClientPlayer.position, levelSettings2.Cam_Color, (levelSettings2.Level_Pos - levelSettings.Level_Pos).normalized));
+                    Cam._Cam_Script.StartCoroutine(Cam._Cam_Script.CamFade(MainNetwork.MasterClientPlayer.position, masterLevelSettings.Cam_Color, (masterLevelSettings.Level_Pos - myLevelSettings.Level_Pos).normalized));
                 }
-                else if (levelSettings2 != null && levelSettings2.Portal != null)
+                else if (masterLevelSettings != null && masterLevelSettings.Portal != null)
                 {
                     Portal.PlayerIsPorting_Fade = true;
-                    Cam._Cam_Script.StartCoroutine(Cam._Cam_Script.CamFade(levelSettings2.Portal.position, levelSettings2.Cam_Color, Vector2.zero));
+                    Cam._Cam_Script.StartCoroutine(Cam._Cam_Script.CamFade(masterLevelSettings.Portal.position, masterLevelSettings.Cam_Color, Vector2.zero));
                 }
-                else if (levelSettings2 != null)
+                else if (masterLevelSettings != null)
                 {
                     Portal.PlayerIsPorting_Fade = true;
-                    Cam._Cam_Script.StartCoroutine(Cam._Cam_Script.CamFade(MainNetwork.MasterClientPlayer.position, levelSettings2.Cam_Color, Vector2.zero));
+                    Cam._Cam_Script.StartCoroutine(Cam._Cam_Script.CamFade(MainNetwork.MasterClientPlayer.position, masterLevelSettings.Cam_Color, Vector2.zero));
                 }
             }
 
@@ -450,60 +450,59 @@ public class MainNetwork : MonoBehaviour
                 {
                     if (MyInputManager.Input_DropCoinsDown[pi] && MainNetwork.LocalPlayersEnabled[pi] && MyInputManager.Input_MoveDir[pi].x == 0f)
                     {
-                        foreach (MyFunctions.PlayerComponents playerComponents3 in MainNetwork.PlayersComponents)
+                        foreach (MyFunctions.PlayerComponents dropper in MainNetwork.PlayersComponents)
                         {
-                            if (playerComponents3._PhotonView.isMine && playerComponents3._Player.LocalPlayer == pi && !playerComponents3._Player.isDead)
+                            if (dropper._PhotonView.isMine && dropper._Player.LocalPlayer == pi && !dropper._Player.isDead)
                             {
-                                if ((int)PhotonNetwork.room.CustomProperties[playerComponents3._PhotonView.viewID.ToString() + "Coins"] > 0)
+                                if ((int)PhotonNetwork.room.CustomProperties[dropper._PhotonView.viewID.ToString() + "Coins"] > 0)
                                 {
-                                    Collider[] array = Physics.OverlapBox(playerComponents3._Transform.position, new Vector3(10f, 15f, 10f), Quaternion.identity, LayerMask.GetMask(new string[]
+                                    Collider[] nearbyColliders = Physics.OverlapBox(dropper._Transform.position, new Vector3(10f, 15f, 10f), Quaternion.identity, LayerMask.GetMask(new string[]
                                     {
                                         "ItemPushColl"
                                     }));
-                                    Transform transform2 = null;
-                                    Collider[] array2 = array;
-                                    for (int i = 0; i < array2.Length; i++)
+                                    Transform ownCoinStack = null;
+                                    for (int i = 0; i < nearbyColliders.Length; i++)
                                     {
-                                        Collider collider = array2[i];
-                                        if (collider.gameObject.name.Contains("MultCoins") && collider.GetComponent<MultCoins>().DroppedByPlayerID == playerComponents3._PhotonView.viewID && !collider.GetComponent<MultCoins>().IsPickedUp)
+                                        Collider collider = nearbyColliders[i];
+                                        if (collider.gameObject.name.Contains("MultCoins") && collider.GetComponent<MultCoins>().DroppedByPlayerID == dropper._PhotonView.viewID && !collider.GetComponent<MultCoins>().IsPickedUp)
                                         {
-                                            transform2 = collider.transform;
+                                            ownCoinStack = collider.transform;
                                             break;
                                         }
                                     }
-                                    if (transform2 == null)
+                                    if (ownCoinStack == null)
                                     {
                                         MainNetwork._PhotonView.RPC("DropCoinsB", PhotonTargets.MasterClient, new object[]
                                         {
-                                            playerComponents3._PhotonView.viewID,
-                                            playerComponents3._Transform.position,
+                                            dropper._PhotonView.viewID,
+                                            dropper._Transform.position,
                                             1
                                         });
-                                        playerComponents3._PhotonView.RPC("DoSqueeze", PhotonTargets.All, new object[]
+                                        dropper._PhotonView.RPC("DoSqueeze", PhotonTargets.All, new object[]
                                         {
                                             2f
                                         });
-                                        ExitGames.Client.Photon.Hashtable hashtable2 = new ExitGames.Client.Photon.Hashtable();
-                                        hashtable2.Add(playerComponents3._PhotonView.viewID.ToString() + "Coins", (int)PhotonNetwork.room.CustomProperties[playerComponents3._PhotonView.viewID.ToString() + "Coins"] - 1);
-                                        PhotonNetwork.room.SetCustomProperties(hashtable2, null, false);
+                                        ExitGames.Client.Photon.Hashtable coinsProperty = new ExitGames.Client.Photon.Hashtable();
+                                        coinsProperty.Add(dropper._PhotonView.viewID.ToString() + "Coins", (int)PhotonNetwork.room.CustomProperties[dropper._PhotonView.viewID.ToString() + "Coins"] - 1);
+                                        PhotonNetwork.room.SetCustomProperties(coinsProperty, null, false);
                                     }
                                     else
                                     {
-                                        transform2.GetComponent<PhotonView>().RPC("AddCoins", PhotonTargets.All, new object[]
+                                        ownCoinStack.GetComponent<PhotonView>().RPC("AddCoins", PhotonTargets.All, new object[]
                                         {
                                             1
                                         });
-                                        playerComponents3._PhotonView.RPC("DoSqueeze", PhotonTargets.All, new object[]
+                                        dropper._PhotonView.RPC("DoSqueeze", PhotonTargets.All, new object[]
                                         {
                                             2f
                                         });
-                                        ExitGames.Client.Photon.Hashtable hashtable3 = new ExitGames.Client.Photon.Hashtable();
-                                        hashtable3.Add(playerComponents3._PhotonView.viewID.ToString() + "Coins", (int)PhotonNetwork.room.CustomProperties[playerComponents3._PhotonView.viewID.ToString() + "Coins"] - 1);
-                                        PhotonNetwork.room.SetCustomProperties(hashtable3, null, false);
+                                        ExitGames.Client.Photon.Hashtable coinsProperty = new ExitGames.Client.Photon.Hashtable();
+                                        coinsProperty.Add(dropper._PhotonView.viewID.ToString() + "Coins", (int)PhotonNetwork.room.CustomProperties[dropper._PhotonView.viewID.ToString() + "Coins"] - 1);
+                                        PhotonNetwork.room.SetCustomProperties(coinsProperty, null, false);
                                         MainNetwork._PhotonView.RPC("MultCoins_DropAnim", PhotonTargets.All, new object[]
                                         {
-                                            playerComponents3._Transform.position,
-                                            transform2.position
+                                            dropper._Transform.position,
+                                            ownCoinStack.position
                                         });
                                     }
                                 }
@@ -511,7 +510,7 @@ public class MainNetwork : MonoBehaviour
                                 {
                                     MainNetwork._PhotonView.RPC("SendMsg", PhotonTargets.All, new object[]
                                     {
-                                        playerComponents3._PhotonView.viewID,
+                                        dropper._PhotonView.viewID,
                                         "no coins!",
                                         1f,
                                         false
@@ -529,15 +528,15 @@ public class MainNetwork : MonoBehaviour
             {
                 if (Input.GetKeyDown(KeyCode.Delete) && PhotonNetwork.isMasterClient)
                 {
-                    foreach (GameObject gameObject in LevelMaster.LevelObjects)
+                    foreach (GameObject levelObject in LevelMaster.LevelObjects)
                     {
-                        if (gameObject != null && gameObject.GetComponent<EnemyVars>() && Mathf.Abs(gameObject.transform.position.z - MainNetwork.MyPlayer.position.z) < 5f)
+                        if (levelObject != null && levelObject.GetComponent<EnemyVars>() && Mathf.Abs(levelObject.transform.position.z - MainNetwork.MyPlayer.position.z) < 5f)
                         {
-                            PhotonNetwork.Destroy(gameObject);
+                            PhotonNetwork.Destroy(levelObject);
                         }
                     }
-                    LevelSettings levelSettings3 = (LevelSettings)LevelMaster._LevelSettings_Hash[Mathf.RoundToInt(MainNetwork.MyPlayer.position.z / 100f) * 100];
-                    levelSettings3.EnemyWave = levelSettings3.EnemyList.Count;
+                    LevelSettings myLevelSettings = (LevelSettings)LevelMaster._LevelSettings_Hash[Mathf.RoundToInt(MainNetwork.MyPlayer.position.z / 100f) * 100];
+                    myLevelSettings.EnemyWave = myLevelSettings.EnemyList.Count;
                 }
             }
 		}
@@ -565,12 +564,12 @@ public class MainNetwork : MonoBehaviour
                 if (!PhotonNetwork.room.CustomProperties.ContainsKey("LevelIndex"))
                 {
                     hashtable.Add("LevelIndex", 0);
-                    int num = 0;
+                    int playerCount = 0;
                     foreach (PhotonPlayer photonPlayer in PhotonNetwork.playerList)
                     {
-                        num += (int)PhotonNetwork.room.CustomProperties[photonPlayer.ID.ToString() + "LocalPlayerCount"];
+                        playerCount += (int)PhotonNetwork.room.CustomProperties[photonPlayer.ID.ToString() + "LocalPlayerCount"];
                     }
-                    hashtable.Add("PlayerCount", num);
+                    hashtable.Add("PlayerCount", playerCount);
                 }
                 else
                 {
@@ -671,16 +670,16 @@ public class MainNetwork : MonoBehaviour
 
     private void OnJoinedRoom()
     {
-        int num = 0;
-        foreach (bool flag in MainNetwork.LocalPlayersEnabled)
+        int localPlayerCount = 0;
+        foreach (bool playerEnabled in MainNetwork.LocalPlayersEnabled)
         {
-            if (flag)
+            if (playerEnabled)
             {
-                num++;
+                localPlayerCount++;
             }
         }
         ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
-        hashtable.Add(PhotonNetwork.player.ID.ToString() + "LocalPlayerCount", num);
+        hashtable.Add(PhotonNetwork.player.ID.ToString() + "LocalPlayerCount", localPlayerCount);
         PhotonNetwork.room.SetCustomProperties(hashtable, null, false);
         PlayerPrefs.SetString("ConnectedRoom", PhotonNetwork.room.Name);
     }
@@ -728,11 +727,11 @@ public class MainNetwork : MonoBehaviour
 
     public static float GetVolume(string _group)
     {
-        float num = 0f;
-        MainNetwork._AudioMixer.GetFloat(_group, out num);
-        num = Mathf.Pow(-(num / -80f - 1f), 2f);
-        num = Mathf.Round(num * 100f) / 100f;
-        return num;
+        float volume = 0f;
+        MainNetwork._AudioMixer.GetFloat(_group, out volume);
+        volume = Mathf.Pow(-(volume / -80f - 1f), 2f);
+        volume = Mathf.Round(volume * 100f) / 100f;
+        return volume;
     }
 
     public static void SetLevelObjectsActive()
@@ -763,173 +762,173 @@ public class MainNetwork : MonoBehaviour
 
     private void SpawnLevelEnemys()
     {
-        bool flag = false;
-        List<Vector2> list = new List<Vector2>();
+        bool anyGoldenAmulet = false;
+        List<Vector2> playerLevels = new List<Vector2>();
         foreach (MyFunctions.PlayerComponents playerComponents in MainNetwork.PlayersComponents)
         {
-            if (PhotonNetwork.room.CustomProperties.ContainsKey(playerComponents._PhotonView.viewID.ToString() + "CurrentLevel") && !list.Contains((Vector2)PhotonNetwork.room.CustomProperties[playerComponents._PhotonView.viewID.ToString() + "CurrentLevel"]))
+            if (PhotonNetwork.room.CustomProperties.ContainsKey(playerComponents._PhotonView.viewID.ToString() + "CurrentLevel") && !playerLevels.Contains((Vector2)PhotonNetwork.room.CustomProperties[playerComponents._PhotonView.viewID.ToString() + "CurrentLevel"]))
             {
-                list.Add((Vector2)PhotonNetwork.room.CustomProperties[playerComponents._PhotonView.viewID.ToString() + "CurrentLevel"]);
+                playerLevels.Add((Vector2)PhotonNetwork.room.CustomProperties[playerComponents._PhotonView.viewID.ToString() + "CurrentLevel"]);
                 if (playerComponents._Player._PlayerStats.GoldenAmulet)
                 {
-                    flag = true;
+                    anyGoldenAmulet = true;
                 }
             }
         }
         foreach (object obj in LevelMaster._Transform)
         {
-            Transform transform = (Transform)obj;
-            LevelSettings component = transform.GetComponent<LevelSettings>();
-            if (list.Contains(component.Level_Pos) && !component.DontAutoSpawnEnemies)
+            Transform levelTransform = (Transform)obj;
+            LevelSettings levelSettings = levelTransform.GetComponent<LevelSettings>();
+            if (playerLevels.Contains(levelSettings.Level_Pos) && !levelSettings.DontAutoSpawnEnemies)
             {
-                bool flag2 = false;
-                if (component.EnemyWave >= 0 && component.EnemyWave < component.EnemyList.Count)
+                bool waveEnemyAlive = false;
+                if (levelSettings.EnemyWave >= 0 && levelSettings.EnemyWave < levelSettings.EnemyList.Count)
                 {
-                    foreach (Hashtable hashtable in component.EnemyList[component.EnemyWave])
+                    foreach (Hashtable enemyEntry in levelSettings.EnemyList[levelSettings.EnemyWave])
                     {
-                        if ((GameObject)hashtable["GameObject"] != null)
+                        if ((GameObject)enemyEntry["GameObject"] != null)
                         {
-                            flag2 = true;
+                            waveEnemyAlive = true;
                         }
                     }
                 }
-                if (component.EnemyWave < component.EnemyList.Count || component.EnemyWave == -1)
+                if (levelSettings.EnemyWave < levelSettings.EnemyList.Count || levelSettings.EnemyWave == -1)
                 {
-                    if (!flag2 || component.DoSpawnNextWave == 1)
+                    if (!waveEnemyAlive || levelSettings.DoSpawnNextWave == 1)
                     {
-                        if (component.DoSpawnNextWave == 1)
+                        if (levelSettings.DoSpawnNextWave == 1)
                         {
-                            component.DoSpawnNextWave = 2;
+                            levelSettings.DoSpawnNextWave = 2;
                         }
-                        component.EnemyWave++;
-                        if (component.EnemyWave < component.EnemyList.Count)
+                        levelSettings.EnemyWave++;
+                        if (levelSettings.EnemyWave < levelSettings.EnemyList.Count)
                         {
-                            foreach (Hashtable hashtable2 in component.EnemyList[component.EnemyWave])
+                            foreach (Hashtable enemyEntry in levelSettings.EnemyList[levelSettings.EnemyWave])
                             {
-                                List<object> list2 = new List<object>();
-                                list2.Add("EnemyID:" + hashtable2["EnemyID"].ToString());
-                                if (component.EnemyWave == 0)
+                                List<object> enemyOptions = new List<object>();
+                                enemyOptions.Add("EnemyID:" + enemyEntry["EnemyID"].ToString());
+                                if (levelSettings.EnemyWave == 0)
                                 {
-                                    list2.Add("SpawnDelay:2.1");
+                                    enemyOptions.Add("SpawnDelay:2.1");
                                 }
                                 else
                                 {
-                                    list2.Add("SpawnDelay:3");
+                                    enemyOptions.Add("SpawnDelay:3");
                                 }
-                                if (flag && UnityEngine.Random.value <= 0.01f && ((string)hashtable2["Name"]).ToLower() != "lavabeast" && ((string)hashtable2["Name"]).ToLower() != "snake")
+                                if (anyGoldenAmulet && UnityEngine.Random.value <= 0.01f && ((string)enemyEntry["Name"]).ToLower() != "lavabeast" && ((string)enemyEntry["Name"]).ToLower() != "snake")
                                 {
-                                    list2.Add("GoldenAmulet_Timer:16");
+                                    enemyOptions.Add("GoldenAmulet_Timer:16");
                                 }
-                                if ((component.Glitch == "StrongerEnemies" || PhotonNetwork.room.CustomProperties.ContainsKey("GlitchesOnly")) && (UnityEngine.Random.value <= 0.5f && (string)hashtable2["Name"] != "runningbombdude" && (string)hashtable2["Name"] != "worm"))
+                                if ((levelSettings.Glitch == "StrongerEnemies" || PhotonNetwork.room.CustomProperties.ContainsKey("GlitchesOnly")) && (UnityEngine.Random.value <= 0.5f && (string)enemyEntry["Name"] != "runningbombdude" && (string)enemyEntry["Name"] != "worm"))
                                 {
-                                    list2.Add("StrongerEnemy");
+                                    enemyOptions.Add("StrongerEnemy");
                                 }
-                                if ((component.Glitch == "PloppingEnemies" || PhotonNetwork.room.CustomProperties.ContainsKey("GlitchesOnly")) && UnityEngine.Random.value <= 0.5f)
+                                if ((levelSettings.Glitch == "PloppingEnemies" || PhotonNetwork.room.CustomProperties.ContainsKey("GlitchesOnly")) && UnityEngine.Random.value <= 0.5f)
                                 {
-                                    list2.Add("PloppingEnemy");
+                                    enemyOptions.Add("PloppingEnemy");
                                 }
-                                if (component.EnemyWave == 0 || (Vector2.Distance((Vector2)MainNetwork.MyPlayer.position, (Vector2)(Vector3)hashtable2["Pos"]) > 15f && Vector2.Distance((Vector2)MainNetwork.MyPlayerScript.LastStablePos, (Vector2)(Vector3)hashtable2["Pos"]) > 15f))
+                                if (levelSettings.EnemyWave == 0 || (Vector2.Distance((Vector2)MainNetwork.MyPlayer.position, (Vector2)(Vector3)enemyEntry["Pos"]) > 15f && Vector2.Distance((Vector2)MainNetwork.MyPlayerScript.LastStablePos, (Vector2)(Vector3)enemyEntry["Pos"]) > 15f))
                                 {
-                                    PhotonNetwork.InstantiateSceneObject((string)hashtable2["Name"], (Vector3)hashtable2["Pos"], Quaternion.identity, 0, list2.ToArray());
+                                    PhotonNetwork.InstantiateSceneObject((string)enemyEntry["Name"], (Vector3)enemyEntry["Pos"], Quaternion.identity, 0, enemyOptions.ToArray());
                                 }
                             }
                         }
-                        if (component.Glitch == "ExtraEnemyWave" && component.EnemyWave > 0 && component.EnemyWave < component.EnemyList.Count)
+                        if (levelSettings.Glitch == "ExtraEnemyWave" && levelSettings.EnemyWave > 0 && levelSettings.EnemyWave < levelSettings.EnemyList.Count)
                         {
                             MainNetwork._PhotonView.RPC("DoExtraEnemyWaveParticles", PhotonTargets.All, new object[]
                             {
-                                Mathf.RoundToInt(transform.position.z)
+                                Mathf.RoundToInt(levelTransform.position.z)
                             });
                         }
                         MainNetwork._PhotonView.RPC("SpawnLevelEnemys_SetEnemyWave", PhotonTargets.AllBuffered, new object[]
                         {
-                            Mathf.RoundToInt(transform.position.z),
-                            component.EnemyWave
+                            Mathf.RoundToInt(levelTransform.position.z),
+                            levelSettings.EnemyWave
                         });
-                        if (Twitch.IsActive && component.EnemyWave == 0 && component.EnemyWave < component.EnemyList.Count)
+                        if (Twitch.IsActive && levelSettings.EnemyWave == 0 && levelSettings.EnemyWave < levelSettings.EnemyList.Count)
                         {
-                            Twitch.AddMoreEnemies(component.Zpos);
+                            Twitch.AddMoreEnemies(levelSettings.Zpos);
                         }
                     }
                 }
-                if (component.EnemyWave >= component.EnemyList.Count && component.EnemyCount <= 0 && !component.RewardsSpawned)
+                if (levelSettings.EnemyWave >= levelSettings.EnemyList.Count && levelSettings.EnemyCount <= 0 && !levelSettings.RewardsSpawned)
                 {
-                    if (!component.IsSpecialRoom)
+                    if (!levelSettings.IsSpecialRoom)
                     {
-                        List<Vector2> list3 = new List<Vector2>();
-                        foreach (Hashtable hashtable3 in component.RewardsList)
+                        List<Vector2> rewardPositions = new List<Vector2>();
+                        foreach (Hashtable reward in levelSettings.RewardsList)
                         {
-                            Vector2 vector = new Vector2(9999f, 9999f);
-                            foreach (Vector2 vector2 in component.EnemySpawnPoints)
+                            Vector2 rewardPos = new Vector2(9999f, 9999f);
+                            foreach (Vector2 spawnPoint in levelSettings.EnemySpawnPoints)
                             {
-                                if (Vector2.Distance(component.Portal.position, vector2) < Vector2.Distance(component.Portal.position, vector) && !list3.Contains(vector2))
+                                if (Vector2.Distance(levelSettings.Portal.position, spawnPoint) < Vector2.Distance(levelSettings.Portal.position, rewardPos) && !rewardPositions.Contains(spawnPoint))
                                 {
-                                    vector = vector2;
+                                    rewardPos = spawnPoint;
                                 }
                             }
-                            list3.Add(vector);
-                            if (hashtable3.ContainsKey("Item"))
+                            rewardPositions.Add(rewardPos);
+                            if (reward.ContainsKey("Item"))
                             {
-                                UnityEngine.Random.InitState(LevelMaster.Level_ID + Mathf.RoundToInt(vector.x + vector.y + transform.position.z));
-                                List<object> list4 = new List<object>();
-                                float value = UnityEngine.Random.value;
-                                if ((LevelMaster.LevelIndex <= 3 && value <= 0.9f) || (LevelMaster.LevelIndex > 3 && value <= 0.6f))
+                                UnityEngine.Random.InitState(LevelMaster.Level_ID + Mathf.RoundToInt(rewardPos.x + rewardPos.y + levelTransform.position.z));
+                                List<object> chestOptions = new List<object>();
+                                float chestRoll = UnityEngine.Random.value;
+                                if ((LevelMaster.LevelIndex <= 3 && chestRoll <= 0.9f) || (LevelMaster.LevelIndex > 3 && chestRoll <= 0.6f))
                                 {
                                     if (UnityEngine.Random.value <= 0.7f)
                                     {
-                                        list4.Add("Cost:20");
+                                        chestOptions.Add("Cost:20");
                                     }
                                     else
                                     {
-                                        list4.Add("Cost:15");
+                                        chestOptions.Add("Cost:15");
                                     }
                                     if (PhotonNetwork.room.CustomProperties.ContainsKey("GlitchChests") && UnityEngine.Random.value <= 0.35f)
                                     {
-                                        list4.Add("GlitchChests");
+                                        chestOptions.Add("GlitchChests");
                                     }
-                                    PhotonNetwork.InstantiateSceneObject("ChestSmall", new Vector3(vector.x, vector.y, (float)Mathf.RoundToInt(transform.position.z)), Quaternion.identity, 0, list4.ToArray());
+                                    PhotonNetwork.InstantiateSceneObject("ChestSmall", new Vector3(rewardPos.x, rewardPos.y, Mathf.RoundToInt(levelTransform.position.z)), Quaternion.identity, 0, chestOptions.ToArray());
                                 }
-                                else if (value <= 0.99f)
+                                else if (chestRoll <= 0.99f)
                                 {
-                                    list4.Add("Cost:25");
-                                    PhotonNetwork.InstantiateSceneObject("ChestMedium", new Vector3(vector.x, vector.y, (float)Mathf.RoundToInt(transform.position.z)), Quaternion.identity, 0, list4.ToArray());
+                                    chestOptions.Add("Cost:25");
+                                    PhotonNetwork.InstantiateSceneObject("ChestMedium", new Vector3(rewardPos.x, rewardPos.y, Mathf.RoundToInt(levelTransform.position.z)), Quaternion.identity, 0, chestOptions.ToArray());
                                 }
                                 else
                                 {
-                                    list4.Add("Cost:40");
-                                    PhotonNetwork.InstantiateSceneObject("ChestLarge", new Vector3(vector.x, vector.y, (float)Mathf.RoundToInt(transform.position.z)), Quaternion.identity, 0, list4.ToArray());
+                                    chestOptions.Add("Cost:40");
+                                    PhotonNetwork.InstantiateSceneObject("ChestLarge", new Vector3(rewardPos.x, rewardPos.y, Mathf.RoundToInt(levelTransform.position.z)), Quaternion.identity, 0, chestOptions.ToArray());
                                 }
                                 UnityEngine.Random.InitState(Mathf.RoundToInt(Time.realtimeSinceStartup * 1000f));
                             }
                         }
                         if (LevelMaster.LevelIndex <= 5)
                         {
-                            foreach (MyFunctions.PlayerComponents playerComponents2 in MainNetwork.PlayersComponents)
+                            foreach (MyFunctions.PlayerComponents playerComponents in MainNetwork.PlayersComponents)
                             {
-                                if ((Vector2?)PhotonNetwork.room.CustomProperties[playerComponents2._PhotonView.viewID.ToString() + "CurrentLevel"] == component.Level_Pos)
+                                if ((Vector2?)PhotonNetwork.room.CustomProperties[playerComponents._PhotonView.viewID.ToString() + "CurrentLevel"] == levelSettings.Level_Pos)
                                 {
-                                    UnityEngine.Random.InitState(LevelMaster.Level_ID + Mathf.RoundToInt(component.Level_Pos.x + component.Level_Pos.y + transform.position.z));
-                                    bool flag4 = false;
+                                    UnityEngine.Random.InitState(LevelMaster.Level_ID + Mathf.RoundToInt(levelSettings.Level_Pos.x + levelSettings.Level_Pos.y + levelTransform.position.z));
+                                    bool forceCoins = false;
                                     if (UnityEngine.Random.value < 0.15f)
                                     {
-                                        flag4 = true;
+                                        forceCoins = true;
                                     }
-                                    if (!playerComponents2._Player.HasTakenDamage || flag4)
+                                    if (!playerComponents._Player.HasTakenDamage || forceCoins)
                                     {
-                                        Vector2 vector3 = new Vector2(9999f, 9999f);
-                                        foreach (Vector2 vector4 in component.EnemySpawnPoints)
+                                        Vector2 coinPos = new Vector2(9999f, 9999f);
+                                        foreach (Vector2 spawnPoint in levelSettings.EnemySpawnPoints)
                                         {
-                                            if (!list3.Contains(vector4) && Vector2.Distance(component.Portal.position, vector4) < Vector2.Distance(component.Portal.position, vector3))
+                                            if (!rewardPositions.Contains(spawnPoint) && Vector2.Distance(levelSettings.Portal.position, spawnPoint) < Vector2.Distance(levelSettings.Portal.position, coinPos))
                                             {
-                                                vector3 = vector4;
+                                                coinPos = spawnPoint;
                                             }
                                         }
-                                        if (vector3.y < 9999f && (UnityEngine.Random.value <= 0.2f || flag4))
+                                        if (coinPos.y < 9999f && (UnityEngine.Random.value <= 0.2f || forceCoins))
                                         {
-                                            List<object> list5 = new List<object>();
-                                            list5.Add("CoinCount:" + UnityEngine.Random.Range(2, 8).ToString());
-                                            list5.Add("OnlyForPlayerID:" + playerComponents2._PhotonView.viewID.ToString());
-                                            GameObject gameObject = PhotonNetwork.InstantiateSceneObject("MultCoins", new Vector3(vector3.x, vector3.y, (float)Mathf.RoundToInt(transform.position.z)), Quaternion.identity, 0, list5.ToArray());
+                                            List<object> coinOptions = new List<object>();
+                                            coinOptions.Add("CoinCount:" + UnityEngine.Random.Range(2, 8).ToString());
+                                            coinOptions.Add("OnlyForPlayerID:" + playerComponents._PhotonView.viewID.ToString());
+                                            GameObject coinStack = PhotonNetwork.InstantiateSceneObject("MultCoins", new Vector3(coinPos.x, coinPos.y, Mathf.RoundToInt(levelTransform.position.z)), Quaternion.identity, 0, coinOptions.ToArray());
                                         }
                                     }
                                     UnityEngine.Random.InitState(Mathf.RoundToInt(Time.realtimeSinceStartup * 1000f));
@@ -938,97 +937,97 @@ public class MainNetwork : MonoBehaviour
                         }
                         MainNetwork._PhotonView.RPC("SpawnLevelEnemys_SetRewardsSpawned", PhotonTargets.AllBuffered, new object[]
                         {
-                            Mathf.RoundToInt(transform.position.z)
+                            Mathf.RoundToInt(levelTransform.position.z)
                         });
                         MainNetwork._PhotonView.RPC("Set_SomeSecretTaken", PhotonTargets.AllBuffered, new object[]
                         {
-                            Mathf.RoundToInt(transform.position.z)
+                            Mathf.RoundToInt(levelTransform.position.z)
                         });
                     }
-                    if (component.IsSpecialRoom && component.Event == "Boss")
+                    if (levelSettings.IsSpecialRoom && levelSettings.Event == "Boss")
                     {
                         if (LevelMaster.LevelIndex >= (int)PhotonNetwork.room.CustomProperties["UnlockedMaxWorld"])
                         {
                             return;
                         }
-                        Vector3 vector5 = component.Portal_Boss.position;
+                        Vector3 chestPos = levelSettings.Portal_Boss.position;
                         RaycastHit raycastHit;
-                        if (Physics.Raycast(component.Portal_Boss.position, Vector3.down, out raycastHit, 30f, LayerMask.GetMask(new string[]
+                        if (Physics.Raycast(levelSettings.Portal_Boss.position, Vector3.down, out raycastHit, 30f, LayerMask.GetMask(new string[]
                         {
                             "Default"
                         })))
                         {
-                            vector5 = raycastHit.point + Vector3.up * 0.5f + Vector3.right * 17f;
+                            chestPos = raycastHit.point + Vector3.up * 0.5f + Vector3.right * 17f;
                         }
-                        if (Physics.Raycast(vector5 + Vector3.up * 100f, Vector3.down, out raycastHit, 200f, LayerMask.GetMask(new string[]
+                        if (Physics.Raycast(chestPos + Vector3.up * 100f, Vector3.down, out raycastHit, 200f, LayerMask.GetMask(new string[]
                         {
                             "Default"
                         })))
                         {
-                            vector5 = raycastHit.point + Vector3.up * 0.5f;
+                            chestPos = raycastHit.point + Vector3.up * 0.5f;
                         }
-                        int num = 0;
-                        foreach (object obj2 in LevelMaster._Transform)
+                        int totalClearTime = 0;
+                        foreach (object otherLevel in LevelMaster._Transform)
                         {
-                            LevelSettings component2 = ((Transform)obj2).GetComponent<LevelSettings>();
-                            if (!component2.IsSpecialRoom && component2.StartTimeSet && component2.EndTimeSet)
+                            LevelSettings otherLevelSettings = ((Transform)otherLevel).GetComponent<LevelSettings>();
+                            if (!otherLevelSettings.IsSpecialRoom && otherLevelSettings.StartTimeSet && otherLevelSettings.EndTimeSet)
                             {
-                                num += Mathf.FloorToInt(component2.RoomTimer);
+                                totalClearTime += Mathf.FloorToInt(otherLevelSettings.RoomTimer);
                             }
                         }
-                        if (component.StartTimeSet)
+                        if (levelSettings.StartTimeSet)
                         {
-                            num += Mathf.FloorToInt(component.RoomTimer);
-                            print("TimeNeededToReachAndBeatBoss " + num.ToString());
+                            totalClearTime += Mathf.FloorToInt(levelSettings.RoomTimer);
+                            print("TimeNeededToReachAndBeatBoss " + totalClearTime.ToString());
                             MainNetwork._PhotonView.RPC("SendMsg", PhotonTargets.All, new object[]
                             {
                                 MainNetwork.MyPlayerPhotonView.viewID,
-                                "total clear time: " + num.ToString() + " seconds!",
+                                "total clear time: " + totalClearTime.ToString() + " seconds!",
                                 1f,
                                 false
                             });
                         }
                         else
                         {
-                            num = 99999;
+                            totalClearTime = 99999;
                         }
                         UnityEngine.Random.InitState(LevelMaster.Level_ID);
-                        float num2 = UnityEngine.Random.value;
-                        if (num <= 150)
+                        float chestRoll = UnityEngine.Random.value;
+                        if (totalClearTime <= 150)
                         {
-                            num2 = 0f;
+                            chestRoll = 0f;
                         }
-                        if (num2 > 0.3f && num <= 300 && UnityEngine.Random.value <= 0.5f)
+                        if (chestRoll > 0.3f && totalClearTime <= 300 && UnityEngine.Random.value <= 0.5f)
                         {
-                            num2 = 0.4f;
+                            chestRoll = 0.4f;
                         }
                         if (PhotonNetwork.room.CustomProperties.ContainsKey("EvilBat"))
                         {
-                            num2 = 0f;
+                            chestRoll = 0f;
                         }
-                        if (num2 <= 0.3f)
+                        if (chestRoll <= 0.3f)
                         {
-                            List<object> list6 = new List<object>();
-                            PhotonNetwork.InstantiateSceneObject("ChestLarge", vector5, Quaternion.identity, 0, list6.ToArray());
+                            List<object> chestOptions = new List<object>();
+                            PhotonNetwork.InstantiateSceneObject("ChestLarge", chestPos, Quaternion.identity, 0, chestOptions.ToArray());
                         }
-                        else if (num2 <= 0.7f)
+                        else if (chestRoll <= 0.7f)
                         {
-                            List<object> list7 = new List<object>();
-                            PhotonNetwork.InstantiateSceneObject("ChestMedium", vector5, Quaternion.identity, 0, list7.ToArray());
+                            List<object> chestOptions = new List<object>();
+                            PhotonNetwork.InstantiateSceneObject("ChestMedium", chestPos, Quaternion.identity, 0, chestOptions.ToArray());
                         }
                         else
                         {
-                            List<object> list8 = new List<object>();
-                            PhotonNetwork.InstantiateSceneObject("ChestSmall", vector5 + Vector3.right * 3f, Quaternion.identity, 0, list8.ToArray());
-                            PhotonNetwork.InstantiateSceneObject("ChestSmall", vector5 - Vector3.right * 3f, Quaternion.identity, 0, list8.ToArray());
+                            List<object> chestOptions = new List<object>();
+                            PhotonNetwork.InstantiateSceneObject("ChestSmall", chestPos + Vector3.right * 3f, Quaternion.identity, 0, chestOptions.ToArray());
+                            PhotonNetwork.InstantiateSceneObject("ChestSmall", chestPos - Vector3.right * 3f, Quaternion.identity, 0, chestOptions.ToArray());
                         }
                         MainNetwork._PhotonView.RPC("SpawnLevelEnemys_SetRewardsSpawned", PhotonTargets.AllBuffered, new object[]
                         {
-                            Mathf.RoundToInt(transform.position.z)
+                            Mathf.RoundToInt(levelTransform.position.z)
                         });
                         MainNetwork._PhotonView.RPC("Set_SomeSecretTaken", PhotonTargets.AllBuffered, new object[]
                         {
-                            Mathf.RoundToInt(transform.position.z)
+                            Mathf.RoundToInt(levelTransform.position.z)
                         });
                         UnityEngine.Random.InitState(Mathf.RoundToInt(Time.realtimeSinceStartup * 1000f));
                     }
@@ -1042,7 +1041,7 @@ public class MainNetwork : MonoBehaviour
     {
         foreach (object obj in LevelMaster._Transform)
         {
-            if (Mathf.Abs((float)((Transform)obj).position.z - (float)Zpos) < 5f)
+            if (Mathf.Abs(((Transform)obj).position.z - Zpos) < 5f)
             {
                 ((Transform)obj).GetComponent<LevelSettings>().EnemyWave = EnemyWave;
             }
@@ -1054,7 +1053,7 @@ public class MainNetwork : MonoBehaviour
     {
         foreach (object obj in LevelMaster._Transform)
         {
-            if (Mathf.Abs((float)((Transform)obj).position.z - (float)Zpos) < 5f)
+            if (Mathf.Abs(((Transform)obj).position.z - Zpos) < 5f)
             {
                 ((Transform)obj).GetComponent<LevelSettings>().RewardsSpawned = true;
             }
@@ -1066,7 +1065,7 @@ public class MainNetwork : MonoBehaviour
     {
         foreach (object obj in LevelMaster._Transform)
         {
-            if (Mathf.Abs((float)((Transform)obj).position.z - (float)Zpos) < 5f)
+            if (Mathf.Abs(((Transform)obj).position.z - Zpos) < 5f)
             {
                 IngameGui.LevelArray_SomeSecretTaken_Hash.Add(((Transform)obj).GetComponent<LevelSettings>().Level_Pos);
             }
@@ -1108,7 +1107,7 @@ public class MainNetwork : MonoBehaviour
     {
         foreach (object obj in LevelMaster._Transform)
         {
-            if (Mathf.Abs((float)((Transform)obj).position.z - (float)Zpos) < 5f)
+            if (Mathf.Abs(((Transform)obj).position.z - Zpos) < 5f)
             {
                 LevelSettings component = ((Transform)obj).GetComponent<LevelSettings>();
                 component.StartTimeSet = true;
@@ -1122,7 +1121,7 @@ public class MainNetwork : MonoBehaviour
     {
         foreach (object obj in LevelMaster._Transform)
         {
-            if (Mathf.Abs((float)((Transform)obj).position.z - (float)Zpos) < 5f)
+            if (Mathf.Abs(((Transform)obj).position.z - Zpos) < 5f)
             {
                 LevelSettings component = ((Transform)obj).GetComponent<LevelSettings>();
                 component.EndTimeSet = true;
@@ -1146,9 +1145,9 @@ public class MainNetwork : MonoBehaviour
         {
             MainNetwork.WorldTimerAll += Mathf.FloorToInt(((Transform)obj).GetComponent<LevelSettings>().RoomTimer);
         }
-        int a = Mathf.RoundToInt(Mathf.Floor((float)MainNetwork.WorldTimerAll / 60f));
-        int num = MainNetwork.WorldTimerAll - Mathf.RoundToInt(Mathf.Floor((float)MainNetwork.WorldTimerAll / 60f)) * 60;
-        MainNetwork.WorldTimer = string.Format("{0:D2}:{1:D2}", a, num);
+        int minutes = Mathf.RoundToInt(Mathf.Floor(MainNetwork.WorldTimerAll / 60f));
+        int seconds = MainNetwork.WorldTimerAll - Mathf.RoundToInt(Mathf.Floor(MainNetwork.WorldTimerAll / 60f)) * 60;
+        MainNetwork.WorldTimer = string.Format("{0:D2}:{1:D2}", minutes, seconds);
     }
 
     [PunRPC]
@@ -1173,13 +1172,13 @@ public class MainNetwork : MonoBehaviour
     {
         if (PhotonNetwork.player.ID == PlayerID)
         {
-            foreach (Vector2 item in LevelArray_Visited)
+            foreach (Vector2 visitedLevel in LevelArray_Visited)
             {
-                IngameGui.LevelArray_Visited_Hash.Add(item);
+                IngameGui.LevelArray_Visited_Hash.Add(visitedLevel);
             }
-            foreach (Vector2 item2 in LevelArray_ItemTaken)
+            foreach (Vector2 itemTakenLevel in LevelArray_ItemTaken)
             {
-                IngameGui.LevelArray_SomeSecretTaken_Hash.Add(item2);
+                IngameGui.LevelArray_SomeSecretTaken_Hash.Add(itemTakenLevel);
             }
         }
     }
@@ -1264,15 +1263,15 @@ public class MainNetwork : MonoBehaviour
                 PhotonView.Find(PlayerID).GetComponent<Player>().Audio_Chat.Play();
             }
             Player component = PhotonView.Find(PlayerID).GetComponent<Player>();
-            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ChatMsg"), component.transform.position, Quaternion.identity);
+            GameObject chatMsg = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ChatMsg"), component.transform.position, Quaternion.identity);
             if (component.GhostPlayer != null)
             {
-                gameObject.transform.position = component.GhostPlayer.transform.position;
+                chatMsg.transform.position = component.GhostPlayer.transform.position;
             }
-            gameObject.GetComponent<TextMesh>().text = text;
-            gameObject.GetComponent<TextMesh>().color = Color.white;
-            gameObject.GetComponent<TextMesh>().color = component._Color;
-            gameObject.GetComponent<ChatMsg>().PushUp = PushUp;
+            chatMsg.GetComponent<TextMesh>().text = text;
+            chatMsg.GetComponent<TextMesh>().color = Color.white;
+            chatMsg.GetComponent<TextMesh>().color = component._Color;
+            chatMsg.GetComponent<ChatMsg>().PushUp = PushUp;
         }
     }
 
@@ -1282,10 +1281,10 @@ public class MainNetwork : MonoBehaviour
         if (PhotonView.Find(PlayerID) != null)
         {
             Player component = PhotonView.Find(PlayerID).GetComponent<Player>();
-            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ChatMsg"), Pos, Quaternion.identity);
-            gameObject.GetComponent<TextMesh>().text = text;
-            gameObject.GetComponent<TextMesh>().color = Color.white;
-            gameObject.GetComponent<TextMesh>().color = component._Color;
+            GameObject chatMsg = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ChatMsg"), Pos, Quaternion.identity);
+            chatMsg.GetComponent<TextMesh>().text = text;
+            chatMsg.GetComponent<TextMesh>().color = Color.white;
+            chatMsg.GetComponent<TextMesh>().color = component._Color;
         }
     }
 
@@ -1305,14 +1304,14 @@ public class MainNetwork : MonoBehaviour
                 PhotonView.Find(PlayerID).GetComponent<Player>().Audio_Chat.Play();
             }
             Player component = PhotonView.Find(PlayerID).GetComponent<Player>();
-            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ChatMsg"), component.transform.position, Quaternion.identity);
+            GameObject chatMsg = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ChatMsg"), component.transform.position, Quaternion.identity);
             if (component.GhostPlayer != null)
             {
-                gameObject.transform.position = component.GhostPlayer.transform.position;
+                chatMsg.transform.position = component.GhostPlayer.transform.position;
             }
-            gameObject.GetComponent<TextMesh>().text = text;
-            gameObject.GetComponent<TextMesh>().color = _Color;
-            gameObject.GetComponent<ChatMsg>().PushUp = PushUp;
+            chatMsg.GetComponent<TextMesh>().text = text;
+            chatMsg.GetComponent<TextMesh>().color = _Color;
+            chatMsg.GetComponent<ChatMsg>().PushUp = PushUp;
         }
     }
 
@@ -1351,53 +1350,52 @@ public class MainNetwork : MonoBehaviour
         Color color = Color.white;
         bool playSound = true;
         float audioPitch = 1f;
-        bool flag = false;
+        bool skipClusterBombs = false;
         if (_options != null && _options.Length > 0)
         {
-            string[] array = _options;
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < _options.Length; i++)
             {
-                string text = array[i];
-                if (text.Contains("Size"))
+                string option = _options[i];
+                if (option.Contains("Size"))
                 {
-                    size = float.Parse(text.Split(":"[0])[1], CultureInfo.InvariantCulture);
+                    size = float.Parse(option.Split(":"[0])[1], CultureInfo.InvariantCulture);
                 }
-                if (text.Contains("Dmg"))
+                if (option.Contains("Dmg"))
                 {
-                    dmg = float.Parse(text.Split(":"[0])[1], CultureInfo.InvariantCulture);
+                    dmg = float.Parse(option.Split(":"[0])[1], CultureInfo.InvariantCulture);
                 }
-                if (text.Contains("Color"))
+                if (option.Contains("Color"))
                 {
-                    string[] array2 = text.Split(":"[0]);
-                    if (array2.Length == 2)
+                    string[] colorParts = option.Split(":"[0]);
+                    if (colorParts.Length == 2)
                     {
-                        color = Color.HSVToRGB(float.Parse(array2[1], CultureInfo.InvariantCulture), 1f, 1f);
+                        color = Color.HSVToRGB(float.Parse(colorParts[1], CultureInfo.InvariantCulture), 1f, 1f);
                     }
-                    else if (array2.Length == 4)
+                    else if (colorParts.Length == 4)
                     {
-                        color = new Color(float.Parse(array2[1], CultureInfo.InvariantCulture), float.Parse(array2[2], CultureInfo.InvariantCulture), float.Parse(array2[3], CultureInfo.InvariantCulture));
+                        color = new Color(float.Parse(colorParts[1], CultureInfo.InvariantCulture), float.Parse(colorParts[2], CultureInfo.InvariantCulture), float.Parse(colorParts[3], CultureInfo.InvariantCulture));
                     }
                 }
-                if (text.Contains("DontPlaySound"))
+                if (option.Contains("DontPlaySound"))
                 {
                     playSound = false;
                 }
-                if (text.Contains("AudioPitch"))
+                if (option.Contains("AudioPitch"))
                 {
-                    audioPitch = float.Parse(text.Split(":"[0])[1], CultureInfo.InvariantCulture);
+                    audioPitch = float.Parse(option.Split(":"[0])[1], CultureInfo.InvariantCulture);
                 }
-                if (text.Contains("DontDoClusterBombs"))
+                if (option.Contains("DontDoClusterBombs"))
                 {
-                    flag = true;
+                    skipClusterBombs = true;
                 }
-                if (text.Contains("ClusterBombsChance") && UnityEngine.Random.value <= float.Parse(text.Split(":"[0])[1], CultureInfo.InvariantCulture))
+                if (option.Contains("ClusterBombsChance") && UnityEngine.Random.value <= float.Parse(option.Split(":"[0])[1], CultureInfo.InvariantCulture))
                 {
-                    flag = true;
+                    skipClusterBombs = true;
                 }
             }
         }
-        GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Explosion"), _Pos, Quaternion.identity);
-        Explosion component = gameObject.GetComponent<Explosion>();
+        GameObject explosionObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Explosion"), _Pos, Quaternion.identity);
+        Explosion component = explosionObject.GetComponent<Explosion>();
         component.Size = size;
         component._Color = color;
         component.Dmg = dmg;
@@ -1407,12 +1405,12 @@ public class MainNetwork : MonoBehaviour
         if (PhotonView.Find(PlayerID) != null)
         {
             component.isMine = PhotonView.Find(PlayerID).isMine;
-            Player component2 = PhotonView.Find(PlayerID).GetComponent<Player>();
-            if (component2._PlayerStats.ExplosiveLove)
+            Player ownerPlayer = PhotonView.Find(PlayerID).GetComponent<Player>();
+            if (ownerPlayer._PlayerStats.ExplosiveLove)
             {
                 component.Dmg *= 1.5f;
             }
-            if (component2._PlayerStats.ClusterBombs && !flag && component.isMine)
+            if (ownerPlayer._PlayerStats.ClusterBombs && !skipClusterBombs && component.isMine)
             {
                 this.ClusterBombID++;
                 MainNetwork._PhotonView.RPC("DoClusterBomb", PhotonTargets.All, new object[]
@@ -1435,12 +1433,12 @@ public class MainNetwork : MonoBehaviour
     private void DoClusterBomb(Vector3 _pos, int PlayerID, int _rnd)
     {
         UnityEngine.Random.InitState(_rnd);
-        int num = UnityEngine.Random.Range(1, 4);
-        while (num > 0)
+        int bombsLeft = UnityEngine.Random.Range(1, 4);
+        while (bombsLeft > 0)
         {
-            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ClusterBomb"), _pos, Quaternion.identity);
-            gameObject.name = "ClusterBomb" + (_rnd + num).ToString();
-            ClusterBomb component = gameObject.GetComponent<ClusterBomb>();
+            GameObject bombObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ClusterBomb"), _pos, Quaternion.identity);
+            bombObject.name = "ClusterBomb" + (_rnd + bombsLeft).ToString();
+            ClusterBomb component = bombObject.GetComponent<ClusterBomb>();
             component.PlayerID = PlayerID;
             component.isMine = PhotonView.Find(PlayerID).isMine;
             component.Speed = 6f + UnityEngine.Random.Range(-1f, 1f) * 3f;
@@ -1448,7 +1446,7 @@ public class MainNetwork : MonoBehaviour
             component.Dir = (Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-90f, 90f)) * Vector3.up).normalized;
             component.Size = 1f;
             component.Damage = 2f;
-            num--;
+            bombsLeft--;
         }
         UnityEngine.Random.InitState(Mathf.RoundToInt(Time.realtimeSinceStartup * 10f));
     }
@@ -1458,19 +1456,19 @@ public class MainNetwork : MonoBehaviour
     {
         if (PhotonView.Find(EnemyID) != null && PhotonView.Find(PlayerID))
         {
-            EnemyVars component = PhotonView.Find(EnemyID).GetComponent<EnemyVars>();
-            Bounds bounds = component._Renderer[0].bounds;
-            foreach (Renderer renderer in component._Renderer)
+            EnemyVars enemy = PhotonView.Find(EnemyID).GetComponent<EnemyVars>();
+            Bounds bounds = enemy._Renderer[0].bounds;
+            foreach (Renderer renderer in enemy._Renderer)
             {
                 bounds.Encapsulate(renderer.bounds);
             }
-            bounds.center = new Vector3(bounds.center.x, bounds.center.y, component.Zpos);
-            Transform transform = PhotonView.Find(PlayerID).transform;
+            bounds.center = new Vector3(bounds.center.x, bounds.center.y, enemy.Zpos);
+            Transform playerTransform = PhotonView.Find(PlayerID).transform;
             RaycastHit raycastHit;
-            if (!Physics.Raycast(transform.position, bounds.center - transform.position, out raycastHit, Vector3.Distance(transform.position, bounds.center), 1))
+            if (!Physics.Raycast(playerTransform.position, bounds.center - playerTransform.position, out raycastHit, Vector3.Distance(playerTransform.position, bounds.center), 1))
             {
                 List<object> list = new List<object>();
-                list.Add("HP:" + component.HP.ToString(CultureInfo.InvariantCulture));
+                list.Add("HP:" + enemy.HP.ToString(CultureInfo.InvariantCulture));
                 PhotonNetwork.InstantiateSceneObject("JumpyMagicStick", bounds.center, Quaternion.identity, 0, list.ToArray());
                 MainNetwork._PhotonView.RPC("DoMagicStickEffect", PhotonTargets.All, new object[]
                 {
@@ -1499,29 +1497,29 @@ public class MainNetwork : MonoBehaviour
         UnityEngine.Random.InitState(rnd);
         for (int i = 0; i < 3; i++)
         {
-            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Missile"), _pos, Quaternion.identity);
-            Missile component = gameObject.GetComponent<Missile>();
-            component.isMine = MainNetwork._PhotonView.isMine;
-            component._Color = new Color(0.5f, 0f, 0.5f);
-            component.DefaultSize = new Vector3(0.9f, 0.6f, 1f) * 2f;
-            component.ShotSpeed = 0.6f;
-            component.Damage = 1.5f;
-            component.Range = 60f;
-            component.TargetDir = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-50f, 50f)) * Vector3.up;
-            for (int num = 30; num > 0; num--)
+            GameObject missileObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Missile"), _pos, Quaternion.identity);
+            Missile missile = missileObject.GetComponent<Missile>();
+            missile.isMine = MainNetwork._PhotonView.isMine;
+            missile._Color = new Color(0.5f, 0f, 0.5f);
+            missile.DefaultSize = new Vector3(0.9f, 0.6f, 1f) * 2f;
+            missile.ShotSpeed = 0.6f;
+            missile.Damage = 1.5f;
+            missile.Range = 60f;
+            missile.TargetDir = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-50f, 50f)) * Vector3.up;
+            for (int attemptsLeft = 30; attemptsLeft > 0; attemptsLeft--)
             {
                 RaycastHit raycastHit;
-                if (!Physics.Raycast(_pos, component.TargetDir, out raycastHit, 6f, LayerMask.GetMask(new string[]{"Default", "Lava"})))
+                if (!Physics.Raycast(_pos, missile.TargetDir, out raycastHit, 6f, LayerMask.GetMask(new string[]{"Default", "Lava"})))
                 {
                     break;
                 }
-                component.TargetDir = Quaternion.Euler(0f, 0f, 360f * UnityEngine.Random.value) * Vector3.up;
+                missile.TargetDir = Quaternion.Euler(0f, 0f, 360f * UnityEngine.Random.value) * Vector3.up;
             }
             if (Enemies[i] != -1 && PhotonView.Find(Enemies[i]) != null)
             {
-                component.Target = PhotonView.Find(Enemies[i]).GetComponent<EnemyVars>().HitBox_List[0];
-                component.HomingShots = true;
-                component.HomingShots_Delayed = UnityEngine.Random.Range(0.4f, 1f);
+                missile.Target = PhotonView.Find(Enemies[i]).GetComponent<EnemyVars>().HitBox_List[0];
+                missile.HomingShots = true;
+                missile.HomingShots_Delayed = UnityEngine.Random.Range(0.4f, 1f);
             }
         }
         UnityEngine.Random.InitState(Mathf.RoundToInt(Time.realtimeSinceStartup * 10f));
@@ -1750,18 +1748,18 @@ public class MainNetwork : MonoBehaviour
     private void DoExtraEnemyWaveParticles(int Zpos)
     {
         LevelSettings levelSettings = (LevelSettings)LevelMaster._LevelSettings_Hash[Mathf.RoundToInt((float)(Zpos / 100)) * 100];
-        GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("EnemyWaveGlitchParticles"), Vector3.zero, Quaternion.identity);
-        gameObject.transform.position = new Vector3(levelSettings.LevelBounds.center.x, levelSettings.LevelBounds.center.y, (float)Zpos - 20f);
-        gameObject.transform.localScale = new Vector3(levelSettings.LevelBounds.size.x * 2f, levelSettings.LevelBounds.size.y * 2f, 1f);
-        ParticleSystem.EmissionModule emission = gameObject.GetComponent<ParticleSystem>().emission;
+        GameObject particlesObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("EnemyWaveGlitchParticles"), Vector3.zero, Quaternion.identity);
+        particlesObject.transform.position = new Vector3(levelSettings.LevelBounds.center.x, levelSettings.LevelBounds.center.y, Zpos - 20f);
+        particlesObject.transform.localScale = new Vector3(levelSettings.LevelBounds.size.x * 2f, levelSettings.LevelBounds.size.y * 2f, 1f);
+        ParticleSystem.EmissionModule emission = particlesObject.GetComponent<ParticleSystem>().emission;
         emission.SetBursts(new ParticleSystem.Burst[]
         {
             new ParticleSystem.Burst(0f, (short)Mathf.RoundToInt(levelSettings.LevelBounds.size.x * 2f * (levelSettings.LevelBounds.size.y * 2f)))
         });
-        gameObject.GetComponent<ParticleSystem>().Play();
-        UnityEngine.Object.Destroy(gameObject, 10f);
-        GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Audio/Audio_ExtraEnemyWave"), MainNetwork.MyPlayer.position, Quaternion.identity);
-        UnityEngine.Object.Destroy(gameObject2, 6f);
+        particlesObject.GetComponent<ParticleSystem>().Play();
+        UnityEngine.Object.Destroy(particlesObject, 10f);
+        GameObject audioObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Audio/Audio_ExtraEnemyWave"), MainNetwork.MyPlayer.position, Quaternion.identity);
+        UnityEngine.Object.Destroy(audioObject, 6f);
     }
 
     [PunRPC]
