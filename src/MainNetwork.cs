@@ -1198,9 +1198,9 @@ public class MainNetwork : MonoBehaviour
             }
         }
         
-        List<object> list = new List<object>();
-        list.Add("ItemID:" + ItemID.ToString());
-        GameObject gameObject = PhotonNetwork.InstantiateSceneObject("ItemNew", PhotonView.Find(PlayerID).transform.position + new Vector3(UnityEngine.Random.Range(-5f, 5f), 0f, 0f), Quaternion.identity, 0, list.ToArray());
+        List<object> itemOptions = new List<object>();
+        itemOptions.Add("ItemID:" + ItemID.ToString());
+        PhotonNetwork.InstantiateSceneObject("ItemNew", PhotonView.Find(PlayerID).transform.position + new Vector3(UnityEngine.Random.Range(-5f, 5f), 0f, 0f), Quaternion.identity, 0, itemOptions.ToArray());
     }
 
     [PunRPC]
@@ -1217,34 +1217,34 @@ public class MainNetwork : MonoBehaviour
                 }
             }
         }
-        List<object> list = new List<object>();
-        list.Add("ItemID:" + ItemID.ToString());
-        list.Add("OnlyForPlayerID:" + PlayerID.ToString());
-        GameObject gameObject = PhotonNetwork.InstantiateSceneObject("ItemNew", PhotonView.Find(PlayerID).transform.position + new Vector3(UnityEngine.Random.Range(-1f, 1f), 0f, 0f), Quaternion.identity, 0, list.ToArray());
+        List<object> itemOptions = new List<object>();
+        itemOptions.Add("ItemID:" + ItemID.ToString());
+        itemOptions.Add("OnlyForPlayerID:" + PlayerID.ToString());
+        PhotonNetwork.InstantiateSceneObject("ItemNew", PhotonView.Find(PlayerID).transform.position + new Vector3(UnityEngine.Random.Range(-1f, 1f), 0f, 0f), Quaternion.identity, 0, itemOptions.ToArray());
     }
 
     [PunRPC]
     private void MultCoins_DropAnim(Vector3 _Pos, Vector3 _Target)
     {
-        GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("MultCoins_DropAnim"), _Pos, Quaternion.identity);
-        gameObject.GetComponent<MultCoins_DropAnim>().Target = _Target;
+        GameObject dropAnim = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("MultCoins_DropAnim"), _Pos, Quaternion.identity);
+        dropAnim.GetComponent<MultCoins_DropAnim>().Target = _Target;
     }
 
     [PunRPC]
     private void DropCoinsB(int PlayerID, Vector3 Pos, int CoinCount)
     {
-        List<object> list = new List<object>();
-        list.Add("CoinCount:" + CoinCount.ToString());
-        list.Add("DroppedByPlayerID:" + PlayerID.ToString());
-        GameObject gameObject = PhotonNetwork.Instantiate("MultCoins", Pos + new Vector3(UnityEngine.Random.Range(-1f, 1f), 0f, 0f), Quaternion.identity, 0, list.ToArray());
+        List<object> coinOptions = new List<object>();
+        coinOptions.Add("CoinCount:" + CoinCount.ToString());
+        coinOptions.Add("DroppedByPlayerID:" + PlayerID.ToString());
+        PhotonNetwork.Instantiate("MultCoins", Pos + new Vector3(UnityEngine.Random.Range(-1f, 1f), 0f, 0f), Quaternion.identity, 0, coinOptions.ToArray());
     }
 
     [PunRPC]
     private void DropCoins(Vector3 Pos, int CoinCount)
     {
-        List<object> list = new List<object>();
-        list.Add("CoinCount:" + CoinCount.ToString());
-        GameObject gameObject = PhotonNetwork.Instantiate("MultCoins", Pos + new Vector3(UnityEngine.Random.Range(-1f, 1f), 0f, 0f), Quaternion.identity, 0, list.ToArray());
+        List<object> coinOptions = new List<object>();
+        coinOptions.Add("CoinCount:" + CoinCount.ToString());
+        PhotonNetwork.Instantiate("MultCoins", Pos + new Vector3(UnityEngine.Random.Range(-1f, 1f), 0f, 0f), Quaternion.identity, 0, coinOptions.ToArray());
     }
 
     [PunRPC]
@@ -1262,15 +1262,15 @@ public class MainNetwork : MonoBehaviour
                 IngameGui.ChatFade = 8f;
                 PhotonView.Find(PlayerID).GetComponent<Player>().Audio_Chat.Play();
             }
-            Player component = PhotonView.Find(PlayerID).GetComponent<Player>();
-            GameObject chatMsg = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ChatMsg"), component.transform.position, Quaternion.identity);
-            if (component.GhostPlayer != null)
+            Player sender = PhotonView.Find(PlayerID).GetComponent<Player>();
+            GameObject chatMsg = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ChatMsg"), sender.transform.position, Quaternion.identity);
+            if (sender.GhostPlayer != null)
             {
-                chatMsg.transform.position = component.GhostPlayer.transform.position;
+                chatMsg.transform.position = sender.GhostPlayer.transform.position;
             }
             chatMsg.GetComponent<TextMesh>().text = text;
             chatMsg.GetComponent<TextMesh>().color = Color.white;
-            chatMsg.GetComponent<TextMesh>().color = component._Color;
+            chatMsg.GetComponent<TextMesh>().color = sender._Color;
             chatMsg.GetComponent<ChatMsg>().PushUp = PushUp;
         }
     }
@@ -1280,11 +1280,11 @@ public class MainNetwork : MonoBehaviour
     {
         if (PhotonView.Find(PlayerID) != null)
         {
-            Player component = PhotonView.Find(PlayerID).GetComponent<Player>();
+            Player sender = PhotonView.Find(PlayerID).GetComponent<Player>();
             GameObject chatMsg = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ChatMsg"), Pos, Quaternion.identity);
             chatMsg.GetComponent<TextMesh>().text = text;
             chatMsg.GetComponent<TextMesh>().color = Color.white;
-            chatMsg.GetComponent<TextMesh>().color = component._Color;
+            chatMsg.GetComponent<TextMesh>().color = sender._Color;
         }
     }
 
@@ -1303,11 +1303,11 @@ public class MainNetwork : MonoBehaviour
                 IngameGui.ChatFade = 8f;
                 PhotonView.Find(PlayerID).GetComponent<Player>().Audio_Chat.Play();
             }
-            Player component = PhotonView.Find(PlayerID).GetComponent<Player>();
-            GameObject chatMsg = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ChatMsg"), component.transform.position, Quaternion.identity);
-            if (component.GhostPlayer != null)
+            Player sender = PhotonView.Find(PlayerID).GetComponent<Player>();
+            GameObject chatMsg = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ChatMsg"), sender.transform.position, Quaternion.identity);
+            if (sender.GhostPlayer != null)
             {
-                chatMsg.transform.position = component.GhostPlayer.transform.position;
+                chatMsg.transform.position = sender.GhostPlayer.transform.position;
             }
             chatMsg.GetComponent<TextMesh>().text = text;
             chatMsg.GetComponent<TextMesh>().color = _Color;
@@ -1325,20 +1325,20 @@ public class MainNetwork : MonoBehaviour
     [PunRPC]
     private void DoExplode(int _Owner, Vector3 _Pos, float _Size, float _Dmg, float ColorR, float ColorG, float ColorB, bool _PlaySound, float _AudioPitch)
     {
-        GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Explosion"), _Pos, Quaternion.identity);
-        Explosion component = gameObject.GetComponent<Explosion>();
-        component.Size = _Size;
-        component._Color = new Color(ColorR, ColorG, ColorB);
-        component.Dmg = _Dmg;
-        component.PlaySound = _PlaySound;
-        component.AudioPitch = _AudioPitch;
+        GameObject explosionObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Explosion"), _Pos, Quaternion.identity);
+        Explosion explosion = explosionObject.GetComponent<Explosion>();
+        explosion.Size = _Size;
+        explosion._Color = new Color(ColorR, ColorG, ColorB);
+        explosion.Dmg = _Dmg;
+        explosion.PlaySound = _PlaySound;
+        explosion.AudioPitch = _AudioPitch;
         if (PhotonView.Find(_Owner) != null)
         {
-            component.isMine = PhotonView.Find(_Owner).isMine;
+            explosion.isMine = PhotonView.Find(_Owner).isMine;
         }
         if (PhotonNetwork.room.CustomProperties.ContainsKey("ExplosiveLove"))
         {
-            UnityEngine.Object.DestroyImmediate(component.DmgRange);
+            UnityEngine.Object.DestroyImmediate(explosion.DmgRange);
         }
     }
 
@@ -1395,22 +1395,22 @@ public class MainNetwork : MonoBehaviour
             }
         }
         GameObject explosionObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Explosion"), _Pos, Quaternion.identity);
-        Explosion component = explosionObject.GetComponent<Explosion>();
-        component.Size = size;
-        component._Color = color;
-        component.Dmg = dmg;
-        component.PlaySound = playSound;
-        component.AudioPitch = audioPitch;
-        component.PlayerID = PlayerID;
+        Explosion explosion = explosionObject.GetComponent<Explosion>();
+        explosion.Size = size;
+        explosion._Color = color;
+        explosion.Dmg = dmg;
+        explosion.PlaySound = playSound;
+        explosion.AudioPitch = audioPitch;
+        explosion.PlayerID = PlayerID;
         if (PhotonView.Find(PlayerID) != null)
         {
-            component.isMine = PhotonView.Find(PlayerID).isMine;
+            explosion.isMine = PhotonView.Find(PlayerID).isMine;
             Player ownerPlayer = PhotonView.Find(PlayerID).GetComponent<Player>();
             if (ownerPlayer._PlayerStats.ExplosiveLove)
             {
-                component.Dmg *= 1.5f;
+                explosion.Dmg *= 1.5f;
             }
-            if (ownerPlayer._PlayerStats.ClusterBombs && !skipClusterBombs && component.isMine)
+            if (ownerPlayer._PlayerStats.ClusterBombs && !skipClusterBombs && explosion.isMine)
             {
                 this.ClusterBombID++;
                 MainNetwork._PhotonView.RPC("DoClusterBomb", PhotonTargets.All, new object[]
@@ -1423,7 +1423,7 @@ public class MainNetwork : MonoBehaviour
         }
         if (PhotonNetwork.room.CustomProperties.ContainsKey("ExplosiveLove"))
         {
-            UnityEngine.Object.DestroyImmediate(component.DmgRange);
+            UnityEngine.Object.DestroyImmediate(explosion.DmgRange);
         }
         Cam.Shake_Timer = 0.2f;
         Cam.Shake_Intensity = 0.2f;
@@ -1438,14 +1438,14 @@ public class MainNetwork : MonoBehaviour
         {
             GameObject bombObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ClusterBomb"), _pos, Quaternion.identity);
             bombObject.name = "ClusterBomb" + (_rnd + bombsLeft).ToString();
-            ClusterBomb component = bombObject.GetComponent<ClusterBomb>();
-            component.PlayerID = PlayerID;
-            component.isMine = PhotonView.Find(PlayerID).isMine;
-            component.Speed = 6f + UnityEngine.Random.Range(-1f, 1f) * 3f;
-            component.Gravity = 15f;
-            component.Dir = (Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-90f, 90f)) * Vector3.up).normalized;
-            component.Size = 1f;
-            component.Damage = 2f;
+            ClusterBomb clusterBomb = bombObject.GetComponent<ClusterBomb>();
+            clusterBomb.PlayerID = PlayerID;
+            clusterBomb.isMine = PhotonView.Find(PlayerID).isMine;
+            clusterBomb.Speed = 6f + UnityEngine.Random.Range(-1f, 1f) * 3f;
+            clusterBomb.Gravity = 15f;
+            clusterBomb.Dir = (Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(-90f, 90f)) * Vector3.up).normalized;
+            clusterBomb.Size = 1f;
+            clusterBomb.Damage = 2f;
             bombsLeft--;
         }
         UnityEngine.Random.InitState(Mathf.RoundToInt(Time.realtimeSinceStartup * 10f));
@@ -1487,8 +1487,8 @@ public class MainNetwork : MonoBehaviour
     [PunRPC]
     private void DoMagicStickEffect(Vector3 _pos, int PlayerID)
     {
-        GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("MagicStickEffect"), _pos, Quaternion.identity);
-        gameObject.GetComponent<MagicStickEffect>()._To = PhotonView.Find(PlayerID).transform.position;
+        GameObject effect = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("MagicStickEffect"), _pos, Quaternion.identity);
+        effect.GetComponent<MagicStickEffect>()._To = PhotonView.Find(PlayerID).transform.position;
     }
 
     [PunRPC]
@@ -1528,10 +1528,10 @@ public class MainNetwork : MonoBehaviour
     [PunRPC]
     private void DoDestroyObject(string Name)
     {
-        GameObject gameObject = GameObject.Find(Name);
-        if (gameObject != null)
+        GameObject namedObject = GameObject.Find(Name);
+        if (namedObject != null)
         {
-            UnityEngine.Object.DestroyImmediate(gameObject);
+            UnityEngine.Object.DestroyImmediate(namedObject);
         }
     }
 
@@ -1559,37 +1559,37 @@ public class MainNetwork : MonoBehaviour
             if (playerComponents._PhotonView.isMine)
             {
                 ItemList.InitItemList();
-                foreach (GameObject gameObject in LevelMaster.LevelObjects)
+                foreach (GameObject levelObject in LevelMaster.LevelObjects)
                 {
-                    if (gameObject != null && gameObject.name.Contains("ItemNew"))
+                    if (levelObject != null && levelObject.name.Contains("ItemNew"))
                     {
-                        gameObject.GetComponent<ItemNew>().CorruptItem_ResetStats = false;
+                        levelObject.GetComponent<ItemNew>().CorruptItem_ResetStats = false;
                     }
                 }
                 ExitGames.Client.Photon.Hashtable properties = new ExitGames.Client.Photon.Hashtable();
-                List<short> list = new List<short>();
+                List<short> itemIds = new List<short>();
                 if (PhotonNetwork.room.CustomProperties.ContainsKey(playerComponents._PhotonView.viewID.ToString() + "ItemList"))
                 {
-                    list = new List<short>((short[])PhotonNetwork.room.CustomProperties[playerComponents._PhotonView.viewID.ToString() + "ItemList"]);
+                    itemIds = new List<short>((short[])PhotonNetwork.room.CustomProperties[playerComponents._PhotonView.viewID.ToString() + "ItemList"]);
                 }
                 if (_option == 0)
                 {
-                    for (int i = 0; i < list.Count; i++)
+                    for (int i = 0; i < itemIds.Count; i++)
                     {
-                        if (((string)ItemList.Items[(int)list[i]]["Icon"]).Contains("CorruptData"))
+                        if (((string)ItemList.Items[itemIds[i]]["Icon"]).Contains("CorruptData"))
                         {
                             MainNetwork._PhotonView.RPC("DropItem", PhotonTargets.MasterClient, new object[]
                             {
                                 playerComponents._PhotonView.viewID,
-                                (int)list[i],
+                                (int)itemIds[i],
                                 string.Empty
                             });
-                            list.RemoveAt(i);
+                            itemIds.RemoveAt(i);
                             i--;
                         }
                     }
                 }
-                properties.Add(playerComponents._PhotonView.viewID.ToString() + "ItemList", list.ToArray());
+                properties.Add(playerComponents._PhotonView.viewID.ToString() + "ItemList", itemIds.ToArray());
                 PhotonNetwork.room.SetCustomProperties(properties, null, false);
             }
         }
@@ -1605,7 +1605,7 @@ public class MainNetwork : MonoBehaviour
             {
                 if (playerComponents._PhotonView.viewID == _PlayerID)
                 {
-                    GameObject gameObject = PhotonNetwork.Instantiate("TNT", playerComponents._Player._Animation.transform.position + Vector3.up * 3f, Quaternion.identity, 0, new object[]
+                    PhotonNetwork.Instantiate("TNT", playerComponents._Player._Animation.transform.position + Vector3.up * 3f, Quaternion.identity, 0, new object[]
                     {
                         _Dir,
                         _PlayerID
